@@ -1,0 +1,20 @@
+using Com.Brimedor.Domains.DTOs;
+
+namespace Com.Brimedor.Domains.Dtos
+{
+    /// <summary>
+    /// Record with init-only members except IsLikedOrDisliked, which stays settable so it can be
+    /// filled in after the comment is built.
+    /// </summary>
+    public record CommentDto
+    {
+        public long Id { get; init; }
+        public string Content { get; init; }
+        public UserLightDto User { get; init; }
+        public int NbLike { get; init; }
+        public int NbDislike { get; init; }
+        public bool? IsLikedOrDisliked { get; set; }
+        public List<DocumentDto> Sources { get; init; }
+        public List<SignalementDto> Signalements { get; init; }
+    }
+}

@@ -1,0 +1,65 @@
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Models;
+using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Models.Response;
+using Microsoft.EntityFrameworkCore;
+using System.Linq.Expressions;
+
+
+namespace Com.Brimedor.Repositories
+{
+    public class ArticleRepository : RepositoryBase<Article>
+    {
+       
+        public async Task<PaginationResult<Article>> GetAllAsync(UserIdentity user, ListArticleRequest request)
+        {
+            var query = _context.Articles.AsQueryable();
+
+            // A null Status means no status filter, while an empty list matches no article at all.
+            if (request.Status != null)
+            {
+                query = query.Where(e=>request.Status.Contains(e.Status));
+            }
+            // Articles are paged oldest first, unlike the other lists, which are newest first.
+            query = query.OrderBy(e => e.CreatedDate)
+                .Skip(request.Skip)
+                .Take(request.Take);
+
+            var list = await query.ToListAsync();
+            var count = query.Count();
+            return new PaginationResult<Article>(list, count, request.PerPage);
+        }
+
+
+        public async Task<Article> GetById(long id)
+        {
+            return await _context.Articles.Where(e => e.Id == id).FirstOrDefaultAsync();
+        }
+
+        public async Task<Article> GetArticleVote(long id)
+        {
+            // The id is a voting-article id, not an article id; the match needs a valid vote that
+            // has no result yet.
+            return await _context.Articles.Where(a => a.VotingArticles.Any(v => v.IsValid && v.VotingResult == null && v.Id == id))
+                    .FirstOrDefaultAsync();
+        }
+
+        public async Task<IEnumerable<Article>> ArticlesCreesIlYa7JoursOuPlus()
+        {
+            // Uses local server time, so the seven-day cutoff follows the server's clock and time
+            // zone.
+            DateTime sevenDaysAgo = DateTime.Now.AddDays(-7);
+            return await _context.Articles.Where(a => a.CreatedDate < sevenDaysAgo && a.Status == ArticleStatus.Creation).ToListAsync();
+        }
+
+        /// <summary>
+        /// Picks articles with at least one vote whose end date is past and that still has no
+        /// result.
+        /// </summary>
+        public async Task<IEnumerable<Article>> GetAllArticleWhichVotingDelayToRemind()
+        {
+            return await _context.Articles.Where(a => a.VotingArticles.Any(v => v.VotingResult == null && v.EndDate < DateTime.Now)).ToListAsync();
+            
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Models;
+using Com.Brimedor.Models.Response;
+using Microsoft.EntityFrameworkCore;
+
+namespace Com.Brimedor.Repositories
+{
+    public class CommentRepository : RepositoryBase<Comment>
+    {
+
+        public async Task<IEnumerable<Comment>> GetAllOfArticle(long id)
+        {
+            // The id is matched against TextSourceId; deleted comments are left out and the newest
+            // come first.
+            return await _context.Comments.Where(e=>e.TextSourceId == id && !e.IsDeleted).OrderByDescending(e => e.CreatedDate).ToListAsync();
+        }
+
+        public async Task<Comment> GetById(long id)
+        {
+            return await _context.Comments.Where(c => c.Id == id).FirstOrDefaultAsync();
+        }
+    }
+}

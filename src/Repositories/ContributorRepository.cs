@@ -1,0 +1,38 @@
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Models;
+using Com.Brimedor.Models.Response;
+using Microsoft.EntityFrameworkCore;
+
+
+namespace Com.Brimedor.Repositories
+{
+    public class ContributorRepository : RepositoryBase<Contributor>
+    {
+       
+        public async Task<PaginationResult<Contributor>> GetAllAsync(UserIdentity user, ListContributionRequest request)
+        {
+            // Returns one page of contributors, newest first, for all users; the user argument
+            // does not filter.
+            var query = _context.Contributors
+                .OrderByDescending(c => c.CreatedDate)
+                .Where(e=>e.IsDeleted != true)
+                .Skip(request.Skip)
+                .Take(request.Take);
+
+            var list = await query.ToListAsync();
+            var count = query.Count();
+            return new PaginationResult<Contributor>(list, count, request.PerPage);
+        }
+
+
+        public async Task<Contributor> GetByIdAsync(long id)
+        {
+            return await _context.Contributors.Where(c => c.Id == id).FirstOrDefaultAsync();
+        }
+
+        
+
+       
+    }
+}

@@ -1,0 +1,39 @@
+using Microsoft.EntityFrameworkCore;
+using System.Linq;
+using Brimedor.Exceptions;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Com.Brimedor.Exceptions;
+using Com.Brimedor.Models.DataContracts;
+using Com.Brimedor.Models.Utilities;
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models.Request;
+
+namespace Com.Brimedor.Repositories
+{
+    /// <summary>
+    /// Repository for Resource entities. It relies on the base class to set the context and the
+    /// entity set.
+    /// </summary>
+    public class ResourceRepository : RepositoryBase<Resource>
+    {
+        /*
+         * Returns all resources from the database.
+         */
+        public async Task<IEnumerable<Resource>> GetAllResource()
+        {
+            try
+            {
+                // Unlike GetAll in the base class, this query tracks every loaded resource, so
+                // they can be changed and saved through the same context.
+                List<Resource> resources = await _entities.ToListAsync();
+                return resources;
+            }
+            catch (System.Exception ex)
+            {
+                throw new RepositoryException(nameof(GetAllResource), ex);
+            }
+
+        }
+    }
+}

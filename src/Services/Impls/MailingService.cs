@@ -1,0 +1,105 @@
+#pragma warning disable
+
+using Com.Brimedor.Domains.Dtos;
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Services.Impls;
+using Com.Brimedor.Services.Interfaces;
+using Com.Brimedor.Services.Settings;
+using Com.Brimedor.Services.Utils;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using System;
+using System.Threading.Tasks;
+using Microsoft.Extensions.Configuration;
+using Com.Brimedor.Shared;
+using Com.Brimedor.Domains.Adapters;
+using Com.Brimedor.Domains.Settings;
+using Com.Brimedor.Domains.Mapping;
+using Com.Brimedor.Domains.Enums;
+using Com.Brimedor.Entities;
+using Com.Brimedor.Mapping;
+using Com.Brimedor.Models.Request;
+using Com.Brimedor.Models.Response;
+
+namespace Com.Brimedor.Services.Impls
+{
+    public partial class MailingService : IMailingService
+    {
+        public async Task<ScheduledMail> InsertNewMail(ScheduledMailCreateRequest request)
+        {
+            ScheduledMail mail;
+
+            try
+            {
+                mail = await ScheduledMailRepository.AddAsync(new ScheduledMail
+                {
+                    UserId = request.UserId,
+                    Content = request.Content,
+                    Read = false,
+                    Sent = false,
+                    SubmitterId = request?.SubmitterId,
+                    Subject = request.Subject,
+                    Templatename = request.Templatename,
+                    SendingDate = request.SendingDate,
+                    ReprogrammingCronp = request.ReprogrammingCronp                    
+                });
+
+            }
+            catch (Exception)
+            {
+                throw new HttpResponseException.BadRequest(StatusMessage.SOMETHING_WENT_WRONG);
+            }
+
+            return await ScheduledMailRepository.GetById(mail.Id);
+        }
+
+        public MailContentDto CreateMailContent<T>(T obj, NotificationType notificationType, bool withCta = false)
+        {
+            var mailContent = new MailContentDto();
+            mailContent.NotificationType = notificationType;
+            NotificationMapper.Map(obj, mailContent);
+
+            var mustachTemplate = new MustachTemplate<MailContentDto>("Templates/Mails", "MailNotification.html", mailContent);
+
+            return mailContent;
+        }
+
+        public NotifContentDto CreateNotifContent<T>(T obj, NotificationType notificationType)
+        {
+            var mailContent = new NotifContentDto();
+            NotificationMapper.Map(obj, mailContent);
+
+            var mustachTemplate = new MustachTemplate<NotifContentDto>("Templates/Notif", "Notification.txt", mailContent);
+
+            return mailContent;
+        }
+
+        public MailContentDto CreateOtpContent(string otp)
+        {
+            return new MailContentDto
+            {
+                BodyCentered = $"{otp}",
+                SendDate = $@"{DateTime.Now:dd-MM-yyyy hh:mm}",
+                Subject = "Connexion",
+                Title = $"Votre Code OPT de Connexion",
+                TemplateName = "otp_email"
+            };
+        }
+
+        public MailContentDto CreateNewUserMailContent(User user)
+        {
+            return new MailContentDto
+            {
+                Subject = "Nouvel Utilisateur",
+                Title = $"Ajout d'un nouvel utilisateur",
+                NotificationType = NotificationType.NewUser,
+                Body = $"Un nouvel utilisateur vient d'etre ajoute.",
+                User = $"{user.LastName} - {user.FirstName} - {user.Email} - {user.Phone}",
+                BodyCentered = $"Un nouvel utilisateur vient d'etre ajoute.",
+                SendDate = $@"{DateTime.Now:dd-MM-yyyy hh:mm}",
+                TemplateName = "newuser"
+            };
+        }
+    }
+
+}

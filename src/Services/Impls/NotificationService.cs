@@ -1,0 +1,81 @@
+#pragma warning disable
+
+using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Exceptions;
+using Com.Brimedor.Domains.Mapping;
+using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Mappers;
+using Com.Brimedor.Models;
+using Com.Brimedor.Services.Interfaces;
+using Com.Brimedor.Models.Response;
+using Com.Brimedor.Shared;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Com.Brimedor.Domains.Enums;
+using Com.Brimedor.Domains.Dtos;
+using Com.Brimedor.Domains.Shared;
+using AutoMapper;
+using Com.Brimedor.Mapping;
+
+namespace Com.Brimedor.Services.Impls
+{
+    public partial class NotificationService : INotificationService
+    {
+        public async Task Save(CreateNotificationRequest request)
+        {
+            var notification = await NotificationRepository.AddAsync(new Notification
+            {
+                Content = request.Content,
+                Read = request.Read,
+                Type = request.Type,
+                UserId = request.UserId
+            });
+        }
+
+        public async Task SaveRange(List<CreateNotificationRequest> request)
+        {
+            var notifications = await NotificationRepository.AddRangeAsync(request.Select(notifRequest => new Notification
+            {
+                Content = notifRequest.Content,
+                Read = notifRequest.Read,
+                Type = notifRequest.Type,
+                UserId = notifRequest.UserId
+            }));
+        }
+
+        public async Task<PaginationResult<NotificationDto>> GetAllAsync
+            (UserIdentity user, ListNotificationRequest request)
+        {
+            var notificationsResult = await NotificationRepository.GetAllAsync(request, user.IsAdmin());
+
+            return new PaginationResult<NotificationDto>(
+                notificationsResult,
+                NotificationMapper.Map
+                );
+        }
+
+        public async Task<NotificationDto> ToggleRead (UserIdentity user, long id)
+        {
+            var notification = await NotificationRepository.FindFirst(n => n.Id == id);
+
+            if (notification is null) throw new NotFoundException(nameof(Notification));
+
+            if (notification.Read) throw new FieldsValidationException(
+                    "Cette notification est déjà lue !"
+                );
+
+            notification.Read = true;
+
+            await NotificationRepository.UpdateAsync(notification);
+
+            return notification.Map();
+
+        }
+
+    }
+
+}
