@@ -1,21 +1,14 @@
-using AutoMapper;
-using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
-using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Domains.Dtos;
-using Microsoft.AspNetCore.Http;
+using Com.Brimedor.Domains.DTOs.Assemblers;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Hosting;
-using System;
 using System.Collections.Generic;
-using System.Net.Http;
 using System.Threading.Tasks;
-using MimeKit;
-using MimeKit.Utils;
 using AuthorizeAttribute = Com.Brimedor.Infrastructure.Helpers.AuthorizeAttribute;
 
 namespace Com.Brimedor.Controllers
@@ -36,7 +29,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(ArticleDto), 200)]
         public async Task<IActionResult> Get(long id)
         {
-            return Ok(await this._articleService.GetAsync(id));
+            return Ok(await this._articleService.Get(this.UserIdentity, id));
         }
 
         /// <summary>
@@ -48,7 +41,7 @@ namespace Com.Brimedor.Controllers
         public async Task<IActionResult> Create([FromBody] CreateArticleRequest request)
         {
 
-            return Ok(await this._articleService.CreateAsync(this.RequestUserId, request));
+            return Ok(await this._articleService.Create(this.UserIdentity, request));
         }
 
         /// <summary>
@@ -58,7 +51,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Upload(long id, [FromForm] UploadArticleFilesRequest request)
         {
-            return Ok(await this._articleService.UploadAsync(this.RequestUserId, id, request.FileInstanceDocument));
+            return Ok(await this._articleService.Upload(this.UserIdentity, id, request.ToUploadFilesRequest()));
         }
 
         /// <summary>
@@ -68,11 +61,13 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> UploadByPart(long id, [FromForm] UploadArticleFilesByPartRequest request)
         {
-            var res = await this._articleService.UploadByPartAsync(this.RequestUserId, id, request.FileInstanceDocument);
+            var res = await this._articleService.UploadBypart(this.UserIdentity, id, request);
             if (request.Part == request.TotalPart)
-                _ = await this._articleService.ConcatPartFileAsync(this.RequestUserId, id, new ConcatFileRequest()
+                _ = await this._articleService.ConcatFile(this.UserIdentity, id, new ConcatFileRequest()
                 {
-                    Key = request.FileInstanceDocument.Key
+                    BlobReference = request.FileInstanceDocument.Key,
+                    FileReference = request.FileInstanceDocument.Key,
+                    PartCount = request.TotalPart
                 });
 
             return Ok(res);
@@ -85,7 +80,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> ConcatFile(long id, [FromForm] ConcatFileRequest request)
         {
-            var res = await this._articleService.ConcatPartFileAsync(this.RequestUserId, id, request);
+            var res = await this._articleService.ConcatFile(this.UserIdentity, id, request);
 
             return Ok(res);
         }
@@ -98,7 +93,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Update(long id, [FromBody] UpdateArticleRequest request)
         {
-            return Ok(await this._articleService.UpdateAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.Update(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -109,7 +104,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(PaginationResult<ArticleLightDto>), 200)]
         public async Task<IActionResult> GetAll([FromQuery] ListArticleRequest request)
         {
-            return Ok(await this._articleService.GetAllAsync(request));
+            return Ok(await this._articleService.GetAll(this.UserIdentity, request));
         }
 
         /// <summary>
@@ -120,7 +115,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Delete(long id)
         {
-            return Ok(await this._articleService.DeleteAsync(this.RequestUserId, id));
+            return Ok(await this._articleService.Delete(id));
         }
 
         /// <summary>
@@ -131,7 +126,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(ContributorDto), 200)]
         public async Task<IActionResult> GetContribution(long id)
         {
-            return Ok(await this._articleService.GetContributionAsync(id));
+            return Ok(await this._articleService.GetContribution(this.UserIdentity, id));
         }
 
         /// <summary>
@@ -142,7 +137,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(PaginationResult<ContributorLightDto>), 200)]
         public async Task<IActionResult> GetAllContribution([FromQuery] ListContributionRequest request)
         {
-            return Ok(await this._articleService.GetAllContributionAsync(request));
+            return Ok(await this._articleService.GetAllContribution(this.UserIdentity, request));
         }
 
         /// <summary>
@@ -153,7 +148,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Contribute(long id, [FromBody] ContributionRequest request)
         {
-            return Ok(await this._articleService.ContributeAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.SendRequestContribution(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -164,7 +159,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> UpdateContributionStatus(long id, [FromBody] UpdateStatusRequest request)
         {
-            return Ok(await this._articleService.UpdateContributionStatusAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.UpdateContributionStatus(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -175,7 +170,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Support(long id, [FromBody] FinanceRequest request)
         {
-            return Ok(await this._articleService.SupportAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.FinanceArticle(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -186,7 +181,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> ToggleFollow(long id)
         {
-            return Ok(await this._articleService.ToggleFollowAsync(this.RequestUserId, id));
+            return Ok(await this._articleService.ToggleFollow(this.UserIdentity, id));
         }
 
         /// <summary>
@@ -197,7 +192,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> VoterProjet(long id, [FromBody] VoteRequest request)
         {
-            return Ok(await this._articleService.VoterAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.VoteProject(this.UserIdentity, id, request.Aproved, request.Comment));
         }
 
         /// <summary>
@@ -208,7 +203,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> UpdateStatus(long id, [FromBody] UpdateStatusRequest request)
         {
-            return Ok(await this._articleService.UpdateStatusAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.UpdateStatus(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -219,7 +214,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> Comment(long id, [FromBody] CommentRequest request)
         {
-            return Ok(await this._articleService.CommentAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.Comment(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -230,7 +225,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(List<CommentDto>), 200)]
         public async Task<IActionResult> GetAllComment(long id)
         {
-            return Ok(await this._articleService.GetAllCommentAsync(id));
+            return Ok(await this._articleService.GetAllComment(this.UserIdentity, id));
         }
 
         /// <summary>
@@ -241,7 +236,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> LikeOrDislikeComment(long id, [FromBody] LikerRequest request)
         {
-            return Ok(await this._articleService.LikeOrDislikeCommentAsync(this.RequestUserId, id, request));
+            return Ok(await this._articleService.LikeOrDislikeCommentaire(this.UserIdentity, id, request.IsLike));
         }
 
         /// <summary>
@@ -252,7 +247,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> DeleteComment(long idComment)
         {
-            return Ok(await this._articleService.DeleteCommentAsync(this.RequestUserId, idComment));
+            return Ok(await this._articleService.DeleteComment(this.UserIdentity, idComment));
         }
 
         #region Annotation
@@ -264,7 +259,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(AnnotationDto), 200)]
         public async Task<IActionResult> GetAnnotation(long articleId, long annotationId)
         {
-            return Ok(await _annotationService.GetAsync(annotationId));
+            return Ok(await _annotationService.GetById(UserIdentity, annotationId));
         }
 
         /// <summary>
@@ -275,7 +270,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(AnnotationDto), 200)]
         public async Task<IActionResult> GetAnnotationBy(long articleId, [FromQuery] string? slug, [FromQuery] string? text)
         {
-            return Ok(await _annotationService.GetByAsync(articleId, slug, text));
+            return Ok(slug != null ? await _annotationService.GetBySlug(UserIdentity, articleId, slug) : await _annotationService.GetByText(UserIdentity, articleId, text));
         }
 
         /// <summary>
@@ -286,7 +281,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(PaginationResult<AnnotationDto>), 200)]
         public async Task<IActionResult> GetAllAnnotations(long articleId, [FromQuery] ListAnnotationRequest request)
         {
-            return Ok(await _annotationService.GetAllAsync(articleId, request));
+            return Ok(await _annotationService.GetAll(UserIdentity, articleId, request));
         }
 
         /// <summary>
@@ -297,7 +292,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> CreateAnnotation(long articleId, [FromBody] CreateAnnotationRequest request)
         {
-            return Ok(await this._articleService.AnnotateAsync(RequestUserId, articleId, request));
+            return Ok(await this._annotationService.CreateOrAddItem(UserIdentity, articleId, request));
         }
 
         /// <summary>
@@ -308,7 +303,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> UpdateAnnotation(long annotationItemId, [FromBody] UpdateAnnotationItemRequest request)
         {
-            return Ok(await _articleService.UpdateAnnotationItemAsync(RequestUserId, annotationItemId, request));
+            return Ok(await _annotationService.UpdateItem(UserIdentity, annotationItemId, request));
         }
 
         /// <summary>
@@ -319,7 +314,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> UpdateStatusAnnotation(long annotationItemId, [FromBody] UpdateAnnotationItemStatusRequest request)
         {
-            return Ok(await _articleService.UpdateAnnotationItemStatusAsync(RequestUserId, annotationItemId, request));
+            return Ok(await _annotationService.UpdateItemStatus(UserIdentity, annotationItemId, request));
         }
 
         /// <summary>
@@ -330,7 +325,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> DeleteAnnotation(long annotationId)
         {
-            return Ok(await _annotationService.DeleteAsync(annotationId));
+            return Ok(await _annotationService.Delete(UserIdentity, annotationId));
         }
 
         /// <summary>
@@ -341,7 +336,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> DeleteAnnotationItem(long annotationItemId)
         {
-            return Ok(await _articleService.DeleteItemAsync(RequestUserId, annotationItemId));
+            return Ok(await _annotationService.DeleteItem(UserIdentity, annotationItemId));
         }
 
         /// <summary>
@@ -352,7 +347,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> LikeOrDislikeAnnotationItem(long id, [FromBody] LikerRequest request)
         {
-            return Ok(await _annotationService.LikeOrDislikeAnnotationItemAsync(RequestUserId, id, request));
+            return Ok(await _annotationService.LikeOrDislikeAnnotationItem(UserIdentity, id, request.IsLike));
         }
 
         /// <summary>
@@ -361,9 +356,10 @@ namespace Com.Brimedor.Controllers
         [Authorize]
         [HttpPost("{id}/annotation/{idAnnotationItem}/signal")]
         [ProducesResponseType(typeof(bool), 200)]
-        public async Task<IActionResult> SignalAnnotation(long idAnnotationItem, CreateSignalementRequest request)
+        public async Task<IActionResult> SignalAnnotation(long id, long idAnnotationItem, CreateSignalementRequest request)
         {
-            return Ok(await this._annotationService.SignalAsync(RequestUserId, idAnnotationItem, request));
+            request.CommentOrAnnotationId = idAnnotationItem;
+            return Ok(await this._articleService.SignalCommentOrAnnotation(UserIdentity, id, request, false));
         }
 
         /// <summary>
@@ -372,9 +368,10 @@ namespace Com.Brimedor.Controllers
         [Authorize]
         [HttpPost("{id}/comment/{idComment}/signal")]
         [ProducesResponseType(typeof(bool), 200)]
-        public async Task<IActionResult> SignalComment(long idComment, CreateSignalementRequest request)
+        public async Task<IActionResult> SignalComment(long id, long idComment, CreateSignalementRequest request)
         {
-            return Ok(await this._articleService.SignalCommentAsync(RequestUserId, idComment, request));
+            request.CommentOrAnnotationId = idComment;
+            return Ok(await this._articleService.SignalCommentOrAnnotation(UserIdentity, id, request));
         }
 
         /// <summary>
@@ -385,7 +382,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> ApproveSignalement(long idSignal)
         {
-            return Ok(await this._annotationService.ApproveSignalementAsync(RequestUserId, idSignal));
+            return Ok(await this._articleService.ApproveOrRejectSignalement(UserIdentity, idSignal));
         }
 
         /// <summary>
@@ -396,7 +393,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> DeleteSignal(long idSignal)
         {
-            return Ok(await this._annotationService.DeleteSignalementAsync(RequestUserId, idSignal));
+            return Ok(await this._articleService.DeleteSignal(UserIdentity, idSignal));
         }
 
         /// <summary>
@@ -406,7 +403,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> RejectSignalement(long idSignal)
         {
-            return Ok(await this._annotationService.RejectSignalementAsync(RequestUserId, idSignal));
+            return Ok(await this._articleService.ApproveOrRejectSignalement(UserIdentity, idSignal, false));
         }
         #endregion
 
@@ -421,7 +418,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(List<ThemeDto>), 200)]
         public async Task<IActionResult> GetAllThemes()
         {
-            var dtos = await _articleService.GetAllThemeAsync();
+            var dtos = await _articleService.GetAllThemes();
             return Ok(dtos);
         }
         #endregion

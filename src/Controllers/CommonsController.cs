@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
 using AutoWrapper.Filters;
@@ -31,7 +30,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    var document = await _commonService.GetDocument(id);
+                    var document = await _commonService.GetDocumentPath(id);
                     return File(document.Data, "application/octet-stream");
                }
                catch (Exception e)
@@ -48,7 +47,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    return Ok(await _commonService.Upload(request));
+                    return Ok(await _commonService.UploadFileAsync(request));
                }
                catch (Exception e)
                {

@@ -1,10 +1,7 @@
 using System;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using AutoWrapper.Filters;
-using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Domains.Dtos;
@@ -30,7 +27,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    return Ok(await _NotificationService.GetAll(request));
+                    return Ok(await _NotificationService.GetAllAsync(UserIdentity, request));
                }
                catch (Exception e)
                {
@@ -44,7 +41,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    return Ok(await _NotificationService.ToggleRead(id));
+                    return Ok(await _NotificationService.ToggleRead(UserIdentity, id));
                }
                catch (Exception e)
                {

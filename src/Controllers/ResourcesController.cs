@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
-using AutoWrapper.Filters;
 using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Services.Interfaces;
-using Com.Brimedor.Models.Response;
-using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Models.Request;
 
 namespace Com.Brimedor.Controllers
@@ -31,7 +27,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    return Ok(await _ResourceService.Fetch());
+                    return Ok(await _ResourceService.GetResources());
                }
                catch (Exception e)
                {
@@ -46,7 +42,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
-                    return Ok(await _ResourceService.AddResource(request));
+                    return Ok(await _ResourceService.AddResource(request.Label));
                }
                catch (Exception e)
                {

@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Enums;
 using Microsoft.EntityFrameworkCore;
 
@@ -33,6 +34,43 @@ namespace Com.Brimedor.Entities
         /// </summary>
         public DateTime CreationDate { get; set; } = DateTime.Now;
 
-        public static void OnModelCreating(ModelBuilder modelBuilder) { }
+        /// <summary>
+        /// The recipient user, when the mail is for a user of the platform.
+        /// </summary>
+        public string UserId { get; set; }
+        public User User { get; set; }
+        /// <summary>
+        /// Id of the user who queued the mail.
+        /// </summary>
+        public string SubmitterId { get; set; }
+        /// <summary>
+        /// Name of the MailTemplate the content is put into; none sends Content as it is.
+        /// </summary>
+        public string Templatename { get; set; }
+        public MailTemplate Template { get; set; }
+        public DateTime SendingDate { get; set; }
+        /// <summary>
+        /// Cron expression for sending the mail again.
+        /// </summary>
+        public string ReprogrammingCronp { get; set; }
+        public bool Read { get; set; }
+        public bool Sent { get; set; }
+
+        /// <summary>
+        /// Recipient and template are optional; deleting a user deletes the mails queued for them.
+        /// </summary>
+        public static void OnModelCreating(ModelBuilder modelBuilder)
+        {
+            modelBuilder.Entity<ScheduledMail>()
+                .HasOne(m => m.User)
+                .WithMany()
+                .HasForeignKey(m => m.UserId)
+                .OnDelete(DeleteBehavior.Cascade);
+
+            modelBuilder.Entity<ScheduledMail>()
+                .HasOne(m => m.Template)
+                .WithMany()
+                .HasForeignKey(m => m.Templatename);
+        }
     }
 }

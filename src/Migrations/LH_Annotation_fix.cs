@@ -8,7 +8,7 @@ using Com.Brimedor.Entities;
 namespace Com.Brimedor.Migrations
 {
     /// <summary>
-    /// Recreates the annotation-item to annotation foreign key under the same name.
+    /// Recreates the annotation-item to annotation foreign key under the same name, cascading deletes.
     /// </summary>
     [DbContext(typeof(BrimedorContext))]
     [Migration("20240413054414_LH_Annotation_fix")]
@@ -23,8 +23,7 @@ namespace Com.Brimedor.Migrations
                 schema: "brimedor",
                 table: "LH_ANNOTATION_ITEM");
 
-            // No onDelete is given, so the default no-action rule applies. Deleting an annotation
-            // that still has items fails.
+            // Deleting an annotation deletes its items.
             migrationBuilder.AddForeignKey(
                 name: "FK_lh_annotation_item_lh_article_annotation_id",
                 schema: "brimedor",
@@ -32,7 +31,8 @@ namespace Com.Brimedor.Migrations
                 column: "id_annotation",
                 principalSchema: "brimedor",
                 principalTable: "LH_ANNOTATION",
-                principalColumn: "id");
+                principalColumn: "id",
+                onDelete: ReferentialAction.Cascade);
         }
 
         /// <inheritdoc />

@@ -37,7 +37,7 @@ namespace Com.Brimedor.Migrations
                 table: "LH_COMMENTAIRE",
                 column: "idcommentaire_parent");
 
-            // No onDelete is given, so a comment that still has replies cannot be deleted.
+            // Deleting a comment deletes its replies.
             migrationBuilder.AddForeignKey(
                 name: "FK_lh_commentaire_lh_commentaire_idcommentaire_parent",
                 schema: "brimedor",
@@ -45,7 +45,8 @@ namespace Com.Brimedor.Migrations
                 column: "idcommentaire_parent",
                 principalSchema: "brimedor",
                 principalTable: "LH_COMMENTAIRE",
-                principalColumn: "id");
+                principalColumn: "id",
+                onDelete: ReferentialAction.Cascade);
         }
 
         /// <inheritdoc />

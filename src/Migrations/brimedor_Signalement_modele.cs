@@ -8,7 +8,8 @@ using Com.Brimedor.Entities;
 namespace Com.Brimedor.Migrations
 {
     /// <summary>
-    /// Makes the index on idcommentaire unique, which allows at most one like row per comment.
+    /// Makes the like index unique on (idcommentaire, CreatedBy), which allows one like row per user
+    /// and comment.
     /// </summary>
     [DbContext(typeof(BrimedorContext))]
     [Migration("20240422055316_brimedor_Signalement_modele")]
@@ -22,13 +23,13 @@ namespace Com.Brimedor.Migrations
                 schema: "brimedor",
                 table: "LH_LIKE_COMMENTAIRE");
 
-            // Creating the unique index fails if the table already holds two likes for the same
-            // comment.
+            // Creating the unique index fails if the table already holds two likes of the same
+            // comment by the same user.
             migrationBuilder.CreateIndex(
                 name: "IX_LH_LIKE_COMMENTAIRE_idcommentaire",
                 schema: "brimedor",
                 table: "LH_LIKE_COMMENTAIRE",
-                column: "idcommentaire",
+                columns: new[] { "idcommentaire", "CreatedBy" },
                 unique: true);
         }
 

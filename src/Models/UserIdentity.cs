@@ -1,3 +1,4 @@
+using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Enums;
 
 namespace Com.Brimedor.Models
@@ -7,7 +8,11 @@ namespace Com.Brimedor.Models
     /// </summary>
     public class UserIdentity
     {
-        public string UserId { get; set; }
+        public string Id { get; set; }
         public Role? Role { get; set; }
+        public string Mail { get; set; }
+        public Profil Profil { get; set; }
+
+        public bool IsAdmin() => Role == Domains.Enums.Role.Admin;
     }
 }

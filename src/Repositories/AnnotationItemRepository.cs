@@ -1,4 +1,5 @@
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Exceptions;
 using Microsoft.EntityFrameworkCore;
 
@@ -6,6 +7,10 @@ namespace Com.Brimedor.Repositories;
 
 public class AnnotationItemRepository : RepositoryBase<AnnotationItem>
 {
+    public AnnotationItemRepository(BrimedorContext context) : base(context)
+    {
+    }
+
     public async Task<AnnotationItem> GetById(long id)
     {
         var entity = await ReadonlyDbset.FirstOrDefaultAsync(c => c.Id == id);

@@ -1,15 +1,17 @@
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models;
+using Com.Brimedor.Entities;
 using Com.Brimedor.Domains.Models.Request;
-using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
 using Microsoft.EntityFrameworkCore;
-using System.Linq.Expressions;
 
 namespace Com.Brimedor.Repositories
 {
     public class AnnotationRepository : RepositoryBase<Annotation>
     {
+        public AnnotationRepository(BrimedorContext context) : base(context)
+        {
+        }
+
         /// <summary>
         /// Returns one page of the article's annotations, newest first; paging comes from
         /// request.Skip and request.Take.
@@ -18,7 +20,7 @@ namespace Com.Brimedor.Repositories
         {
             var query = _context.Annotations
                 .Where(a => a.ArticleId == ArticleId)
-                .OrderByDescending(a => a.CreatedDate)
+                .OrderByDescending(a => a.CreatedAt)
                 .Skip(request.Skip)
                 .Take(request.Take)
                 ;
@@ -48,7 +50,7 @@ namespace Com.Brimedor.Repositories
         {
             // The lookup value may match either the annotation text or its slug; null when neither
             // matches within the article.
-            return await _context.Annotations.Where(e => e.ArticleId == articleId && (e.Text == text || e.Slug == text)).FirstOrDefaultAsync();
+            return await _context.Annotations.Where(e => e.ArticleId == articleId && (e.AnnotationText == text || e.Slug == text)).FirstOrDefaultAsync();
         }
 
 

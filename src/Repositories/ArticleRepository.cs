@@ -1,15 +1,20 @@
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Enums;
+using Com.Brimedor.Entities;
 using Com.Brimedor.Models;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models.Response;
 using Microsoft.EntityFrameworkCore;
-using System.Linq.Expressions;
 
 
 namespace Com.Brimedor.Repositories
 {
     public class ArticleRepository : RepositoryBase<Article>
     {
+        public ArticleRepository(BrimedorContext context) : base(context)
+        {
+        }
+
        
         public async Task<PaginationResult<Article>> GetAllAsync(UserIdentity user, ListArticleRequest request)
         {
@@ -18,10 +23,10 @@ namespace Com.Brimedor.Repositories
             // A null Status means no status filter, while an empty list matches no article at all.
             if (request.Status != null)
             {
-                query = query.Where(e=>request.Status.Contains(e.Status));
+                query = query.Where(e=>request.Status.Contains(e.Status.ToString()));
             }
             // Articles are paged oldest first, unlike the other lists, which are newest first.
-            query = query.OrderBy(e => e.CreatedDate)
+            query = query.OrderBy(e => e.CreatedAt)
                 .Skip(request.Skip)
                 .Take(request.Take);
 
@@ -38,9 +43,9 @@ namespace Com.Brimedor.Repositories
 
         public async Task<Article> GetArticleVote(long id)
         {
-            // The id is a voting-article id, not an article id; the match needs a valid vote that
-            // has no result yet.
-            return await _context.Articles.Where(a => a.VotingArticles.Any(v => v.IsValid && v.VotingResult == null && v.Id == id))
+            // The id is a voting session id, not an article id; the match needs a valid session
+            // that has no result yet.
+            return await _context.Articles.Where(a => a.IdSession == id && a.VotingSession.IsValid && a.VotingSession.VotingResult == null)
                     .FirstOrDefaultAsync();
         }
 
@@ -49,16 +54,16 @@ namespace Com.Brimedor.Repositories
             // Uses local server time, so the seven-day cutoff follows the server's clock and time
             // zone.
             DateTime sevenDaysAgo = DateTime.Now.AddDays(-7);
-            return await _context.Articles.Where(a => a.CreatedDate < sevenDaysAgo && a.Status == ArticleStatus.Creation).ToListAsync();
+            return await _context.Articles.Where(a => a.CreatedAt < sevenDaysAgo && a.Status == Status.Activer).ToListAsync();
         }
 
         /// <summary>
-        /// Picks articles with at least one vote whose end date is past and that still has no
+        /// Picks articles whose voting session's end date is past and that still has no
         /// result.
         /// </summary>
         public async Task<IEnumerable<Article>> GetAllArticleWhichVotingDelayToRemind()
         {
-            return await _context.Articles.Where(a => a.VotingArticles.Any(v => v.VotingResult == null && v.EndDate < DateTime.Now)).ToListAsync();
+            return await _context.Articles.Where(a => a.VotingSession.VotingResult == null && a.VotingSession.EndDate < DateTime.Now).ToListAsync();
             
         }
     }

@@ -1,4 +1,5 @@
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Entities;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
@@ -9,13 +10,17 @@ namespace Com.Brimedor.Repositories
 {
     public class ContributorRepository : RepositoryBase<Contributor>
     {
+        public ContributorRepository(BrimedorContext context) : base(context)
+        {
+        }
+
        
         public async Task<PaginationResult<Contributor>> GetAllAsync(UserIdentity user, ListContributionRequest request)
         {
             // Returns one page of contributors, newest first, for all users; the user argument
             // does not filter.
             var query = _context.Contributors
-                .OrderByDescending(c => c.CreatedDate)
+                .OrderByDescending(c => c.CreatedAt)
                 .Where(e=>e.IsDeleted != true)
                 .Skip(request.Skip)
                 .Take(request.Take);

@@ -8,6 +8,7 @@ using Brimedor.Exceptions;
 using System.Collections.Generic;
 using System;
 using Com.Brimedor.Entities;
+using Com.Brimedor.Repositories.Interfaces;
 
 namespace Com.Brimedor.Repositories
 {
@@ -15,11 +16,11 @@ namespace Com.Brimedor.Repositories
     /// Generic repository over one entity set. Add, update and remove calls only stage changes in
     /// the change tracker; nothing reaches the database until a save is called on the same context.
     /// </summary>
-    public class RepositoryBase<TEntity> where TEntity : class
+    public partial class RepositoryBase<TEntity> : IRepository<TEntity> where TEntity : class
     {
         /// <summary>
-        /// Neither field is assigned in this class, so a subclass or caller must set both before
-        /// any method is used.
+        /// Both fields are set by the constructor (RepositoryBase.Core.cs) from the one context the
+        /// repository works on.
         /// </summary>
         protected BrimedorContext _context;
         protected DbSet<TEntity> _entities;
@@ -310,9 +311,8 @@ namespace Com.Brimedor.Repositories
         {
             try
             {
-                // The include argument is never applied, so this behaves exactly like the
-                // single-argument overload and loads no navigation properties.
-                return await _entities.AsNoTracking().FirstOrDefaultAsync(predicate);
+                // The include names a navigation property (or a dotted path) loaded with the match.
+                return await _entities.AsNoTracking().Include(include).FirstOrDefaultAsync(predicate);
             }
             catch (System.Exception ex)
             {

@@ -3,11 +3,8 @@ using System.Linq;
 using Brimedor.Exceptions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Com.Brimedor.Exceptions;
-using Com.Brimedor.Models.DataContracts;
-using Com.Brimedor.Models.Utilities;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Entities;
 
 namespace Com.Brimedor.Repositories
 {
@@ -17,6 +14,10 @@ namespace Com.Brimedor.Repositories
     /// </summary>
     public class ResourceRepository : RepositoryBase<Resource>
     {
+        public ResourceRepository(BrimedorContext context) : base(context)
+        {
+        }
+
         /*
          * Returns all resources from the database.
          */
@@ -34,6 +35,21 @@ namespace Com.Brimedor.Repositories
                 throw new RepositoryException(nameof(GetAllResource), ex);
             }
 
+        }
+
+        /*
+         * Returns all resources from the database.
+         */
+        public Task<IEnumerable<Resource>> GetAllAsync() => GetAllResource();
+
+        /*
+         * Stores a resource and saves it.
+         */
+        public async Task<Resource> AddAsync(Resource resource)
+        {
+            await InsertAsync(resource);
+            await _context.SaveChangesAsync();
+            return resource;
         }
     }
 }

@@ -3,11 +3,8 @@ using System.Linq;
 using Brimedor.Exceptions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Com.Brimedor.Exceptions;
-using Com.Brimedor.Models.DataContracts;
-using Com.Brimedor.Models.Utilities;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Entities;
 
 namespace Com.Brimedor.Repositories
 {
@@ -16,6 +13,10 @@ namespace Com.Brimedor.Repositories
     /// </summary>
     public class SignalementRepository : RepositoryBase<Signalement>
     {
+        public SignalementRepository(BrimedorContext context) : base(context)
+        {
+        }
+
         /**
          * get all signalement for a comment
          */
@@ -26,7 +27,7 @@ namespace Com.Brimedor.Repositories
                 // Queries the context's set directly rather than the inherited set. The results
                 // are tracked, and an id that matches nothing gives an empty list.
                 List<Signalement> signalements = await _context.Signalements
-                                                        .Where(e => e.IdCommentaire == id)
+                                                        .Where(e => e.CommentId == id)
                                                         .ToListAsync();
                 return signalements;
             }

@@ -4,34 +4,34 @@ using System.Linq;
 using Com.Brimedor.Entities;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
-using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Repositories.Interfaces;
 
 namespace Com.Brimedor.Repositories
 {
     /// <summary>
-    /// Every property here creates a new repository on each read. Two reads of the same property
-    /// never share an instance, so changes staged through one are not visible to the other.
+    /// Each repository is created once per unit, on its first read, over the unit's one context,
+    /// so changes staged through any of them are saved together (UnitOfWork.Core.cs).
     /// </summary>
-    public class UnitOfWork
+    public partial class UnitOfWork : IUnitOfWork
     {
-        public ScheduledMailRepository ScheduledMailRepository { get { return new ScheduledMailRepository(); } }
-        public UserRepository UserRepository { get { return new UserRepository(); } }
-        public ArticleRepository ArticleRepository { get { return new ArticleRepository(); } }
-        public DocumentRepository DocumentRepository { get { return new DocumentRepository(); } }
-        public ContributorRepository ContributorRepository { get { return new ContributorRepository(); } }
-        public CommentRepository CommentRepository { get { return new CommentRepository(); } }
-        public FollowerRepository FollowerRepository { get { return new FollowerRepository(); } }
-        public SupporterRepository SupporterRepository { get { return new SupporterRepository(); } }
-        public ThemeRepository ThemeRepository { get { return new ThemeRepository(); } }
-        public NotificationRepository NotificationRepository { get { return new NotificationRepository(); } }
-        public AnnotationRepository AnnotationRepository { get { return new AnnotationRepository(); } }
-        public AnnotationItemRepository AnnotationItemRepository { get { return new AnnotationItemRepository(); } }
-        public SignalementRepository SignalementRepository { get { return new SignalementRepository(); } }
-        public LikeCommentaireRepository LikeCommentaireRepository { get { return new LikeCommentaireRepository(); } }
-        public LikeAnnotationItemRepository LikeAnnotationItemRepository { get { return new LikeAnnotationItemRepository(); } }
-        public VoteRepository VoteRepository { get { return new VoteRepository(); } }
-        public ResourceRepository ResourceRepository { get { return new ResourceRepository(); } }
-        public PasswordResetTokenRepository PasswordResetTokenRepository { get { return new PasswordResetTokenRepository(); } }
+        public ScheduledMailRepository ScheduledMailRepository { get { return _scheduledMailRepository ??= new ScheduledMailRepository(_context); } }
+        public UserRepository UserRepository { get { return _userRepository ??= new UserRepository(_context); } }
+        public ArticleRepository ArticleRepository { get { return _articleRepository ??= new ArticleRepository(_context); } }
+        public DocumentRepository DocumentRepository { get { return _documentRepository ??= new DocumentRepository(_context); } }
+        public ContributorRepository ContributorRepository { get { return _contributorRepository ??= new ContributorRepository(_context); } }
+        public CommentRepository CommentRepository { get { return _commentRepository ??= new CommentRepository(_context); } }
+        public FollowerRepository FollowerRepository { get { return _followerRepository ??= new FollowerRepository(_context); } }
+        public SupporterRepository SupporterRepository { get { return _supporterRepository ??= new SupporterRepository(_context); } }
+        public ThemeRepository ThemeRepository { get { return _themeRepository ??= new ThemeRepository(_context); } }
+        public NotificationRepository NotificationRepository { get { return _notificationRepository ??= new NotificationRepository(_context); } }
+        public AnnotationRepository AnnotationRepository { get { return _annotationRepository ??= new AnnotationRepository(_context); } }
+        public AnnotationItemRepository AnnotationItemRepository { get { return _annotationItemRepository ??= new AnnotationItemRepository(_context); } }
+        public SignalementRepository SignalementRepository { get { return _signalementRepository ??= new SignalementRepository(_context); } }
+        public LikeCommentaireRepository LikeCommentaireRepository { get { return _likeCommentaireRepository ??= new LikeCommentaireRepository(_context); } }
+        public LikeAnnotationItemRepository LikeAnnotationItemRepository { get { return _likeAnnotationItemRepository ??= new LikeAnnotationItemRepository(_context); } }
+        public VoteRepository VoteRepository { get { return _voteRepository ??= new VoteRepository(_context); } }
+        public ResourceRepository ResourceRepository { get { return _resourceRepository ??= new ResourceRepository(_context); } }
+        public PasswordResetTokenRepository PasswordResetTokenRepository { get { return _passwordResetTokenRepository ??= new PasswordResetTokenRepository(_context); } }
 
         /**
         * Load a specific property in an entity
@@ -40,10 +40,8 @@ namespace Com.Brimedor.Repositories
             where T : class
             where TProperty : class
         {
-            // A new context is created here, so the entity is attached to a context that is never
-            // disposed and has no link to the repositories' contexts.
-            BrimedorContext context = new();
-            context.Entry(entity).Reference(property).Load();
+            // The entity is attached to the unit's context, the one its repositories work on.
+            _context.Entry(entity).Reference(property).Load();
         }
 
         /*
@@ -53,12 +51,8 @@ namespace Com.Brimedor.Repositories
         {
             try
             {
-                // This fresh context tracks nothing, so SaveChanges only saves what was staged in
-                // this same context. Changes staged in the repositories' own contexts are not part
-                // of it.
-                BrimedorContext context = new();
-                context.SaveChanges();
-                context.Dispose();
+                // Saves everything the unit's repositories staged in its context.
+                _context.SaveChanges();
             }
             catch (Exception e)
             {
@@ -74,8 +68,7 @@ namespace Com.Brimedor.Repositories
         {
             try
             {
-                BrimedorContext context = new();
-                context.Dispose();
+                _context.Dispose();
             }
             catch (Exception e)
             {
@@ -90,10 +83,8 @@ namespace Com.Brimedor.Repositories
         {
             try
             {
-                BrimedorContext context = new();
-                // A new context starts with an empty change tracker, so this list is empty at the
-                // time it is read.
-                List<Microsoft.EntityFrameworkCore.ChangeTracking.EntityEntry> changedEntries = context.ChangeTracker.Entries().ToList();
+                // The entries staged through the unit's repositories, in its one context.
+                List<Microsoft.EntityFrameworkCore.ChangeTracking.EntityEntry> changedEntries = _context.ChangeTracker.Entries().ToList();
 
                 foreach (Microsoft.EntityFrameworkCore.ChangeTracking.EntityEntry entry in changedEntries)
                 {

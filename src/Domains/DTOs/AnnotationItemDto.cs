@@ -1,6 +1,5 @@
 using Com.Brimedor.Domains.DTOs;
 using System.Collections.Generic;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Dtos
 {

@@ -1,8 +1,6 @@
 using Com.Brimedor.Domains.DTOs;
-using Com.Brimedor.Domains.Objects.Enum;
 using System;
 using System.Collections.Generic;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Dtos
 {
@@ -27,7 +25,7 @@ namespace Com.Brimedor.Domains.Dtos
         public List<UserLightDto> Supporters { get; init; }
         public List<UserLightDto> Followers { get; init; }
         /// <summary>
-        /// With onlyActive, counts only top-level comments (ParentId 0) that are not deleted;
+        /// With onlyActive, counts only top-level comments (no ParentId) that are not deleted;
         /// otherwise counts all comments.
         /// </summary>
         public int CommentCount { get; init; }
@@ -58,6 +56,17 @@ namespace Com.Brimedor.Domains.Dtos
         public int VoteApprovedCount { get; set; }
         public string VideoUrl { get; set; }
         public string AudioUrl { get; set; }
+        public List<CommentDto> Comments { get; set; }
+        /// <summary>
+        /// Sum of the supporters' amounts.
+        /// </summary>
+        public double AmountSupported { get; set; }
+        /// <summary>
+        /// Set for the requesting user only.
+        /// </summary>
+        public bool IsFollowed { get; set; }
+        public bool IsContributed { get; set; }
+        public bool HasLikedTheProject { get; set; }
 
     }
 }

@@ -1,5 +1,5 @@
 using Com.Brimedor.Domains.DTOs;
-using Com.Brimedor.Domains.Objects.Enum;
+using Com.Brimedor.Domains.Entities;
 using System;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
@@ -30,7 +30,7 @@ namespace Com.Brimedor.Domains.Dtos
         public string OtherFormat { get; init; }
         public List<string> Resources { get; init; }
         public string OtherResource { get; init; }
-        public List<DocumentDto> Documents { get; init; }
+        public List<DocumentDto> Documents { get; set; }
         public List<DocumentDto> Sources { get; set; }
         public string TitleDraft { get; set; }
         public string CoverImageDraft { get; set; }
@@ -49,6 +49,25 @@ namespace Com.Brimedor.Domains.Dtos
         public DateTime? StartDate { get; set; }
         public string VideoUrl { get; set; }
         public string AudioUrl { get; set; }
+        /// <summary>
+        /// The owner: Owner under another name.
+        /// </summary>
+        public UserLightDto User => Owner;
+        /// <summary>
+        /// The article's follower entries, read to set IsFollowed; not sent to clients.
+        /// </summary>
+        [JsonIgnore]
+        [Newtonsoft.Json.JsonIgnore]
+        public List<Follower> Followers { get; set; }
+        public bool IsFollowed { get; set; }
+        /// <summary>
+        /// Source of the document referenced "emailHeader".
+        /// </summary>
+        public string ImageHeader { get; set; }
+        /// <summary>
+        /// Sum of the supporters' amounts.
+        /// </summary>
+        public double AmountSupported { get; set; }
 
     }
 }

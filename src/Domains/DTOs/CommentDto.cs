@@ -1,4 +1,5 @@
 using Com.Brimedor.Domains.DTOs;
+using Com.Brimedor.Domains.Enums;
 
 namespace Com.Brimedor.Domains.Dtos
 {
@@ -14,7 +15,21 @@ namespace Com.Brimedor.Domains.Dtos
         public int NbLike { get; init; }
         public int NbDislike { get; init; }
         public bool? IsLikedOrDisliked { get; set; }
-        public List<DocumentDto> Sources { get; init; }
+        public List<DocumentDto> Sources { get; set; }
         public List<SignalementDto> Signalements { get; init; }
+        public long ArticleId { get; set; }
+        public Status Status { get; set; }
+        public long? ParentId { get; set; }
+        public List<CommentDto> Replies { get; set; }
+        /// <summary>
+        /// First of the comment's documents.
+        /// </summary>
+        public DocumentDto Attachment { get; set; }
+        /// <summary>
+        /// The comment's documents: Sources under another name.
+        /// </summary>
+        public List<DocumentDto> Documents { get => Sources; set => Sources = value; }
+        public DateTime CreationDate { get; set; }
+        public DateTime? LastModificationDate { get; set; }
     }
 }

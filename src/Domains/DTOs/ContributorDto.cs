@@ -16,6 +16,12 @@ namespace Com.Brimedor.Domains.Dtos {
         public ArticleLightDto Article { get; set; }
         public string Status { get; set; }
         public List<DocumentDto> ContributorDocuments { get; set; }
+        public string UserId { get; set; }
+        public string Serie { get; set; }
+        public string Surname { get; set; }
+        public string Picture { get; set; }
+        public DateTime CreationDate { get; set; }
+        public DateTime? LastModificationDate { get; set; }
 
     }
 
@@ -31,6 +37,11 @@ namespace Com.Brimedor.Domains.Dtos {
         public string? Resource { get; set; }
         public ArticleLightDto Article { get; set; }
         public List<DocumentDto> ContributorDocuments { get; set; }
+        public string Serie { get; set; }
+        public string Surname { get; set; }
+        public string Picture { get; set; }
+        public DateTime CreationDate { get; set; }
+        public DateTime? LastModificationDate { get; set; }
 
     }
 

@@ -1,3 +1,5 @@
+using Com.Brimedor.Domains.Enums;
+
 namespace Com.Brimedor.Domains.Dtos
 {
     /// <summary>
@@ -7,5 +9,15 @@ namespace Com.Brimedor.Domains.Dtos
     {
         public string Subject { get; set; }
         public string Content { get; set; }
+        public NotificationType type { get; set; }
+        /// <summary>
+        /// Recipient user id and sender address.
+        /// </summary>
+        public string to { get; set; }
+        public string emailFrom { get; set; }
+        /// <summary>
+        /// Payload pushed with the notification.
+        /// </summary>
+        public string data { get; set; }
     }
 }

@@ -1,3 +1,5 @@
+using Com.Brimedor.Domains.DTOs;
+
 namespace Com.Brimedor.Domains.Dtos {
     /// <summary>
     /// Notification record; ReadAt null means unread, and ArticleId stays settable after
@@ -15,5 +17,19 @@ namespace Com.Brimedor.Domains.Dtos {
         public DateTime CreatedAt { get; init; }
         public DateTime? ReadAt { get; init; }
         public long? ArticleId { get; set; }
+        public string Code { get; set; }
+        public string Label { get; set; }
+        public string Description { get; set; }
+        public bool IsRead { get; set; }
+        public long? DocumentId { get; set; }
+        public DocumentDto Document { get; set; }
+        public long? TransactionId { get; set; }
+        public TransactionDto Transaction { get; set; }
+        public long? CommentId { get; set; }
+        public CommentDto Comment { get; set; }
+        public ArticleLightDto Article { get; set; }
+        public string SubscribedUserId { get; set; }
+        public UserLightDto SubscribedUser { get; set; }
+        public DateTime? LastModificationDate { get; set; }
     }
 }

@@ -5,5 +5,8 @@ namespace Com.Brimedor.Domains.Dtos {
     public record ThemeDto {
         public long Id { get; init; }
         public string Name { get; init; }
+        public string Code { get; init; }
+        public DateTime CreationDate { get; init; }
+        public DateTime? LastModificationDate { get; init; }
     }
 }

@@ -9,5 +9,14 @@ namespace Com.Brimedor.Domains.Dtos
         public DateTime TokenExpiration { get; set; }
         public string? HashedUserId { get; set; }
         public string? PublicKey { get; set; }
+        /// <summary>
+        /// The connexion token: AccessToken under another name.
+        /// </summary>
+        public string? Token { get => AccessToken; set => AccessToken = value; }
+        /// <summary>
+        /// Whether the user is new or known (BrimedorString.NEW_USER / OLD_USER).
+        /// </summary>
+        public string? Type { get; set; }
+        public UserDto? User { get; set; }
     }
 }

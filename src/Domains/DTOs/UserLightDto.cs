@@ -15,6 +15,12 @@ namespace Com.Brimedor.Domains.Dtos
         public string? Role { get; set; }
         public bool VoteEnabled { get; set; }
         public DateTime? DeletedAt { get; set; }
+        public string? UserName { get; set; }
+        public long? LastConnectionTimestamp { get; set; }
+        /// <summary>
+        /// The picture: Avatar under another name.
+        /// </summary>
+        public string? Photo { get => Avatar; set => Avatar = value; }
 
     }
 }

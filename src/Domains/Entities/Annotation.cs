@@ -1,3 +1,4 @@
+using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Models;
 using Microsoft.EntityFrameworkCore;
 using System.Collections.Generic;
@@ -54,6 +55,56 @@ namespace Com.Brimedor.Domains.Entities
         /// </summary>
         public  ICollection<AnnotationItem> AnnotationItems { get; set; }
 
+        /// <summary>
+        /// The slug of the annotated text
+        /// </summary>
+        public string Slug { get; set; }
+
+        /// <summary>
+        /// The IsHighlighted
+        /// </summary>
+        public bool IsHighlighted { get; set; }
+
+        /// <summary>
+        /// The card object
+        /// </summary>
+        public string CardObject { get; set; }
+
+        /// <summary>
+        /// The card charm
+        /// </summary>
+        public string CardCharm { get; set; }
+
+        /// <summary>
+        /// The card type
+        /// </summary>
+        public string CardType { get; set; }
+
+        /// <summary>
+        /// The side of the card the annotation is anchored to
+        /// </summary>
+        public CardPositionType CardPosition { get; set; }
+
+        /// <summary>
+        /// The offset from the top side
+        /// </summary>
+        public double? CardTop { get; set; }
+
+        /// <summary>
+        /// The offset from the right side
+        /// </summary>
+        public double? CardRight { get; set; }
+
+        /// <summary>
+        /// The offset from the bottom side
+        /// </summary>
+        public double? CardBottom { get; set; }
+
+        /// <summary>
+        /// The offset from the left side
+        /// </summary>
+        public double? CardLeft { get; set; }
+
         
         /// <summary>
         /// Called from the context model setup; each call sets one side of a relation, so the
@@ -78,6 +129,8 @@ namespace Com.Brimedor.Domains.Entities
                 .HasMany(c => c.AnnotationItems)
                 .WithOne(e => e.Annotation);
 
+            modelBuilder.Entity<Annotation>().ToTable("LH_ANNOTATION", "brimedor");
+            modelBuilder.Entity<Annotation>().Property(p => p.Id).HasColumnName("id");
 
         }
 

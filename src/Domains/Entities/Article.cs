@@ -4,6 +4,8 @@ using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using System.Linq;
 
 namespace Com.Brimedor.Domains.Entities
 {
@@ -181,13 +183,62 @@ namespace Com.Brimedor.Domains.Entities
         /// </summary>
         public string AudioUrl { get; set; }
         /// <summary>
-        /// No relation is configured for these here, so EF Core maps them by convention.
+        /// Configured from Document's and Vote's OnModelCreating (Document.IdArticle, Vote.CausesId).
         /// </summary>
         public ICollection<Document> ArticleDocuments { get; set; }
         public ICollection<Vote> Votes { get; set; }
+
         /// <summary>
-        /// Only the Theme relation is set here; the other collections are set up from the dependent
-        /// entities' own OnModelCreating.
+        /// The Category
+        /// </summary>
+        public ArticleCategory Category { get; set; }
+
+        /// <summary>
+        /// Id of the user who last changed the article
+        /// </summary>
+        public string LastModifiedBy { get; set; }
+
+        /// <summary>
+        /// Set when the article has been rejected once
+        /// </summary>
+        public bool IsReject { get; set; } = false;
+
+        /// <summary>
+        /// Set once the article may be put to the vote
+        /// </summary>
+        public bool IsReadyForVoting { get; set; } = false;
+
+        /// <summary>
+        /// The voting session the article is in
+        /// </summary>
+        public long? IdSession { get; set; }
+
+        /// <summary>
+        /// The voting session
+        /// </summary>
+        public virtual VotingSession VotingSession { get; set; }
+
+        /// <summary>
+        /// The proposal (ProposalId)
+        /// </summary>
+        public virtual Proposal Proposal { get; set; }
+
+        /// <summary>
+        /// The ICollection<ArticleTag> Tags
+        /// </summary>
+        public ICollection<ArticleTag> Tags { get; set; }
+
+        /// <summary>
+        /// Likes of the loaded comments
+        /// </summary>
+        [NotMapped]
+        public ICollection<LikeCommentaire> LikeCommentaire => Comments?
+            .Where(c => c.LikeCommentaires != null)
+            .SelectMany(c => c.LikeCommentaires)
+            .ToList();
+        /// <summary>
+        /// Only the Theme, voting session and proposal relations are set here; the other collections
+        /// are set up from the dependent entities' own OnModelCreating.
         /// </summary>
         public static void OnModelCreating(ModelBuilder modelBuilder)
         {
@@ -197,6 +248,17 @@ namespace Com.Brimedor.Domains.Entities
                 .HasOne(p => p.Theme)
                 .WithMany(b => b.Articles)
                 .HasForeignKey(p => p.ThemeId);
+
+            // IdSession is nullable: an article is in at most one voting session at a time.
+            modelBuilder.Entity<Article>()
+                .HasOne(p => p.VotingSession)
+                .WithMany(b => b.Articles)
+                .HasForeignKey(p => p.IdSession);
+
+            modelBuilder.Entity<Article>()
+                .HasOne(p => p.Proposal)
+                .WithMany()
+                .HasForeignKey(p => p.ProposalId);
 
         }
 

@@ -66,6 +66,21 @@ namespace Com.Brimedor.Domains.Entities
         /// The ContributorDocuments
         /// </summary>
         public ICollection<Document> ContributorDocuments { get; set; }
+
+        /// <summary>
+        /// The serie
+        /// </summary>
+        public string Serie { get; set; }
+
+        /// <summary>
+        /// The surname
+        /// </summary>
+        public string Surname { get; set; }
+
+        /// <summary>
+        /// The IsDeleted
+        /// </summary>
+        public bool IsDeleted { get; set; } = false;
         /// <summary>
         /// Contributor links a user and an article; neither navigation is virtual, so lazy loading,
         /// if enabled, does not apply here.

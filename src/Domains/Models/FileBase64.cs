@@ -8,5 +8,6 @@ namespace Com.Brimedor.Domains.Models
         public string MimeType { get; set; }
         public string Extension { get; set; }
         public string Base64 { get; set; }
+        public string Name { get; set; }
     }
 }

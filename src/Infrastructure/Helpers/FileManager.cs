@@ -22,13 +22,13 @@ namespace Com.Brimedor.Infrastructure.Helpers
 
         /// <summary>
         /// Overwrites any existing file of the same name (FileMode.Create). Throws FormatException
-        /// if the string is not valid base64, after the file has already been created.
+        /// if the string is not valid base64, before any file is created.
         /// </summary>
         public static async Task Upload(string file, string uploadsFolder, string uniqueFileName)
         {
+            var bytes = Convert.FromBase64String(file);
             using (var fileStream = new FileStream(Path.Combine(uploadsFolder, uniqueFileName), FileMode.Create))
             {
-                var bytes = Convert.FromBase64String(file);
                 await fileStream.WriteAsync(bytes, 0, bytes.Length);
             }
         }

@@ -16,10 +16,8 @@ namespace Com.Brimedor.Infrastructure.Helpers
 
             var resource = new Dictionary<string, string>();
 
-            // Strips the helpers subfolder from the working directory so the assets path resolves
-            // to the repository root when run from that folder; the pattern uses backslashes and
-            // only matches Windows-style paths.
-            string path = Directory.GetCurrentDirectory().Replace("\\api\\Com.Brimedor.Infrastructure\\Helpers", "");
+            // The assets folder is shipped next to the program.
+            string path = AppContext.BaseDirectory;
 
             var fullpath = $"{path}/assets/resources/Translation-{lang.ToString("G")}.resx";
 
@@ -66,7 +64,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
         /// </summary>
         public static Dictionary<string, string> GetTranslation(string language = null)
         {
-            string path = Directory.GetCurrentDirectory().Replace("\\api\\Com.Brimedor.Infrastructure\\Helpers", "");
+            string path = AppContext.BaseDirectory;
 
             string folder = $"{path}/assets/resources";
             var fullpath = $"{folder}/";

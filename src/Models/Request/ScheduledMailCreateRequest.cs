@@ -17,5 +17,15 @@ namespace Com.Brimedor.Models.Request
         /// </summary>
         [Required]
         public int Delay { get; set; }
+
+        /// <summary>
+        /// Recipient user, submitter, mustache template name, sending date and the cron expression
+        /// of a repeated mail.
+        /// </summary>
+        public string UserId { get; set; }
+        public string SubmitterId { get; set; }
+        public string Templatename { get; set; }
+        public DateTime SendingDate { get; set; }
+        public string ReprogrammingCronp { get; set; }
     }
 }

@@ -1,24 +1,20 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using Com.Brimedor.Common.Extensions;
 using Com.Brimedor.Common.Utilities;
 using Com.Brimedor.Config;
-using Com.Brimedor.Domains.DbContext;
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Utils;
-using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Hosting.Internal;
-using Org.BouncyCastle.Asn1.Ocsp;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -39,7 +35,7 @@ namespace Com.Brimedor.Services.Impls
 			{
 				
 				annotation = new Annotation();
-				annotation.CreatorId = user.Id;
+				annotation.CreatedBy = user.Id;
 				annotation.ArticleId = articleId;
 				annotation.CardObject = request.CardObject;
 				annotation.CardCharm = request.CardCharm;
@@ -49,21 +45,23 @@ namespace Com.Brimedor.Services.Impls
 				annotation.CardRight = request.CardRight;
 				annotation.CardBottom = request.CardBottom;
 				annotation.CardLeft = request.CardLeft;
+				annotation.AnnotationText = request.AnnotationText;
+				annotation.Slug = request.AnnotationText?.Slugify();
 				await _db.Annotations.AddAsync(annotation);
 				await _db.SaveChangesAsync();
 			}
 			
 			// save items
-			if (request != null && request.Items != null && request.Items.Any())
+			if (request != null && request.Sources != null && request.Sources.Any())
 			{
-				foreach (DocumentRequest item in request.Items)
+				foreach (DocumentRequest item in request.Sources)
 				{
 					AnnotationItem annotationItem = new AnnotationItem();
 					annotationItem.AnnotationId = annotation.Id;
 					annotationItem.Name = item.Name;
 					annotationItem.Description = item.Description;
 					annotationItem.Commentary = item.Commentary;
-					annotationItem.StatusType = item.StatusType;
+					annotationItem.Status = item.StatusType;
 
 					if (item.Url != null)
 					{	
@@ -100,29 +98,29 @@ namespace Com.Brimedor.Services.Impls
 		public async Task<PaginationResult<AnnotationDto>> GetAll(UserIdentity user, long articleId, ListAnnotationRequest request)
 		{
 			request = request ?? new ListAnnotationRequest();
-			var paginationResult = (await Common.Utilities.DbUtil.QueryPagination(_db.Annotations.Where(c => c.ArticleId == articleId && 
-			(user == null || (c.CreatorId == user.Id || c.Creator.FollowerUsers.Any(p => p.FollowerId == user.Id)))).OrderByDescending(c => c.Id), request.Page, request.Size)).TransferTo<Annotation, AnnotationDto>(_mapper);
+			var paginationResult = (await Common.Utilities.DbUtil.QueryPagination(_db.Annotations.Include(c => c.AnnotationItems).ThenInclude(i => i.LikeAnnotationItems).Where(c => c.ArticleId == articleId && 
+			(user == null || (c.CreatedBy == user.Id || c.Creator.FollowerUsers.Any(p => p.FollowerId == user.Id)))).OrderByDescending(c => c.Id), request.Page, request.PageSize)).TransferTo<Annotation, AnnotationDto>(_mapper);
 
 			return await System.Threading.Tasks.Task.FromResult(paginationResult);
 		}
 
 		public async Task<AnnotationDto> GetBySlug(UserIdentity user, long articleId, string slug)
 		{
-			var annotation = await _db.Annotations.FirstOrDefaultAsync(c => c.ArticleId == articleId && c.CardSlug == slug);
+			var annotation = await _db.Annotations.Include(c => c.AnnotationItems).ThenInclude(i => i.LikeAnnotationItems).FirstOrDefaultAsync(c => c.ArticleId == articleId && c.Slug == slug);
 			
 			return _mapper.Map<AnnotationDto>(annotation);
 		}
 
 		public async Task<AnnotationDto> GetByText(UserIdentity user, long articleId, string text)
 		{
-			var annotation = await _db.Annotations.FirstOrDefaultAsync(c => c.ArticleId == articleId && c.CardText == text);
+			var annotation = await _db.Annotations.Include(c => c.AnnotationItems).ThenInclude(i => i.LikeAnnotationItems).FirstOrDefaultAsync(c => c.ArticleId == articleId && c.AnnotationText == text);
 
 			return _mapper.Map<AnnotationDto>(annotation);
 		}
 
 		public async Task<AnnotationDto> GetById(UserIdentity user, long id)
 		{
-			var annotation = await _db.Annotations.FirstOrDefaultAsync(c => c.Id == id);
+			var annotation = await _db.Annotations.Include(c => c.AnnotationItems).ThenInclude(i => i.LikeAnnotationItems).FirstOrDefaultAsync(c => c.Id == id);
 
 			return _mapper.Map<AnnotationDto>(annotation);
 		}
@@ -131,6 +129,9 @@ namespace Com.Brimedor.Services.Impls
 		{
 			var item = await _db.AnnotationItems.FirstOrDefaultAsync(c => c.Id == annotationItemId);
 			if (item == null) throw new ApiError(_Constant.AnnotationItem_Does_Not_Exist);
+
+			if (request.Content != null)
+				item.Content = request.Content;
 
 			if(request.Url != null)
 			{
@@ -155,7 +156,7 @@ namespace Com.Brimedor.Services.Impls
 			var annotationItem = await _db.AnnotationItems.FirstOrDefaultAsync(c => c.Id == id);
 			if (annotationItem == null) throw new ApiError(_Constant.AnnotationItem_Does_Not_Exist);
 
-			annotationItem.StatusType = request.StatusType;
+			annotationItem.Status = Enum.Parse<Status>(request.Status, true);
 			_db.AnnotationItems.Update(annotationItem);
 			return await _db.SaveChangesAsync() > 0;
 		}

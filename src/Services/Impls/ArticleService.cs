@@ -1,6 +1,5 @@
-using AutoMapper;
 
-using Com.Brimedor.Domains;
+using Com.Brimedor.Domains.DTOs.Assemblers;
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Enums;
@@ -9,21 +8,16 @@ using Com.Brimedor.Models;
 using Com.Brimedor.Models.Enums;
 using Com.Brimedor.Models.Requests;
 using Com.Brimedor.Models.Response;
-using Com.Brimedor.Repositories.Interfaces;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Utilities.Common;
 using Com.Brimedor.Utilities.Constants;
 using Com.Brimedor.Utilities.Helpers;
-using static Com.Brimedor.Utilities.Constants.CommonConstants;
 
-using Microsoft.AspNetCore.Hosting;
-using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
 using Stripe;
 
-using System.Text.Json;
 using System.Text.RegularExpressions;
 
 using PaymentStatus = Com.Brimedor.Domains.Enums.PaymentStatus;
@@ -32,9 +26,7 @@ using EtatSignalement = Com.Brimedor.Domains.Enums.EtatSignalement;
 using NotificationType = Com.Brimedor.Domains.Enums.NotificationType;
 using File = System.IO.File;
 using Com.Brimedor.Domains.Dtos.Common;
-using System.Web;
 using Com.Brimedor.Entities;
-using NCrontab;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -53,8 +45,8 @@ namespace Com.Brimedor.Services.Impls
             NotifContentDto notifContent = new()
             {
                 type = NotificationType.Commentaire,
-                message = $"Votre {user.Profil.TerminologyPremium} à publié un nouveau commentaire sur le projet N°{id} que vous suivez.",
-                titre = EnumHelpers.GetEnumDescription(NotificationType.Commentaire),
+                Content = $"Votre {user.Profil.TerminologyPremium} à publié un nouveau commentaire sur le projet N°{id} que vous suivez.",
+                Subject = EnumHelpers.GetEnumDescription(NotificationType.Commentaire),
                 to = user.Id,
                 emailFrom = CommonConstants.EmailExpediteur
             };
@@ -64,8 +56,7 @@ namespace Com.Brimedor.Services.Impls
                 Content = request.Content!,
                 UserId = user.Id,
                 ArticleId = id,
-                CreatedBy = user.Id,
-                Parent = cm
+                ParentId = cm?.Id
             };
             _commentRepository.Add(comment);
 
@@ -73,16 +64,16 @@ namespace Com.Brimedor.Services.Impls
             {
                 foreach (var d in request.Documents)
                 {
-                    if (!FilesHelper.IsValidBase64(d.Source))
+                    if (!FilesHelper.IsValidBase64(d.ContentBase64))
                         throw new ApplicationEx($"Le fichier envoyé ({d.Reference}) n\'est pas valide.");
                     var document = new Document
                     {
-                        Source = await _filesService.UploadImageToCloudinary(d.Source, "comment"),
+                        Source = await _filesService.UploadImageToCloudinary(d.ContentBase64, "comment"),
                         Reference = d.Reference,
                         Type = d.Type,
                     };
                     _documentRepository.Add(document);
-                    comment.Documents!.Add(document);
+                    comment.CommentDocuments!.Add(document);
                 }
             }
 
@@ -99,12 +90,12 @@ namespace Com.Brimedor.Services.Impls
         {
             var article = _mapper.Map<Article>(request);
             if (user != null)
-                article.UserId = user.Id;
+                article.OwnerId = user.Id;
             _articleRepository.Add(article);
 
             foreach (var tagName in request.Tags!)
             {
-                var tag = await _tagRepository.GetAsync(x => x.Name == tagName, false);
+                var tag = await _tagRepository.GetAsync(x => x.Name == tagName);
                 if (tag is null)
                     tag = _tagRepository.Add(new Tag() { Name = tagName, CreatedBy = user?.Id });
 
@@ -122,16 +113,16 @@ namespace Com.Brimedor.Services.Impls
             {
                 foreach (var d in request.Documents)
                 {
-                    if (!FilesHelper.IsValidBase64(d.Source))
+                    if (!FilesHelper.IsValidBase64(d.ContentBase64))
                         throw new ApplicationEx($"Le fichier envoyé ({d.Reference}) n\'est pas valide.");
                     var document = new Document
                     {
-                        Source = await _filesService.UploadImageToCloudinary(d.Source, "article"),
+                        Source = await _filesService.UploadImageToCloudinary(d.ContentBase64, "article"),
                         Reference = d.Reference,
                         Type = d.Type,
                     };
                     _documentRepository.Add(document);
-                    article.Documents!.Add(document);
+                    article.ArticleDocuments!.Add(document);
                 }
             }
 
@@ -142,17 +133,17 @@ namespace Com.Brimedor.Services.Impls
             {
                 to = user.Mail!,
                 expediteur = CommonConstants.EmailExpediteur,
-                sujet = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
-                body = "Votre demande a été soumise avec succès et est en attente de validation. ",
+                Subject = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
+                Content = "Votre demande a été soumise avec succès et est en attente de validation. ",
             };
             if (fileBinaryDto?.isListOfBinary ?? false)
             {
-                mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                 $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\">Voir la publications;</a>";
             }
             else
             {
-                mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                 $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\">Voir la publications;</a>";
             }
             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
@@ -161,8 +152,8 @@ namespace Com.Brimedor.Services.Impls
             NotifContentDto notifContent = new()
             {
                 type = NotificationType.MiseAJour,
-                message = $"L\'équipe {CommonConstants.EmailExpediteur} vous souhaite la Bienvenue. Votre {user.Profil.TerminologyPremium} a été enregistré.",
-                titre = "Confirmation d\'envoi.",
+                Content = $"L\'équipe {CommonConstants.EmailExpediteur} vous souhaite la Bienvenue. Votre {user.Profil.TerminologyPremium} a été enregistré.",
+                Subject = "Confirmation d\'envoi.",
                 to =  user.Id,
                 emailFrom = CommonConstants.EmailExpediteur
             };
@@ -186,15 +177,15 @@ namespace Com.Brimedor.Services.Impls
 
             ArticleDto articleDto = _mapper.Map<ArticleDto>(article);
             var notif = _mapper.Map<NotifContentDto>(articleDto);
-            notif.message = notifContent.message;
-            notif.titre = notifContent.titre;
+            notif.Content = notifContent.Content;
+            notif.Subject = notifContent.Subject;
             notif.to = user.Id;
             notif.emailFrom = CommonConstants.EmailExpediteur;
 
             notif.data = FileHelperExtension.RemoveLargeBase64Strings(notif.data);
 
             await _hubContext.Clients.All.SendAsync("notif", notif);
-            await _userNotificationService.CreateUserNotification(NotificationType.MiseAJour, notifContent.message, notifContent.to);
+            await _userNotificationService.CreateUserNotification(NotificationType.MiseAJour, notifContent.Content, notifContent.to);
 
             return articleDto;
         }
@@ -226,18 +217,18 @@ namespace Com.Brimedor.Services.Impls
                         {
                             to = user.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
-                            body = "Votre demande a été soumise avec succès et est en attente de validation. ",
+                            Subject = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
+                            Content = "Votre demande a été soumise avec succès et est en attente de validation. ",
                         };
-                        var fileBinaryDto = ArticleHasNoFile(id);
+                        var fileBinaryDto = await ArticleHasNoFile(id);
                         if ((bool)fileBinaryDto.isListOfBinary!)
                         {
-                            mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                            mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                             $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(id))}\">Voir la publications;</a>";
                         }
                         else
                         {
-                            mailContent.body += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
+                            mailContent.Content += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
                             $"<a href=\"{fileBinaryDto.Data}\"> téléchargement du {user.Profil.TerminologyPremium};</a><br>";
                         }
                         ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
@@ -247,28 +238,28 @@ namespace Com.Brimedor.Services.Impls
 
                 case UploadType.CreateContribution:
                     {
-                        string? emailCreator = _articleRepository.GetByIncludes(x => x.Id == id,
+                        string? emailCreator = (await _articleRepository.GetByIncludes(x => x.Id == id,
                                 query =>
-                                    query.Include(x => x.User!)
-                            ).User!.Mail;
-                        var fileBinaryDto = ArticleHasNoFile(id);
+                                    query.Include(x => x.Owner!)
+                            )).Owner!.Mail;
+                        var fileBinaryDto = await ArticleHasNoFile(id);
                         MailContentDto mailContent = new()
                         {
                             to = emailCreator!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS - Nouvelle demande de contribution au {user.Profil.TerminologyPremium} {id} que vous avez publié",
-                            body = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
+                            Subject = $"PASS - Nouvelle demande de contribution au {user.Profil.TerminologyPremium} {id} que vous avez publié",
+                            Content = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
                             $" demande à contribuer au {user.Profil.TerminologyPremium} {id}<br>",
                         };
 
                         if ((bool)fileBinaryDto.isListOfBinary!)
                         {
-                            mailContent.body += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
+                            mailContent.Content += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
                                 $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(id))}\">Voir la demande de contribution;</a>";
                         }
                         else
                         {
-                            mailContent.body += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
+                            mailContent.Content += "Vous pouvez télécharger le document en vous cliquant sur le lien suivant : " +
                                 $"<a href=\"{fileBinaryDto.Data}\">Voir la demande de contribution;</a>";
                         }
 
@@ -286,6 +277,8 @@ namespace Com.Brimedor.Services.Impls
         }
         public async Task<bool> UploadBypart(UserIdentity user, long id, UploadArticleFilesByPartRequest request)
         {
+            await Infrastructure.Helpers.FileManager.Upload(request.File, _hostingEnvironment.WebRootPath,
+                Path.GetFileName($"{request.FileInstanceDocument!.Key}_{request.Part}"));
             foreach (string idUser in request.FollowerIds!)
             {
                 #region send notification to all users
@@ -318,8 +311,9 @@ namespace Com.Brimedor.Services.Impls
                 var name = $"{request.BlobReference}_{count + 1}";
                 var trustedFileNameForFileStorage = Path.GetFileName(name);
                 var fileToUpload = Path.Combine(_hostingEnvironment.WebRootPath, trustedFileNameForFileStorage);
-                var fileText = await File.ReadAllTextAsync(fileToUpload);
-                var uploadedNewFile = await _filesService.UploadImageToCloudinary(fileText, request.FileReference!);
+                blocks.Add(await File.ReadAllTextAsync(fileToUpload));
+            }
+                var uploadedNewFile = await _filesService.UploadImageToCloudinary(string.Concat(blocks), request.FileReference!);
                 var contributor = _documentRepository.Add(new Document()
                 {
                     Source = uploadedNewFile,
@@ -330,29 +324,28 @@ namespace Com.Brimedor.Services.Impls
                     Type = "Pdf",
                 });
                 await _unitOfWork.SaveChangesAsync();
-            }
 
 
             MailContentDto mailContent = new()
             {
                 to = user.Mail!,
                 expediteur = CommonConstants.EmailExpediteur,
-                sujet = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
-                body = "Votre demande a été soumise avec succès et est en attente de validation. ",
+                Subject = $"PASS - Confirmation de publication d\'un nouveau {user.Profil.TerminologyPremium}",
+                Content = "Votre demande a été soumise avec succès et est en attente de validation. ",
             };
-            var fileBinaryDto = ArticleHasNoFile(id);
+            var fileBinaryDto = await ArticleHasNoFile(id);
 
             if ((bool)fileBinaryDto.isListOfBinary!)
             {
-                foreach (var document in article.Documents!.Where(d => d.Type!.Contains("listOfImage")))
+                foreach (var document in article.ArticleDocuments!.Where(d => d.Type!.Contains("listOfImage")))
                 {
-                    mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                    mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                         $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\"> Voir la publications;</a>";
                 }
             }
             else
             {
-                mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                     $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\"> Voir la publications;</a>";
             }
             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
@@ -382,11 +375,11 @@ namespace Com.Brimedor.Services.Impls
         {
             var article = await _articleRepository.GetByIncludes(x => x.Id == id,
                 query => query.Include(x => x.Supporters!),
-                query => query.Include(x => x.User!).ThenInclude(x => x.Informations!),
+                query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations!),
                 query => query.Include(x => x.Tags!).ThenInclude(x => x.Tag),
-                query => query.Include(x => x.Documents!),
+                query => query.Include(x => x.ArticleDocuments!),
                 query => query.Include(x => x.Followers!),
-                query => query.Include(x => x.Comments!),
+                query => query.Include(x => x.Comments!).ThenInclude(x => x.LikeCommentaires!),
                 query => query.Include(x => x.Votes!),
                 query => query.Include(x => x.Contributors!)
                 );
@@ -399,7 +392,7 @@ namespace Com.Brimedor.Services.Impls
             {
                 foreach(var element in dto.Comments)
                 {
-                    element.Documents =  await _documentRepository.GetAllAsync(x => x.CommentId == element.Id, null, false, 1);
+                    element.Documents = (await _documentRepository.GetAllAsync(x => x.Comments.Any(c => c.Id == element.Id), null, false, 1)).ToDocumentDto().ToList();
                 }
             }
 
@@ -408,7 +401,7 @@ namespace Com.Brimedor.Services.Impls
             if (user is not null)
             {
                 dto.IsFollowed = _followerRepository.Get(x => x.CreatedBy == user.Id && x.ArticleId == id) is not null;
-                if (article.Contributors != null) dto.IsContributed = article.Contributors.Any(x => x.CreatedBy == user.Id);
+                if (article.Contributors != null) dto.IsContributed = article.Contributors.Any(x => x.UserId == user.Id);
                 if (article.LikeCommentaire != null) dto.HasLikedTheProject = article.LikeCommentaire.Any(x => x.CreatedBy == user.Id);
             }
 
@@ -419,16 +412,16 @@ namespace Com.Brimedor.Services.Impls
             var criteria = DynamicHelper.CreateFilterExpression<Article, ListArticleRequest>(request);
 
             Func<IQueryable<Article>, IIncludableQueryable<Article,object?>>? query =
-                query => query.Include(x => x.User!).ThenInclude(x => x.Informations)
+                query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations)
                 .Include(x => x.Contributors!)
                 .Include(x => x.Followers!)
                 .Include(x => x.Votes!)
                 .Include(x => x.Tags!).ThenInclude(x => x.Tag)
-                .Include(x => x.Documents!)
+                .Include(x => x.ArticleDocuments!)
                 .Include(x => x.Supporters!)
                 .Include(x => x.Comments!).ThenInclude(x => x.User!).ThenInclude(x => x.Informations!)
-                .Include(x => x.Comments!).ThenInclude(x => x.Documents!)
-                .Include(x => x.Comments!).ThenInclude(x => x.Replies!).ThenInclude(x => x.Documents!);
+                .Include(x => x.Comments!).ThenInclude(x => x.CommentDocuments!)
+                .Include(x => x.Comments!).ThenInclude(x => x.Replies!).ThenInclude(x => x.CommentDocuments!);
 
 
             var result = await _articleRepository.GetByIncludeWithPaginationAsync(
@@ -444,7 +437,7 @@ namespace Com.Brimedor.Services.Impls
             {
                 element.User!.Photo = await FilesHelper.ConvertHttpToByte(element.User!.Photo ?? "");
                 element.IsFollowed = user != null && element.Followers!.Any(x => x.CreatedBy == user.Id);
-                element.Documents = await _documentRepository.GetAllAsync(x => x.IdArticle == element.Id && x.CommentId == null, null, false, 2);
+                element.Documents = (await _documentRepository.GetAllAsync(x => x.IdArticle == element.Id && !x.Comments.Any(), null, false, 2)).ToDocumentDto().ToList();
                 element.ImageHeader = element!.Documents!.FirstOrDefault(x => x.ChampsReference == "emailHeader")?.Source ?? null;
                 element.AmountSupported = (double)(await _supporterRepository.GetAll(x => x.ArticleId == element.Id).SumAsync(x => x.Amount)!);
             }
@@ -455,8 +448,8 @@ namespace Com.Brimedor.Services.Impls
         {
             var comments = await _commentRepository.GetAllAsync(
                 x => x.ArticleId == id,
-                query => query.Include(x => x.Documents!)
-                .Include(x => x.Replies!).ThenInclude(x => x.Documents)
+                query => query.Include(x => x.CommentDocuments!)
+                .Include(x => x.Replies!).ThenInclude(x => x.CommentDocuments)
                 .Include(x => x.Replies!).ThenInclude(x => x.User!)
                 );
 
@@ -465,7 +458,7 @@ namespace Com.Brimedor.Services.Impls
         }
         public async Task<bool> Update(UserIdentity user, long id, UpdateArticleRequest request)
         {
-            var article = await _articleRepository.GetByIncludes(x => x.Id == id, query => query.Include(x => x.Tags!)) ?? throw new ApplicationEx("Elément introuvable");
+            var article = await _articleRepository.GetByIncludes(x => x.Id == id, query => query.Include(x => x.Tags!), query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations!)) ?? throw new ApplicationEx("Elément introuvable");
             Status previousStatus = article.Status;
             bool isAlreadyReject = article.IsReject;
             _mapper.Map(request, article);
@@ -476,13 +469,13 @@ namespace Com.Brimedor.Services.Impls
 
             foreach (var tagName in request.Tags!)
             {
-                var tag = await _tagRepository.GetAsync(x => x.Name!.ToLower() == tagName.ToLower(), false);
+                var tag = await _tagRepository.GetAsync(x => x.Name!.ToLower() == tagName.ToLower());
                 if (tag is null)
                     tag = _tagRepository.Add(new() { Name = tagName, CreatedBy = user.Id });
                 _articleTagRepository.Add(new()
                 {
                     ArticleId = id,
-                    TagId = tag.Id,
+                    Tag = tag,
                     CreatedBy = user.Id
                 });
                 await _unitOfWork.SaveChangesAsync();
@@ -492,9 +485,9 @@ namespace Com.Brimedor.Services.Impls
                 {
                     if (!await _documentRepository.ExistsAsync(x => x.IdArticle == id && x.Id == document.Id))
                     {
-                        if (FilesHelper.IsValidBase64(document.Source))
+                        if (FilesHelper.IsValidBase64(document.ContentBase64))
                         {
-                            var newSource = await _filesService.UploadImageToCloudinary(document.Source ?? "", "article");
+                            var newSource = await _filesService.UploadImageToCloudinary(document.ContentBase64 ?? "", "article");
                             _documentRepository.Add(new()
                             {
                                 Reference = document.Reference,
@@ -509,45 +502,45 @@ namespace Com.Brimedor.Services.Impls
                     }
 
 
-                    var article1 = await _articleRepository.GetByIncludes(n => n.Id == id, query => query.Include(x => x.Documents!));
-                    var currentDoc = article1!.Documents!.FirstOrDefault(n => n.Id == document.Id);
+                    var article1 = await _articleRepository.GetByIncludes(n => n.Id == id, query => query.Include(x => x.ArticleDocuments!));
+                    var currentDoc = article1!.ArticleDocuments!.FirstOrDefault(n => n.Id == document.Id);
                     if (!document.oldDocument)
                     {
-                        article1.Documents.Remove(currentDoc!);
+                        article1.ArticleDocuments.Remove(currentDoc!);
                         var newDoc = _documentRepository.Add(new()
                         {
                             Reference = document.Reference,
-                            Source = await _filesService.UploadImageToCloudinary(document.Source ?? "", "article"),
+                            Source = await _filesService.UploadImageToCloudinary(document.ContentBase64 ?? "", "article"),
                             Type = document.Type,
                             CreatedBy = user.Id
                         });
-                        article1.Documents.Add(newDoc);
+                        article1.ArticleDocuments.Add(newDoc);
                     }
                     else
                     {
-                        string txt = document.Source!;
+                        string txt = document.SourceUrl!;
                         if (txt.Contains("http:"))
                         {
-                            document.Source = Regex.Replace(txt, @"http://res.cloudinary.com/brimedor/raw/upload/.*?" +
+                            document.SourceUrl = Regex.Replace(txt, @"http://res.cloudinary.com/brimedor/raw/upload/.*?" +
                                 @"v1/[0-9]+",
                                 _configuration["appSettings:TargetCloudinaryUpload"] + "v1" + "/" + DateHelper.ToTimestamp(DateTime.Now));
                         }
                         if (txt.Contains("https:"))
                         {
-                            document.Source = Regex.Replace(txt, @"https://res.cloudinary.com/brimedor/raw/upload/.*?" +
+                            document.SourceUrl = Regex.Replace(txt, @"https://res.cloudinary.com/brimedor/raw/upload/.*?" +
                                 @"v1/[0-9]+",
                                 _configuration["appSettings:TargetCloudinaryUpload"] + "v1" + "/" + DateHelper.ToTimestamp(DateTime.Now));
                         }
 
-                        article1.Documents.Remove(currentDoc!);
+                        article1.ArticleDocuments.Remove(currentDoc!);
                         var newDoc = _documentRepository.Add(new()
                         {
                             Reference = document.Reference,
-                            Source = document.Source,
+                            Source = document.SourceUrl,
                             Type = document.Type,
                             CreatedBy = user.Id
                         });
-                        article1.Documents.Add(newDoc);
+                        article1.ArticleDocuments.Add(newDoc);
                     }
 
                     _articleRepository.Update(article1);
@@ -559,16 +552,16 @@ namespace Com.Brimedor.Services.Impls
                 NotifContentDto notifContent = new()
                 {
                     type = NotificationType.MiseAJour,
-                    message = $"Cher(e) {article.User!.Informations!.FirstName}, votre {user.Profil.TerminologyPremium} intitulé {article.Title} a été modifié avec succès. " +
+                    Content = $"Cher(e) {article.Owner!.Informations!.FirstName}, votre {user.Profil.TerminologyPremium} intitulé {article.Title} a été modifié avec succès. " +
                         $"Nous vous notifions que nos équipes procéderont à une nouvelle validation prochainement.",
-                    titre = "Votre article a été modifié",
-                    to = (string)article.UserId!,
+                    Subject = "Votre article a été modifié",
+                    to = (string)article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur
                 };
 
                 #region SendNotification
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                 #endregion
                 return true;
             }
@@ -583,7 +576,7 @@ namespace Com.Brimedor.Services.Impls
                     string subject = $@"{CommonConstants.EmailExpediteur}-Publication Modifiée d'un Nouveau
                                 '{user.Profil.TerminologyPremium}'";
                     var text = "modifiée";
-                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail(article.User!.Mail!, CommonConstants.EmailExpediteur,
+                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail(article.Owner!.Mail!, CommonConstants.EmailExpediteur,
                         subject, $@"Votre {user.Profil.TerminologyPremium} concernant {article.Title} a été {text} avec succès - Nous vous notifions à nouveau des qu'il sera validé",
                         article));
                     await _scheduledMailRepository.AddSync(scheduledMail);
@@ -594,21 +587,21 @@ namespace Com.Brimedor.Services.Impls
                 #region send notification to all users
                 var users = await _userRepository.GetAllAsync(null, false, 0, 0);
                 string mailBodyToAdminOrPorteur = $@"Nouvelle Publication d'un Nouveau
-                                '{user.Profil.TerminologyPremium}'{article.Title} par {article.User!.Informations!.FirstName + " " + article.User.Informations.LastName}<br>";
+                                '{user.Profil.TerminologyPremium}'{article.Title} par {article.Owner!.Informations!.FirstName + " " + article.Owner.Informations.LastName}<br>";
 
 
                 NotifContentDto notifContent = new()
                 {
                     type = NotificationType.MiseAJour,
-                    message = $"Cette {user.Profil.TerminologyPremium} {article.Title} a été modifiée. Vous pouvez y apporter votre expertise en vous Souscrivant à {_configuration["appShortName"]} svp. Merci",
-                    titre = $"Nouvelle Modification",
+                    Content = $"Cette {user.Profil.TerminologyPremium} {article.Title} a été modifiée. Vous pouvez y apporter votre expertise en vous Souscrivant à {_configuration["appShortName"]} svp. Merci",
+                    Subject = $"Nouvelle Modification",
                     to = "*",
                     emailFrom = CommonConstants.EmailExpediteur
                 };
 
                 #region SendNotification
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                 #endregion
 
                 foreach (User us in users.AsEnumerable())
@@ -631,7 +624,7 @@ namespace Com.Brimedor.Services.Impls
         #region PaymentIntent
         public async Task<bool> FinanceArticle(UserIdentity user, long id, FinanceRequest request)
         {
-            var article = await _articleRepository.GetByIncludes(x => x.Id == id, query => query.Include(x => x.User!).ThenInclude(x => x.Informations));
+            var article = await _articleRepository.GetByIncludes(x => x.Id == id, query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations));
 
 
             string referenceTransaction = ObjectHelper.GenerateRefTransaction();
@@ -653,24 +646,24 @@ namespace Com.Brimedor.Services.Impls
             _supporterRepository.Add(supporter);
             await _unitOfWork.SaveChangesAsync();
 
-            if (article.User!.Informations is not null)
+            if (article.Owner!.Informations is not null)
             {
                 MailContentDto mailContent = new()
                 {
-                    to = article.User!.Mail!,
+                    to = article.Owner!.Mail!,
                     expediteur = CommonConstants.EmailExpediteur,
-                    sujet = $"Soutien de votre {user.Profil.TerminologyPremium}",
-                    body = $"{user.Mail} apporte {article.Category}  à votre {user.Profil.TerminologyPremium} <br>",
+                    Subject = $"Soutien de votre {user.Profil.TerminologyPremium}",
+                    Content = $"{user.Mail} apporte {article.Category}  à votre {user.Profil.TerminologyPremium} <br>",
                 };
 
-                var fileBinaryDto = ArticleHasNoFile(id);
+                var fileBinaryDto = await ArticleHasNoFile(id);
 
                 if (fileBinaryDto?.isListOfBinary ?? false)
                 {
 #if DEBUG
                     try
                     {
-                        mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                        mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                         $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\">Voir votre Article publié;</a>";
                     }
                     catch (Exception)
@@ -681,7 +674,7 @@ namespace Com.Brimedor.Services.Impls
                 }
                 else
                 {
-                    mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                    mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                                         $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(article.Id))}\">Voir votre Article publié;</a>";
 
                 }
@@ -694,14 +687,14 @@ namespace Com.Brimedor.Services.Impls
                 NotifContentDto notifContent = new()
                 {
                     type = NotificationType.Financement,
-                    message = $"{user.Mail} Vient d\'apporter son {article.Category}  à votre {user.Profil.TerminologyPremium}.Veuillez aller Vérifier.",
-                    titre = EnumHelpers.GetEnumDescription(NotificationType.Financement),
-                    to =  (string)article.UserId!,
+                    Content = $"{user.Mail} Vient d\'apporter son {article.Category}  à votre {user.Profil.TerminologyPremium}.Veuillez aller Vérifier.",
+                    Subject = EnumHelpers.GetEnumDescription(NotificationType.Financement),
+                    to =  (string)article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur
                 };
 
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                 #endregion
 
             }
@@ -713,12 +706,11 @@ namespace Com.Brimedor.Services.Impls
         {
             try
             {
-                StripeConfiguration.ApiKey = CommonConstants.StripeKey;
                 var options = new PaymentIntentCreateOptions
                 {
                     Amount = totalAmount,
                     Currency = "TRY",
-                    PaymentMethodTypes = new List<string>
+                    AllowedPaymentMethodTypes = new List<string>
                     {
                         "card"
                     },
@@ -744,7 +736,6 @@ namespace Com.Brimedor.Services.Impls
         {
             try
             {
-                StripeConfiguration.ApiKey = CommonConstants.StripeKey;
                 var service = new PaymentIntentService();
                 return await service.GetAsync(paymentIntentId);
             }
@@ -766,16 +757,20 @@ namespace Com.Brimedor.Services.Impls
             var contribution = new Contributor()
             {
                 ArticleId = articleId,
-                CreatedBy = user.Id
+                UserId = user.Id,
+                Resource = request.Resource,
+                Fullname = request.Fullname,
+                Email = request.Email,
+                Links = request.Links
             };
             if (request.Documents != null)
                 foreach (var document in request.Documents)
                 {
-                    if (!FilesHelper.IsValidBase64(document.Source))
+                    if (!FilesHelper.IsValidBase64(document.ContentBase64))
                         throw new ApplicationEx($"Le fichier envoyé ({document.Reference}) n\'est pas valide.");
 
-                    string source = await _filesService.UploadImageToCloudinary(document.Source ?? "", "article");
-                    contribution.Documents!.Add(new()
+                    string source = await _filesService.UploadImageToCloudinary(document.ContentBase64 ?? "", "article");
+                    contribution.ContributorDocuments!.Add(new()
                     {
                         Reference = document.Reference,
                         Source = source!,
@@ -788,27 +783,27 @@ namespace Com.Brimedor.Services.Impls
             var data = _contributionRepository.Add(contribution);
             await _unitOfWork.SaveChangesAsync();
 
-            string? emailCreator = _articleRepository.GetByIncludes(x => x.Id == articleId,
+            string? emailCreator = (await _articleRepository.GetByIncludes(x => x.Id == articleId,
                     query =>
-                        query.Include(x => x.User!)
-                ).User!.Mail;
+                        query.Include(x => x.Owner!)
+                )).Owner!.Mail;
 
             MailContentDto mailContent = new()
             {
                 to = emailCreator!,
                 expediteur = CommonConstants.EmailExpediteur,
-                sujet = $@"{CommonConstants.EmailExpediteur}-Nouvelle demande
+                Subject = $@"{CommonConstants.EmailExpediteur}-Nouvelle demande
                             de contribution au '{user.Profil.TerminologyPremium}' {articleId} que vous avez publié",
-                body = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
+                Content = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
                 $" demande à contribuer au {user.Profil.TerminologyPremium} {articleId}<br>",
             };
-            var fileBinaryDto = ArticleHasNoFile(articleId);
+            var fileBinaryDto = await ArticleHasNoFile(articleId);
             if (fileBinaryDto?.isListOfBinary ?? false)
             {
 #if DEBUG
                 try
                 {
-                    mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                    mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                     $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(articleId))}\">Voir la demande de contribution;</a>";
                 }
                 catch (Exception e)
@@ -819,7 +814,7 @@ namespace Com.Brimedor.Services.Impls
             }
             else
             {
-                mailContent.body += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
+                mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
                                     $"<a href=\"{EmailHelper.BuildLinkCmp(TemplateMail.ArticleCreated(articleId))}\">Voir la demande de contribution;</a>";
 
             }
@@ -832,22 +827,22 @@ namespace Com.Brimedor.Services.Impls
         {
             Contributor contrbtr = await _contributionRepository.GetAsync(contributionId);
 
-            contrbtr.Status = request.Status;
+            contrbtr.Status = Enum.TryParse<Status>(request.Status, true, out var status) && Enum.IsDefined(status) ? status : throw new ApplicationEx("Statut inconnu.");
             _contributionRepository.Update(contrbtr);
             await _unitOfWork.SaveChangesAsync();
-            if (request.Status == Status.Activer)
+            if (contrbtr.Status == Status.Activer)
             {
                 var contribut = await _articleRepository.GetByIncludes(x => x.Contributors!.Any(x => x.Id == contributionId)
-                        , query => query.Include(x => x.User!).ThenInclude(x => x.Informations!));
+                        , query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations!));
 
-                if (contribut.User!.Informations is not null)
+                if (contribut.Owner!.Informations is not null)
                 {
                     MailContentDto mailContent = new()
                     {
-                        to = contribut.User!.Mail!,
+                        to = contrbtr.Email!,
                         expediteur = CommonConstants.EmailExpediteur,
-                        sujet = $"Approbation de votre contribution au-près du {user.Profil.TerminologyPremium} concerné",
-                        body = $"Votre Contribution au-près du {EnumHelpers.GetEnumDescription(contribut.Category)} " +
+                        Subject = $"Approbation de votre contribution au-près du {user.Profil.TerminologyPremium} concerné",
+                        Content = $"Votre Contribution au-près du {EnumHelpers.GetEnumDescription(contribut.Category)} " +
                         $"a été approuvée. Vous serez notifié à suivre l\'évolution de la réalisation du projet.<br>",
                     };
 
@@ -858,14 +853,14 @@ namespace Com.Brimedor.Services.Impls
                     NotifContentDto notifContent = new()
                     {
                         type = NotificationType.Contribution,
-                        message = $"Votre contribution a été approuvée. Vous serez notifications à suivre l\'évolution du {user.Profil.TerminologyPremium}.",
-                        titre = EnumHelpers.GetEnumDescription(NotificationType.Contribution),
-                        to = (string)contribut.UserId!,
+                        Content = $"Votre contribution a été approuvée. Vous serez notifications à suivre l\'évolution du {user.Profil.TerminologyPremium}.",
+                        Subject = EnumHelpers.GetEnumDescription(NotificationType.Contribution),
+                        to = contrbtr.UserId!,
                         emailFrom = CommonConstants.EmailExpediteur
                     };
 
                     await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                    await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                    await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
 
                     #endregion
 
@@ -889,9 +884,9 @@ namespace Com.Brimedor.Services.Impls
         {
 
             var article = await _articleRepository.GetByIncludes(x => x.Id == id, query => query.Include(x => x.Tags!)
-            .Include(x => x.User!).ThenInclude(x => x.Informations!)
-            .Include(x => x.Documents!)) ?? throw new ApplicationEx("Elément introuvable");
-            switch (request.Status)
+            .Include(x => x.Owner!).ThenInclude(x => x.Informations!)
+            .Include(x => x.ArticleDocuments!)) ?? throw new ApplicationEx("Elément introuvable");
+            switch (Enum.TryParse<Status>(request.Status, true, out var status) && Enum.IsDefined(status) ? status : throw new ApplicationEx("Statut inconnu."))
             {
                 case Status.Activer:
                     {
@@ -901,23 +896,23 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifPublishContent = new()
                         {
                             type = NotificationType.Publication,
-                            message = $"Votre {user.Profil.TerminologyPremium} à été publié. Allez le vérifier",
-                            titre = EnumHelpers.GetEnumDescription(NotificationType.Publication),
-                            to = article.UserId!,
+                            Content = $"Votre {user.Profil.TerminologyPremium} à été publié. Allez le vérifier",
+                            Subject = EnumHelpers.GetEnumDescription(NotificationType.Publication),
+                            to = article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
 
-                        if (article.User!.Informations is not null)
+                        if (article.Owner!.Informations is not null)
                         {
                             #region SendMail
                             MailContentDto mailPublishContent = new()
                             {
-                                to = (string)article.User!.Mail!,
+                                to = (string)article.Owner!.Mail!,
                                 expediteur = CommonConstants.EmailExpediteur,
-                                sujet = $@"{CommonConstants.EmailExpediteur}-Nouvelle Publication
+                                Subject = $@"{CommonConstants.EmailExpediteur}-Nouvelle Publication
                                 '{user.Profil.TerminologyPremium}'",
-                                body = $"{request.Reason}<br>",
+                                Content = $"{request.Reason}<br>",
                             };
 
                             ScheduledMail? scheduledPublishMail = await EmailHelper.GetCmpAsync(mailPublishContent);
@@ -933,11 +928,11 @@ namespace Com.Brimedor.Services.Impls
                         }
 
                         #region send notification to all users
-                        IEnumerable<Follower> followers = await _followerRepository.GetAllAsync(x => x.ArticleId == id);
+                        IEnumerable<Follower> followers = await _followerRepository.GetAllAsync(x => x.ArticleId == id, query => query.Include(x => x.User!));
                         foreach (var follower in followers)
                         {
                             var mailBody = $"La publication àu-près du {user.Profil.TerminologyPremium} {article.Title} de {article.Category} décrit comme suit a été mis à jours.<br>";
-                            foreach (Document document in article.Documents!)
+                            foreach (Document document in article.ArticleDocuments!)
                             {
                                 document.Source = await FilesHelper.ConvertHttpToByte(document.Source);
                             }
@@ -961,11 +956,11 @@ namespace Com.Brimedor.Services.Impls
                         #region SendMail
                         MailContentDto mailContent = new()
                         {
-                            to = article.User!.Mail!,
+                            to = article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $@"{CommonConstants.EmailExpediteur}-Clôture de la
+                            Subject = $@"{CommonConstants.EmailExpediteur}-Clôture de la
                                 {user.Profil.TerminologyPremium} {article.Title}",
-                            body = $"Votre {user.Profil.TerminologyPremium}" +
+                            Content = $"Votre {user.Profil.TerminologyPremium}" +
                             $" s\'est bien terminée.<br>",
                         };
 
@@ -977,15 +972,15 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifContent = new()
                         {
                             type = NotificationType.Cloture,
-                            message = $"{request.Reason}<br>",
-                            titre = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
-                            to =  (string)article.UserId!,
+                            Content = $"{request.Reason}<br>",
+                            Subject = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
+                            to =  (string)article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
                         #region SendNotification
                         await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                         #endregion
 
                         break;
@@ -1000,11 +995,11 @@ namespace Com.Brimedor.Services.Impls
 
                         MailContentDto mailContent = new()
                         {
-                            to = (string)article.User!.Mail!,
+                            to = (string)article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $@"{CommonConstants.EmailExpediteur}-Clôture
+                            Subject = $@"{CommonConstants.EmailExpediteur}-Clôture
                                                     de la {user.Profil.TerminologyPremium} '{article.Title}'",
-                            body = $"Votre {user.Profil.TerminologyPremium}" +
+                            Content = $"Votre {user.Profil.TerminologyPremium}" +
                             $" est arrêtée.<br>",
                         };
 
@@ -1017,15 +1012,15 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifContent = new()
                         {
                             type = NotificationType.Cloture,
-                            message = $"{request.Reason}<br>",
-                            titre = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
-                            to =  (string)article.UserId!,
+                            Content = $"{request.Reason}<br>",
+                            Subject = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
+                            to =  (string)article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
                         #region SendNotification
                         await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                         #endregion
 
                         break;
@@ -1039,10 +1034,10 @@ namespace Com.Brimedor.Services.Impls
                         #region SendMail
                         MailContentDto mailPublishContent = new()
                         {
-                            to =  (string)article.User!.Mail!,
+                            to =  (string)article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS-Non Validation du {user.Profil.TerminologyPremium} {article.Title}",
-                            body = $"{request.Reason}<br>",
+                            Subject = $"PASS-Non Validation du {user.Profil.TerminologyPremium} {article.Title}",
+                            Content = $"{request.Reason}<br>",
                         };
 
                         ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailPublishContent);
@@ -1054,15 +1049,15 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifContent = new()
                         {
                             type = NotificationType.Informations,
-                            message = $"Votre {user.Profil.TerminologyPremium} n'a pas pu être publié.<br>",
-                            titre = "Non Validation",
-                            to =  (string)article.UserId!,
+                            Content = $"Votre {user.Profil.TerminologyPremium} n'a pas pu être publié.<br>",
+                            Subject = "Non Validation",
+                            to =  (string)article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
                         #region SendNotification
                         await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                         #endregion
 
                         break;
@@ -1075,10 +1070,10 @@ namespace Com.Brimedor.Services.Impls
                         #region SendMail
                         MailContentDto mailContent = new()
                         {
-                            to = (string)article.User!.Mail!,
+                            to = (string)article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS-Fermeture de la {user.Profil.TerminologyPremium} '{article.Title}'",
-                            body = $"Votre {user.Profil.TerminologyPremium} a été réalisée.<br>",
+                            Subject = $"PASS-Fermeture de la {user.Profil.TerminologyPremium} '{article.Title}'",
+                            Content = $"Votre {user.Profil.TerminologyPremium} a été réalisée.<br>",
                         };
                         ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                         await _scheduledMailRepository.AddSync(scheduledMail);
@@ -1097,8 +1092,8 @@ namespace Com.Brimedor.Services.Impls
                                 {
                                     to = follower.User.Mail!,
                                     expediteur = CommonConstants.EmailExpediteur,
-                                    sujet = $"PASS-Accord de réalisation de la {user.Profil.TerminologyPremium} '{article.Title}'",
-                                    body = $"{request.Reason}<br>",
+                                    Subject = $"PASS-Accord de réalisation de la {user.Profil.TerminologyPremium} '{article.Title}'",
+                                    Content = $"{request.Reason}<br>",
                                 };
 
                                 ScheduledMail? scheduledMailFollower = await EmailHelper.GetCmpAsync(mailFollowerContent);
@@ -1111,15 +1106,15 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifContent = new()
                         {
                             type = NotificationType.Realiser,
-                            message = $"La réalisation de votre {user.Profil.TerminologyPremium} a été valider Félicitations.",
-                            titre = EnumHelpers.GetEnumDescription(NotificationType.Realiser),
-                            to =  (string)article.UserId!,
+                            Content = $"La réalisation de votre {user.Profil.TerminologyPremium} a été valider Félicitations.",
+                            Subject = EnumHelpers.GetEnumDescription(NotificationType.Realiser),
+                            to =  (string)article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
                         #region SendNotification
                         await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                         #endregion
 
                         break;
@@ -1133,10 +1128,10 @@ namespace Com.Brimedor.Services.Impls
 
                         MailContentDto mailContent = new()
                         {
-                            to =  (string)article.User!.Mail!,
+                            to =  (string)article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS-Echec de la {user.Profil.TerminologyPremium} '{article.Title}'",
-                            body = $"Votre {user.Profil.TerminologyPremium} n\'a malheureusement pas pu être réalisée.<br>",
+                            Subject = $"PASS-Echec de la {user.Profil.TerminologyPremium} '{article.Title}'",
+                            Content = $"Votre {user.Profil.TerminologyPremium} n\'a malheureusement pas pu être réalisée.<br>",
                         };
 
                         ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
@@ -1147,15 +1142,15 @@ namespace Com.Brimedor.Services.Impls
                         NotifContentDto notifContent = new()
                         {
                             type = NotificationType.Avancer,
-                            message = $"Votre {user.Profil.TerminologyPremium} a été marqué échouée.",
-                            titre = EnumHelpers.GetEnumDescription(NotificationType.Avancer),
-                            to = (string)article.UserId!,
+                            Content = $"Votre {user.Profil.TerminologyPremium} a été marqué échouée.",
+                            Subject = EnumHelpers.GetEnumDescription(NotificationType.Avancer),
+                            to = (string)article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
                         #region SendNotification
                         await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                        await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                         #endregion
 
                         break;
@@ -1200,7 +1195,7 @@ namespace Com.Brimedor.Services.Impls
             }
 
             Article article = await _articleRepository.GetByIncludes(x => x.Id == id,
-                query => query.Include(x => x.User!)
+                query => query.Include(x => x.Owner!)
                 .ThenInclude(x => x.Informations)) ?? throw new ApplicationEx("Elément introuvable");
 
             _signalementRepository.Add(new Signalement
@@ -1214,15 +1209,15 @@ namespace Com.Brimedor.Services.Impls
                 ParentId = sig == null ? null : sig.Id
             });
 
-            if (article.User!.Informations is not null)
+            if (article.Owner!.Informations is not null)
             {
                 #region SendMail
                 MailContentDto mailContent = new()
                 {
-                    to = article.User!.Mail!,
+                    to = article.Owner!.Mail!,
                     expediteur = CommonConstants.EmailExpediteur,
-                    sujet = $"A l'attention de 'Auteur du {user.Profil.TerminologyPremium} {id}'",
-                    body = $"{user.Mail} a signalé un {request.AnnotationContent}" +
+                    Subject = $"A l'attention de 'Auteur du {user.Profil.TerminologyPremium} {id}'",
+                    Content = $"{user.Mail} a signalé un {request.AnnotationContent}" +
                     $" sur votre {user.Profil.TerminologyPremium} {id}.<br>" +
                     $"Le motif est :'{request.Motif}'<br>" +
                     $"Veuillez aller vérifier svp!",
@@ -1235,17 +1230,17 @@ namespace Com.Brimedor.Services.Impls
                 NotifContentDto notifContent = new()
                 {
                     type = NotificationType.Signalement,
-                    message = $"{user.Mail} a signalé un {request.AnnotationContent} " +
+                    Content = $"{user.Mail} a signalé un {request.AnnotationContent} " +
                     $"sur votre {user.Profil.TerminologyPremium}.<br>" +
                     $"Veuillez aller vérifier svp!",
-                    titre = "Signalement",
-                    to = (string)article.UserId!,
+                    Subject = "Signalement",
+                    to = (string)article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur,
                 };
 
                 #region SendNotification
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
 
                 #endregion
             }
@@ -1270,7 +1265,7 @@ namespace Com.Brimedor.Services.Impls
                         {
                             Comment comment = await _commentRepository.GetAsync(x => x.Id == signalement.CommentId);
                             Article article = await _articleRepository.GetByIncludes(x => x.Id == signalement.ArticleId,
-                                query => query.Include(x => x.User!)
+                                query => query.Include(x => x.Owner!)
                                 .ThenInclude(x => x.Informations)) ?? throw new ApplicationEx("Elément introuvable");
 
                             if (comment != null)
@@ -1278,22 +1273,22 @@ namespace Com.Brimedor.Services.Impls
 
                             MailContentDto mailContent = new()
                             {
-                                to = article.User!.Mail!,
+                                to = article.Owner!.Mail!,
                                 expediteur = CommonConstants.EmailExpediteur,
-                                sujet = $"PASS-Suppression de votre commentaire dans un {user.Profil.TerminologyPremium} '{article.Title}'",
-                                body = $"Bjr cher(e) {article.User.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
+                                Subject = $"PASS-Suppression de votre commentaire dans un {user.Profil.TerminologyPremium} '{article.Title}'",
+                                Content = $"Bjr cher(e) {article.Owner.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
                                 $"Le motif est : '{signalement.Motif}'. <br> Nous ne prenons pas en compte les signalements anonymes.",
                             };
                             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                             await _scheduledMailRepository.AddSync(scheduledMail);
-                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.body, article.User!.Informations!.UserId!);
+                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.Content, article.Owner!.Informations!.UserId!);
                         }
 
                         if (signalement.AnnotationId != null)
                         {
-                            Annotation annotation = await _annotationRepository.GetAsync(x => x.Id == signalement.AnnotationId);
+                            AnnotationItem annotation = await _annotationRepository.GetAsync(x => x.Id == signalement.AnnotationId);
                             Article article = await _articleRepository.GetByIncludes(x => x.Id == signalement.ArticleId,
-                                query => query.Include(x => x.User!)
+                                query => query.Include(x => x.Owner!)
                                 .ThenInclude(x => x.Informations!)) ?? throw new ApplicationEx("Elément introuvable");
 
 
@@ -1302,36 +1297,36 @@ namespace Com.Brimedor.Services.Impls
 
                             MailContentDto mailContent = new()
                             {
-                                to = article.User!.Mail!,
+                                to = article.Owner!.Mail!,
                                 expediteur = CommonConstants.EmailExpediteur,
-                                sujet = $"PASS-Suppression de votre commentaire dans un {user.Profil.TerminologyPremium} '{article.Title}'",
-                                body = $"Bjr cher(e) {article.User.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
+                                Subject = $"PASS-Suppression de votre commentaire dans un {user.Profil.TerminologyPremium} '{article.Title}'",
+                                Content = $"Bjr cher(e) {article.Owner.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
                                 $"Le motif est : '{signalement.Motif}'.<br> Nous ne prenons pas en compte les signalements anonymes.",
                             };
                             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                             await _scheduledMailRepository.AddSync(scheduledMail);
-                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.body,
-                                article.User!.Informations!.UserId!);
+                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.Content,
+                                article.Owner!.Informations!.UserId!);
                         }
                         break;
                     }
                 case false:
                     {
                         Article article = await _articleRepository.GetByIncludes(x => x.Id == signalement.ArticleId,
-                                query => query.Include(x => x.User!)
+                                query => query.Include(x => x.Owner!)
                                 .ThenInclude(x => x.Informations!)) ?? throw new ApplicationEx("Elément introuvable");
 
                         MailContentDto mailContent = new()
                         {
-                            to = article.User!.Mail!,
+                            to = article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
-                            sujet = $"PASS-Signalement sur votre {user.Profil.TerminologyPremium} '{article.Title}'",
-                            body = $"Votre commentaire a été signalé mais nous vous assurons qu'il respecte nos conditions d'utilisations.<br>" +
+                            Subject = $"PASS-Signalement sur votre {user.Profil.TerminologyPremium} '{article.Title}'",
+                            Content = $"Votre commentaire a été signalé mais nous vous assurons qu'il respecte nos conditions d'utilisations.<br>" +
                             $"Le motif est : '{signalement.Motif}'. <br> Nous ne prenons pas en compte les signalements anonymes.",
                         };
                         ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                         await _scheduledMailRepository.AddSync(scheduledMail);
-                        await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.body, article.User!.Informations!.UserId!);
+                        await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.Content, article.Owner!.Informations!.UserId!);
                         break;
                     }
                 default: break;
@@ -1352,7 +1347,7 @@ namespace Com.Brimedor.Services.Impls
 
             Func<IQueryable<Contributor>, IIncludableQueryable<Contributor, object?>>? query =
                 query => query.Include(x => x.User!).ThenInclude(x => x.Informations!)
-                .Include(x => x.Documents!).Include(x => x.Article);
+                .Include(x => x.ContributorDocuments!).Include(x => x.Article);
 
 
             var result = await _contributionRepository.GetByIncludeWithPaginationAsync(
@@ -1371,7 +1366,7 @@ namespace Com.Brimedor.Services.Impls
         {
             var result = await _contributionRepository.GetByIncludes(x => x.Id == id,
                 query => query.Include(x => x.User!).ThenInclude(x => x.Informations!),
-                query => query.Include(x => x.Documents!));
+                query => query.Include(x => x.ContributorDocuments!));
 
 
             var items = _mapper.Map<ContributorDto>(result);
@@ -1498,7 +1493,7 @@ namespace Com.Brimedor.Services.Impls
             var comment = await _commentRepository.GetAsync(x => x.Id == id)
                 ?? throw new ApplicationEx("Elément introuvable.");
             IEnumerable<Signalement> signalements = await _signalementRepository.GetAllAsync(x => x.CommentId == comment.Id,
-                    query => query.Include(x => x.Article!).ThenInclude(x => x.User!));
+                    query => query.Include(x => x.Article!).ThenInclude(x => x.Owner!));
             foreach (Signalement sig in signalements)
             {
                 sig.CommentId = null;
@@ -1514,40 +1509,40 @@ namespace Com.Brimedor.Services.Impls
 
         public async Task<bool> DeleteSignal(UserIdentity user, long idSignal)
         {
-            var signal = await _signalementRepository.GetAsync(x => x.Id == idSignal)
+            var signal = await _signalementRepository.GetByIncludes(x => x.Id == idSignal, query => query.Include(x => x.Article!).ThenInclude(x => x.Owner!))
                 ?? throw new ApplicationEx("Elément introuvable.");
 
             if (signal.State == EtatSignalement.Approuver)
             {
                 if (signal.CommentId != null)
                 {
-                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail($"{signal.Article!.User!.Mail}",
+                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail($"{signal.Article!.Owner!.Mail}",
                         CommonConstants.EmailExpediteur,
-                        $"PASS-Suppression de vôtre commentaire dans le {signal.Article.User!.Profil!.TerminologyPremium} {signal.ArticleId}",
-                        $"Votre commentaire dans {signal.Article.User.Profil.TerminologyPremium} a été approuvé puis supprimée.<br>"));
+                        $"PASS-Suppression de vôtre commentaire dans le {signal.Article.Owner!.Profil!.TerminologyPremium} {signal.ArticleId}",
+                        $"Votre commentaire dans {signal.Article.Owner.Profil.TerminologyPremium} a été approuvé puis supprimée.<br>"));
                     await _scheduledMailRepository.AddSync(scheduledMail);
 
                 }
                 else
                 {
-                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail($"{signal.Article!.User!.Mail}",
+                    ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail($"{signal.Article!.Owner!.Mail}",
                         CommonConstants.EmailExpediteur,
-                        $"PASS-Suppression de vôtre annotation dans le {signal.Article.User!.Profil!.TerminologyPremium} {signal.ArticleId}",
-                        $"Votre annotation dans {signal.Article.User.Profil.TerminologyPremium} a été approuvée puis supprimée.<br>"));
+                        $"PASS-Suppression de vôtre annotation dans le {signal.Article.Owner!.Profil!.TerminologyPremium} {signal.ArticleId}",
+                        $"Votre annotation dans {signal.Article.Owner.Profil.TerminologyPremium} a été approuvée puis supprimée.<br>"));
                     await _scheduledMailRepository.AddSync(scheduledMail);
                 }
 
                 NotifContentDto notifContent = new()
                 {
                     type = NotificationType.Suppression,
-                    message = $"Le contenu de votre signalement a bien ete supprimé suite a son approbation.",
-                    titre = EnumHelpers.GetEnumDescription(NotificationType.Suppression),
+                    Content = $"Le contenu de votre signalement a bien ete supprimé suite a son approbation.",
+                    Subject = EnumHelpers.GetEnumDescription(NotificationType.Suppression),
                     to = signal.Signaleur,
                     emailFrom = CommonConstants.EmailExpediteur
                 };
                 #region SendNotification
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                 #endregion
             }
 
@@ -1566,37 +1561,38 @@ namespace Com.Brimedor.Services.Impls
         public async Task CreateVotingReminderNotification()
         {
             var articles = await _articleRepository.GetAllAsync(
-                x => x.Status == Status.Activer && x.Votes!.Count() > 3, null!, false, 0);
+                x => x.Status == Status.Activer && x.Votes!.Count() > 3 && !x.RemindVotingSent, query => query.Include(x => x.Owner!), true, 0);
             if (articles is null || !articles.Any()) return;
 
             NotifContentDto notifContent = new()
             {
                 type = NotificationType.MiseAJour,
-                message = $"Le délai de 7 jours est franchi dans vos projets{CommonConstants.EmailExpediteur} Vote du public ouvert avec succès dans un nouveau {MiscConstants.VotingSession}. ",
-                titre = $"Votref {MiscConstants.VotingSession} a été Activée",
+                Content = $"Le délai de 7 jours est franchi dans vos projets{CommonConstants.EmailExpediteur} Vote du public ouvert avec succès dans un nouveau {MiscConstants.VotingSession}. ",
+                Subject = $"Votref {MiscConstants.VotingSession} a été Activée",
                 emailFrom = CommonConstants.EmailExpediteur
             };
 
             foreach (Article article in articles)
             {
-                if (article.User is null) continue;
-
+                if (article.Owner is null) continue;
+                notifContent.to = article.OwnerId;
 
                 MailContentDto mailContent = new MailContentDto()
                 {
-                    to = article.User!.Mail!,
+                    to = article.Owner!.Mail!,
                     expediteur = CommonConstants.EmailExpediteur,
-                    sujet = $"Le délai de 7 jours est franchi dans votre projet {CommonConstants.EmailExpediteur} ",
-                    body = $"Votre {MiscConstants.VotingSession} a été démarré pour ce projet",
+                    Subject = $"Le délai de 7 jours est franchi dans votre projet {CommonConstants.EmailExpediteur} ",
+                    Content = $"Votre {MiscConstants.VotingSession} a été démarré pour ce projet",
                 };
 
                 ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                 await _scheduledMailRepository.AddSync(scheduledMail);
 
-                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.message, notifContent.to);
+                await _userNotificationService.CreateUserNotification(notifContent.type, notifContent.Content, notifContent.to);
                 await _hubContext.Clients.All.SendAsync("notif", notifContent);
+                article.RemindVotingSent = true;
             }
-
+            await _unitOfWork.SaveChangesAsync();
         }
         private async Task<string> GetSignalementContent(Signalement signl)
         {
@@ -1610,7 +1606,7 @@ namespace Com.Brimedor.Services.Impls
 
             if (signl.AnnotationId != null)
             {
-                Annotation annotation = await _annotationRepository.GetAsync(signl.AnnotationId.Value);
+                AnnotationItem annotation = await _annotationRepository.GetAsync(signl.AnnotationId.Value);
                 if (annotation != null)
                     ret = annotation.Content;
             }
@@ -1622,7 +1618,7 @@ namespace Com.Brimedor.Services.Impls
 
         private FileBinaryDto? ArticleHasNoFile(Article article)
         {
-            foreach (Document document in article.Documents!)
+            foreach (Document document in article.ArticleDocuments!)
             {
                 try
                 {
@@ -1637,10 +1633,10 @@ namespace Com.Brimedor.Services.Impls
             }
             return null;
         }
-        private FileBinaryDto? ArticleHasNoFile(long id)
+        private async Task<FileBinaryDto?> ArticleHasNoFile(long id)
         {
-            var article = _articleRepository.GetByIncludes(x => x.Id == id, include => include.Include(x => x.Documents!));
-            foreach (Document document in article.Documents!)
+            var article = await _articleRepository.GetByIncludes(x => x.Id == id, include => include.Include(x => x.ArticleDocuments!));
+            foreach (Document document in article.ArticleDocuments!)
             {
                 if (!string.IsNullOrWhiteSpace(document.Source))
                 {

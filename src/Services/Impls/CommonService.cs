@@ -3,27 +3,14 @@
 using Com.Brimedor.Domains.DTOs;
 using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Models;
-using Com.Brimedor.Domains.Settings;
-using Com.Brimedor.Mappers;
-using Com.Brimedor.Services.Impls;
 using Com.Brimedor.Services.Interfaces;
-using Com.Brimedor.Services.Settings;
 using Com.Brimedor.Services.Utils;
 using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
-using Microsoft.AspNetCore.Http;
-using Microsoft.AspNetCore.Hosting;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
-using System.Net.Http.Headers;
 using System.Threading.Tasks;
-using System.Transactions;
-using Microsoft.AspNetCore.Mvc;
-using Newtonsoft.Json;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -45,7 +32,7 @@ namespace Com.Brimedor.Services.Impls
                 Id = document.Id,
                 Path = Path.GetFullPath("Files/" + document.Path),
                 FileName = document.Name,
-                ExtesionName = document.Extesion
+                ExtesionName = document.Extension
             };
         }
 

@@ -1,6 +1,5 @@
 #pragma warning disable
 
-using Com.Brimedor.Shared;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Services.Interfaces;
 using MailKit.Net.Smtp;
@@ -8,7 +7,7 @@ using MimeKit;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
-using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Enums;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -19,14 +18,27 @@ namespace Com.Brimedor.Services.Impls
             var mails = await ScheduledMailRepository.GetScheduledMailsToSend();
 
             foreach (var mail in mails)
-                await SendMail(mail);
+            {
+                mail.NumberOfAttempts++;
+                if (await SendMail(mail))
+                {
+                    mail.Sent = true;
+                    mail.Status = MailStatus.Sent;
+                }
+            }
+
+            await _unitOfWork.SaveChangesAsync();
         }
 
         private async Task<bool> SendMail(ScheduledMail mail)
         {
             string body;
 
-            if (mail.Template.Name == "otp_email") {
+            if (mail.Template is null) {
+                body = mail.Content;
+            }
+
+            else if (mail.Template.Name == "otp_email") {
                 body = mail.Template.Content.Replace("$otp", mail.Content);
             }
 
@@ -35,8 +47,11 @@ namespace Com.Brimedor.Services.Impls
             };
 
             var message = new MimeMessage();
-            message.From.Add(new MailboxAddress("Course Portal", "contact@portal.example"));
-            message.To.Add(new MailboxAddress(mail.User.FullName, mail.User.Email));
+            message.From.Add(new MailboxAddress("Course Portal", _configuration["Smtp:From"]));
+            if (mail.User is null)
+                message.To.AddRange(mail.EmailReceivers.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Select(address => MailboxAddress.Parse(address)));
+            else
+                message.To.Add(new MailboxAddress(mail.User.FullName, mail.User.Mail));
             message.Subject = mail.Subject;
             var builder = new BodyBuilder
             {
@@ -52,8 +67,9 @@ namespace Com.Brimedor.Services.Impls
             {
                 using var smtpClient = new SmtpClient();
                 {
-                    await smtpClient.ConnectAsync("smtp.zoho.com", 465, true);
-                    await smtpClient.AuthenticateAsync("contact@portal.example", "SMTP_PASSWORD_PLACEHOLDER");
+                    await smtpClient.ConnectAsync(_configuration["Smtp:Host"], _configuration.GetValue<int>("Smtp:Port"), _configuration.GetValue<bool>("Smtp:UseTls"));
+                    if (!string.IsNullOrEmpty(_configuration["Smtp:User"]))
+                        await smtpClient.AuthenticateAsync(_configuration["Smtp:User"], _configuration["Smtp:Password"]);
                     await smtpClient.SendAsync(message);
                     await smtpClient.DisconnectAsync(true);
                 }

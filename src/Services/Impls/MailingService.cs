@@ -2,24 +2,15 @@
 
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Services.Impls;
 using Com.Brimedor.Services.Interfaces;
-using Com.Brimedor.Services.Settings;
 using Com.Brimedor.Services.Utils;
-using Microsoft.Extensions.Logging;
-using Microsoft.Extensions.Options;
 using System;
 using System.Threading.Tasks;
-using Microsoft.Extensions.Configuration;
 using Com.Brimedor.Shared;
-using Com.Brimedor.Domains.Adapters;
-using Com.Brimedor.Domains.Settings;
 using Com.Brimedor.Domains.Mapping;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Entities;
-using Com.Brimedor.Mapping;
 using Com.Brimedor.Models.Request;
-using Com.Brimedor.Models.Response;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -60,6 +51,7 @@ namespace Com.Brimedor.Services.Impls
             NotificationMapper.Map(obj, mailContent);
 
             var mustachTemplate = new MustachTemplate<MailContentDto>("Templates/Mails", "MailNotification.html", mailContent);
+            mailContent.Content = mustachTemplate.Result;
 
             return mailContent;
         }
@@ -70,6 +62,7 @@ namespace Com.Brimedor.Services.Impls
             NotificationMapper.Map(obj, mailContent);
 
             var mustachTemplate = new MustachTemplate<NotifContentDto>("Templates/Notif", "Notification.txt", mailContent);
+            mailContent.Content = mustachTemplate.Result;
 
             return mailContent;
         }
@@ -93,8 +86,8 @@ namespace Com.Brimedor.Services.Impls
                 Subject = "Nouvel Utilisateur",
                 Title = $"Ajout d'un nouvel utilisateur",
                 NotificationType = NotificationType.NewUser,
-                Body = $"Un nouvel utilisateur vient d'etre ajoute.",
-                User = $"{user.LastName} - {user.FirstName} - {user.Email} - {user.Phone}",
+                Content = $"Un nouvel utilisateur vient d'etre ajoute.",
+                User = $"{user.LastName} - {user.FirstName} - {user.Mail} - {user.Phone}",
                 BodyCentered = $"Un nouvel utilisateur vient d'etre ajoute.",
                 SendDate = $@"{DateTime.Now:dd-MM-yyyy hh:mm}",
                 TemplateName = "newuser"

@@ -4,22 +4,13 @@ using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Exceptions;
 using Com.Brimedor.Domains.Mapping;
 using Com.Brimedor.Domains.Models.Request;
-using Com.Brimedor.Mappers;
 using Com.Brimedor.Models;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
-using Com.Brimedor.Shared;
-using Microsoft.EntityFrameworkCore;
-using Microsoft.Extensions.Logging;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Dtos;
-using Com.Brimedor.Domains.Shared;
-using AutoMapper;
-using Com.Brimedor.Mapping;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -30,7 +21,7 @@ namespace Com.Brimedor.Services.Impls
             var notification = await NotificationRepository.AddAsync(new Notification
             {
                 Content = request.Content,
-                Read = request.Read,
+                IsRead = request.Read,
                 Type = request.Type,
                 UserId = request.UserId
             });
@@ -41,7 +32,7 @@ namespace Com.Brimedor.Services.Impls
             var notifications = await NotificationRepository.AddRangeAsync(request.Select(notifRequest => new Notification
             {
                 Content = notifRequest.Content,
-                Read = notifRequest.Read,
+                IsRead = notifRequest.Read,
                 Type = notifRequest.Type,
                 UserId = notifRequest.UserId
             }));
@@ -50,7 +41,7 @@ namespace Com.Brimedor.Services.Impls
         public async Task<PaginationResult<NotificationDto>> GetAllAsync
             (UserIdentity user, ListNotificationRequest request)
         {
-            var notificationsResult = await NotificationRepository.GetAllAsync(request, user.IsAdmin());
+            var notificationsResult = await NotificationRepository.GetAllAsync(user, request);
 
             return new PaginationResult<NotificationDto>(
                 notificationsResult,
@@ -64,11 +55,11 @@ namespace Com.Brimedor.Services.Impls
 
             if (notification is null) throw new NotFoundException(nameof(Notification));
 
-            if (notification.Read) throw new FieldsValidationException(
+            if (notification.IsRead) throw new FieldsValidationException(
                     "Cette notification est déjà lue !"
                 );
 
-            notification.Read = true;
+            notification.IsRead = true;
 
             await NotificationRepository.UpdateAsync(notification);
 

@@ -1,18 +1,12 @@
 using Com.Brimedor.Domains.Dtos;
-using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Constants;
 using Com.Brimedor.Models.CustomExceptions;
-using Com.Brimedor.Models.Exceptions;
 using Com.Brimedor.Models.Response;
-using Com.Brimedor.Repositories;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Constants;
 using Com.Brimedor.Models;
-using Microsoft.Extensions.Options;
-using Com.Brimedor.Services.Sockets;
-using Com.Brimedor.Services.Impls;
 
 namespace Com.Brimedor.Services.Impls;
 
@@ -85,7 +79,7 @@ public class UserService : IUserService
         var entity = await WorkContext.UnitOfWork.UserRepository.GetByAddress(address);
         Console.WriteLine($"userentity: {entity.Id}");
 
-        entity.Username = request.Username.NormalizeOrDefault() ?? entity.Username;
+        entity.UserName = request.Username.NormalizeOrDefault() ?? entity.UserName;
         entity.BoughtAlpha = request.BoughtAlpha ?? entity.BoughtAlpha;
 
         if (!string.IsNullOrWhiteSpace((request.Location ?? "").NormalizeOrDefault()))
@@ -114,7 +108,7 @@ public class UserService : IUserService
 
     public async Task<UserConnected> LoginByMailAndPassword(LoginRequest request)
     {
-        var userEntity = await WorkContext.UnitOfWork.UserRepository.GetByMailAndPassword(request.mail, request.password);
+        var userEntity = await WorkContext.UnitOfWork.UserRepository.GetByMailAndPassword(request.Email, request.Password);
         if (userEntity is null)
         {
             throw new BrimedorClientException(ExceptionsEnum.USER_NOT_FOUND,
@@ -154,7 +148,7 @@ public class UserService : IUserService
 
     public async Task<UserConnected> SetPassword(SetPasswordRequest request)
     {
-        var userEntity = await WorkContext.UnitOfWork.UserRepository.UpdatePassword(request.mail, request.password);
+        var userEntity = await WorkContext.UnitOfWork.UserRepository.UpdatePassword(request.mail, request.Password);
         return new UserConnected
         {
             Type = BrimedorString.NEW_USER,
@@ -163,7 +157,7 @@ public class UserService : IUserService
         };
     }
 
-    const string mpcBaseUrl = "http://203.0.113.10/api";
+    static string mpcBaseUrl => WorkContext.Configuration["Mpc:BaseUrl"];
 
     public async Task<bool> GetOtpByMailAsync(MpcOtpRequest request)
     {
@@ -245,7 +239,7 @@ public class UserService : IUserService
 
     public async Task<bool> ResetPassword(SetPasswordRequest request)
     {
-        var token = await WorkContext.UnitOfWork.UserRepository.GetResetPasswordToken(request.mail,request.token);
+        var token = await WorkContext.UnitOfWork.UserRepository.GetResetPasswordToken(request.mail,request.Token);
         
         if (token == null || (DateTime.Now - token.CreatedTime).TotalMinutes > token.ExpiredTime)
         {
@@ -259,7 +253,7 @@ public class UserService : IUserService
         var user = await WorkContext.UnitOfWork.UserRepository.GetByMail(request.mail);
    
 
-        WorkContext.UnitOfWork.UserRepository.UpdatePasswordUser(request.mail, request.password,user.Id);
+        WorkContext.UnitOfWork.UserRepository.UpdatePasswordUser(request.mail, request.Password,user.Id);
         WorkContext.UnitOfWork.UserRepository.ExpireResetToken(token);
         
         return true;
@@ -268,7 +262,7 @@ public class UserService : IUserService
     public async Task<int> CountUsers(CountRequest request)
     {
         var totalCount= await WorkContext.UnitOfWork.UserRepository.GetAll();
-        return totalCount.Count;
+        return totalCount.Count();
     }
 
     public async Task<bool> DeleteMyAccount(UserIdentity user)

@@ -1,9 +1,6 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models.Request;
-using Com.Brimedor.Domains.Objects.Enum;
 using Com.Brimedor.Models.Response;
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -23,32 +20,32 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 Id = u.Id,
                 AnnotationId = u.AnnotationId,
-                Text = u.Text?.Replace(@"\",""),
+                Text = u.AnnotationText?.Replace(@"\",""),
                 IsHighlighted = u.IsHighlighted,
                 Creator = u.Creator?.ToUserLightDto(),
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
+                CreatedAt = u.CreatedAt,
+                UpdatedAt = u.UpdatedAt,
                 AnnotationItems = u.AnnotationItems?.OrderBy(o=>o.Id).ToAnnotationItemDto(userId)?.ToList(),
             };
 
         /// <summary>
         /// Maps one annotation item. IsLikedOrDisliked is tri-state: true when the user has an
         /// active like, false when only an active dislike, null when neither or no userId. A like
-        /// wins over a dislike. userId must be a valid Guid string, or new Guid throws.
+        /// wins over a dislike.
         /// </summary>
         public static AnnotationItemDto ToAnnotationItemDto(this AnnotationItem u, string? userId = null) => u is null ? null : new()
         {
             Id = u.Id,
             Content = u.Content?.Replace(@"\", ""),
-            Status = u.Status,
+            Status = u.Status.ToString(),
             NbDislike = u.NbDislike,
             NbLike = u.NbLike,
-            IsLikedOrDisliked = userId is not null ? (u.Likes?.Exists(f => f.User.Id == (new Guid(userId)) && f.IsDeleted == false) ?? false ? true : (u.Dislikes?.Exists(f => f.User.Id == (new Guid(userId)) && f.IsDeleted == false) ?? false ? false : null)) : null,
+            IsLikedOrDisliked = userId is not null ? (u.Likes?.Exists(f => f.User.Id == userId && f.IsDeleted == false) ?? false ? true : (u.Dislikes?.Exists(f => f.User.Id == userId && f.IsDeleted == false) ?? false ? false : null)) : null,
             User = u.User.ToUserLightDto(),
-            CreationDate = u.CreationDate,
-            LastModificationDate = u.LastModificationDate,
+            CreatedAt = u.CreatedAt,
+            UpdatedAt = u.UpdatedAt,
             Signalements = u.Signalements?.ToSignalementDto()?.ToList(),
-            Sources = u.Sources?.ToDocumentDto()?.ToList()
+            Sources = u.AnnotationItemDocuments?.ToDocumentDto()?.ToList()
         };
 
         /// <summary>
@@ -63,8 +60,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<AnnotationDto> ToAnnotationDto(this PaginationResult<Annotation> j, string? userId = null, IEnumerable<string>? ids = null)
            => j is null ? null : new()
            {
-               HasNext = j.HasNext,
-               HasPrevious = j.HasPrevious,
+               PageCount = j.PageCount,
+               RowCount = j.RowCount,
                Items = j.Items.ToAnnotationDto(userId, ids),
                PageIndex = j.PageIndex,
                PageSize = j.PageSize,
@@ -81,8 +78,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<AnnotationItemDto> ToAnnotationItemDto(this PaginationResult<AnnotationItem> j)
            => j is null ? null : new()
            {
-               HasNext = j.HasNext,
-               HasPrevious = j.HasPrevious,
+               PageCount = j.PageCount,
+               RowCount = j.RowCount,
                Items = j.Items.ToAnnotationItemDto(),
                PageIndex = j.PageIndex,
                PageSize = j.PageSize,

@@ -1,13 +1,11 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Models.Request;
-using Com.Brimedor.Domains.Models.Result;
 using Com.Brimedor.Domains.Objects.Enum;
 using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
-using System;
 using System.Collections.Generic;
-using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
 namespace Com.Brimedor.Domains.DTOs.Assemblers
@@ -34,20 +32,21 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 StatusLabel = u.Status.GetLabel(),
                 Theme = u.Theme?.ToThemeDto(),
                 Owner = u.Owner?.ToUserDto(),
-                Contributors = u.Contributors?.Where(x => x.IsDeleted == false)?.ToList(),
-                Formats = u.Formats,
+                Contributors = u.Contributors?.Where(x => x.IsDeleted == false)?.Select(c => c.User.ToUserLightDto()).ToList(),
+                Formats = u.Formats?.Select(f => f.ToString()).ToList(),
                 OtherFormat = u.OtherFormat,
                 Resources = u.Resources,
                 OtherResource = u.OtherResource,
                 Regime = u.Regime.GetLabel(),
-                Documents = u.Documents?.ToDocumentDto().OrderBy(o=>o.LastModificationDate).ToList(),
-                Sources = u.Sources?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
+                Documents = u.ArticleDocuments?.ToDocumentDto().OrderBy(o=>o.LastModificationDate).ToList(),
+                Sources = u.ArticleDocuments?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
                 VideoUrl = u.VideoUrl,
                 AudioUrl = u.AudioUrl,
                 IsFundingRequest = u.IsFundingRequest,
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
-                CommentCount = u.Comments?.WhereIf(onlyActive, x => x.ParentId == 0).WhereIf(onlyActive, x => x.IsDeleted == false).Count() ?? 0,
+                CreatedAt = u.CreatedAt,
+                UpdatedAt = u.UpdatedAt,
+                Comments = u.Comments?.ToCommentDto().ToList(),
+                CommentCount = u.Comments?.WhereIf(onlyActive, x => x.ParentId == null).WhereIf(onlyActive, x => x.IsDeleted == false).Count() ?? 0,
                 VoteApprovedCount = u.Votes?.Where(x => x.Status == true).Sum(x => x.NbApprovedVote) ?? 0,
                 VoteCount = u.Votes?.Where(x => x.Status == true).Sum(x => x.NbVote) ?? 0
             };
@@ -69,17 +68,18 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 StatusLabel = u.Status.GetLabel(),
                 Theme = u.Theme?.ToThemeDto(),
                 Owner = u.Owner?.ToUserLightDto(),
-                StartDate = (u.Status == ArticleStatus.Actif || u.Status == ArticleStatus.Financement || u.Status == ArticleStatus.Retenu) ? u?.Proposal?.CreatedAt : null,
+                StartDate = (u.Status == Status.Activer || u.Status == Status.Realiser || u.Status == Status.Terminer) ? u?.Proposal?.CreatedAt : null,
                 Regime = u.Regime.GetLabel(),
                 IsFundingRequest = u.IsFundingRequest,
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
-                Formats = u.Formats,
+                CreatedAt = u.CreatedAt,
+                UpdatedAt = u.UpdatedAt,
+                Followers = u.Followers?.ToList(),
+                Formats = u.Formats?.Select(f => f.ToString()).ToList(),
                 OtherFormat = u.OtherFormat,
                 Resources = u.Resources,
                 OtherResource = u.OtherResource,
-                Documents = u.Documents?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
-                Sources = u.Sources?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
+                Documents = u.ArticleDocuments?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
+                Sources = u.ArticleDocuments?.ToDocumentDto().OrderBy(o => o.LastModificationDate).ToList(),
                 VideoUrl = u.VideoUrl,
                 AudioUrl = u.AudioUrl
             };
@@ -94,8 +94,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<ArticleLightDto> ToArticleLightDto(this PaginationResult<Article> j, UserIdentity user = null)
             => j is null ? null : new()
             {
-                HasNext = j.HasNext,
-                HasPrevious = j.HasPrevious,
+                PageCount = j.PageCount,
+                RowCount = j.RowCount,
                 Items = j.Items.ToArticleLightDto(user),
                 PageIndex = j.PageIndex,
                 PageSize = j.PageSize,
@@ -110,19 +110,19 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 ArticleId = u.ArticleId,
                 Content = u.Content,
-                Creator = u.Creator?.ToUserLightDto(),
+                User = u.User?.ToUserLightDto(),
                 Id = u.Id,
                 Status = u.Status,
                 ParentId = u.ParentId,
                 NbLike = u.NbLike,
                 NbDislike = u.NbDislike,
-                IsLikedOrDisliked = userId is not null ? (u.Likes?.Exists(f => f.User.Id == (new Guid(userId)) && f.IsDeleted == false) ?? false ? true : (u.Dislikes?.Exists(f => f.User.Id == (new Guid(userId)) && f.IsDeleted == false) ?? false ? false : null)) : null,
+                IsLikedOrDisliked = userId is not null ? (u.Likes?.Exists(f => f.User.Id == userId && f.IsDeleted == false) ?? false ? true : (u.Dislikes?.Exists(f => f.User.Id == userId && f.IsDeleted == false) ?? false ? false : null)) : null,
                 Attachment = u.Attachment?.ToDocumentDto(),
                 Signalements = u.Signalements?.ToSignalementDto()?.ToList(),
-                Sources = u.Sources?.ToDocumentDto()?.OrderBy(o => o.LastModificationDate).ToList(),
+                Sources = u.CommentDocuments?.ToDocumentDto()?.OrderBy(o => o.LastModificationDate).ToList(),
                 Replies = u.Replies?.WhereIf(true, x => x.IsDeleted == false).ToCommentDto(userId)?.ToList(),
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate
+                CreationDate = u.CreatedAt,
+                LastModificationDate = u.UpdatedAt
             };
         /// <summary>
         /// Deferred projection. ToCommentDto recurses through Replies, keeping only non-deleted
@@ -139,9 +139,9 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 Id = u.Id,
                 Code = u.Code,
-                Label = u.Label,
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
+                Name = u.Label,
+                CreationDate = u.CreatedAt,
+                LastModificationDate = u.UpdatedAt,
             };
         /// <summary>
         /// Deferred projection; null in, null out.
@@ -159,9 +159,9 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 UserId = u.User?.Id,
                 Serie = u.Serie,
                 Surname = u.Surname,
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
-                Picture = u.User?.ToUserLightDto().Picture
+                CreationDate = u.CreatedAt,
+                LastModificationDate = u.UpdatedAt,
+                Picture = u.User?.ToUserLightDto().Avatar
             };
         /// <summary>
         /// Picture comes from the linked user and is null when no user is loaded.
@@ -173,8 +173,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 Serie = u.Serie,
                 Surname = u.Surname,
                 Picture = u.User?.Picture,
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
+                CreationDate = u.CreatedAt,
+                LastModificationDate = u.UpdatedAt,
             };
         /// <summary>
         /// Deferred projection; null in, null out.
@@ -187,8 +187,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<ContributorLightDto> ToContributorLightDto(this PaginationResult<Contributor> j)
             => j is null ? null : new()
             {
-                HasNext = j.HasNext,
-                HasPrevious = j.HasPrevious,
+                PageCount = j.PageCount,
+                RowCount = j.RowCount,
                 Items = j.Items.ToContributorLightDto(),
                 PageIndex = j.PageIndex,
                 PageSize = j.PageSize,
@@ -201,7 +201,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         {
               Description = u.Description,
               FilesToDelete = u.FilesToDelete,
-              Files = u.Files,
+              Files = u.Files?.Select(f => new FormFileRequest { File = f }).ToList(),
               Title = u.Title
         };
     }

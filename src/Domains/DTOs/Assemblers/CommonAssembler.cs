@@ -1,11 +1,6 @@
-using Com.Brimedor.Domains.DTOs;
-using Com.Brimedor.Domains.DTOs.Assemblers;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Models;
-using Com.Brimedor.Models.Response;
 using System.Collections.Generic;
 using System.Linq;
-using Transaction = Com.Brimedor.Domains.Entities.Transaction;
 
 namespace Com.Brimedor.Domains.DTOs.Assemblers
 {
@@ -30,8 +25,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             OldPath = d.OldPath,
             User = d.User?.ToUserDto(),
             Thumbnail = d.Thumbnail,
-            CreationDate = d.CreationDate,
-            LastModificationDate = d.LastModificationDate
+            ChampsReference = d.Reference,
+            Source = d.Source,
+            CreationDate = d.CreatedAt,
+            LastModificationDate = d.UpdatedAt
         };
         /// <summary>
         /// Deferred projection; null in, null out. Callers that sort the result, as the article
@@ -48,7 +45,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             Id = s.Id,
             RaisonSignalement = s.RaisonSignalement.ToString(),
             AutreRaison = s.AutreRaison,
-            Statut = s.Statut.ToString(),
+            Statut = s.State.ToString(),
         };
         /// <summary>
         /// Deferred projection; null in, null out.

@@ -1,6 +1,5 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models.Response;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,8 +33,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 Article = u.Article?.ToArticleLightDto(),
                 SubscribedUserId = u.SubscribedUserId,
                 SubscribedUser = u.SubscribedUser?.ToUserLightDto(),
-                CreationDate = u.CreationDate,
-                LastModificationDate = u.LastModificationDate,
+                CreatedAt = u.CreatedAt,
+                LastModificationDate = u.UpdatedAt,
             };
         /// <summary>
         /// Deferred projection; null in, null out.
@@ -48,8 +47,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<NotificationDto> ToNotificationDto(this PaginationResult<Notification> j)
             => j is null ? null : new()
             {
-                HasNext = j.HasNext,
-                HasPrevious = j.HasPrevious,
+                PageCount = j.PageCount,
+                RowCount = j.RowCount,
                 Items = j.Items.ToNotificationDto(),
                 PageIndex = j.PageIndex,
                 PageSize = j.PageSize,

@@ -1,6 +1,5 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
-using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models.Response;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,11 +17,11 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static UserLightDto ToUserLightDto(this User u)
             => u is null ? null : new()
             {
-                Id = u.Id,
+                UserId = u.Id,
                 UserName = u.UserName,
-                FirstName = u.FirstName,
-                LastName = u.LastName,
-                Picture = u.Picture,
+                Firstname = u.FirstName,
+                Lastname = u.LastName,
+                Avatar = u.Picture,
                 LastConnectionTimestamp = u.LastConnectionTimestamp
             };
 
@@ -32,10 +31,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static UserDto ToUserDto(this User u)
             => u is null ? null : new()
             {
-                Id = u.Id,
+                UserId = u.Id,
                 UserName = u.UserName,
-                FirstName = u.FirstName,
-                LastName = u.LastName,
+                Firstname = u.FirstName,
+                Lastname = u.LastName,
                 Residence = u.Residence,
                 OtherResidence = u.OtherResidence,
                 Residence2 = u.Residence2,
@@ -45,13 +44,13 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 Formats = u.Formats,
                 OtherFormat = u.OtherFormat,
                 Phone = u.Phone,
-                Picture = u.Picture,
+                Avatar = u.Picture,
                 Status = u.Status.ToString(),
-                CreationDate = u.CreationDate,
+                CreatedAt = u.CreatedAt,
                 NbArticles = u.Articles?.Count ?? 0,
                 NbFans = u.Fans?.Count ?? 0,
                 NbPdz = u.Pdzs?.Count ?? 0,
-                NbContributions = u.Contributions?.Count ?? 0,
+                NbContributions = u.Contributors?.Count ?? 0,
                 State = u.State,
                 WaitingReasonLabel = null,
                 WaitingReason = u.WaitingReason,
@@ -63,7 +62,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 LastConnectionTimestamp = u.LastConnectionTimestamp,
                 IsOnline = u.IsOnline,
                 IsInactive = u.IsInactive,
-                Email = u.Email,
+                Email = u.Mail,
                 IsVerified = u.IsVerified,
                 Roles = u.Roles.ToList(),
             };
@@ -75,11 +74,11 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static UserConnected ToUserConnectedDto(this User u)
          => u is null ? null : new()
          {
-             Id = u.Id.ToString(),
+             UserId = u.Id.ToString(),
              UserName = u.UserName,
-             FirstName = u.FirstName,
-             LastName = u.LastName,
-             Picture = u.Picture,
+             Firstname = u.FirstName,
+             Lastname = u.LastName,
+             Avatar = u.Picture,
              Residence = u.Residence,
              Formats = u.Formats,
              Phone = u.Phone,
@@ -107,8 +106,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static PaginationResult<UserDto> ToUserDto(this PaginationResult<User> j)
             => j is null ? null : new()
             {
-                HasNext = j.HasNext,
-                HasPrevious = j.HasPrevious,
+                PageCount = j.PageCount,
+                RowCount = j.RowCount,
                 Items = j.Items.ToUserDto(),
                 PageIndex = j.PageIndex,
                 PageSize = j.PageSize,

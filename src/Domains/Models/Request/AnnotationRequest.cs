@@ -29,6 +29,30 @@ public class CreateAnnotationRequest
     ///     Gets or sets the list of document requests associated with the annotation.
     /// </summary>
     public List<DocumentRequest> Sources { get; set; }
+
+    /// <summary>
+    ///     Gets or sets the card shown with the annotation: its object, charm, type, position and offsets.
+    /// </summary>
+    public string CardObject { get; set; }
+
+    public string CardCharm { get; set; }
+
+    public string CardType { get; set; }
+
+    public CardPositionType CardPosition { get; set; }
+
+    public double? CardTop { get; set; }
+
+    public double? CardRight { get; set; }
+
+    public double? CardBottom { get; set; }
+
+    public double? CardLeft { get; set; }
+
+    /// <summary>
+    ///     Gets or sets the items of the annotation, one annotation item each.
+    /// </summary>
+    public List<DocumentRequest> Items { get; set; }
 }
 
 /// <summary>
@@ -40,6 +64,11 @@ public class UpdateAnnotationItemRequest
     ///     Gets or sets the content of the annotation item.
     /// </summary>
     public string Content { get; set; }
+
+    /// <summary>
+    ///     Gets or sets the new file of the annotation item.
+    /// </summary>
+    public IFormFile Url { get; set; }
 }
 
 /// <summary>
@@ -73,4 +102,9 @@ public class ListAnnotationRequest : PaginationRequest
     ///     Gets or sets a value indicating whether the request is for history.
     /// </summary>
     public bool ForHistory { get; set; }
+
+    /// <summary>
+    ///     Gets or sets the page size (the inherited PageSize).
+    /// </summary>
+    public int Size { get => PageSize; set => PageSize = value; }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Infrastructure.Helpers;
+using Com.Brimedor.Models.Enums;
 using Com.Brimedor.Models.Request;
 using Microsoft.AspNetCore.Http;
 
@@ -23,6 +24,9 @@ public class UpdateStatusRequest
     /// <inheritdoc cref="Status" />
     [EnumValuesValidation(typeof(Status))]
     public string Status { get; set; }
+
+    /// <summary>Why the status changes; quoted in the mails sent about it.</summary>
+    public string Reason { get; set; }
 }
 
 /// <summary>
@@ -38,6 +42,15 @@ public class UploadFilesRequest
 
     /// <inheritdoc cref="Files" />
     public List<FormFileRequest> Files { get; set; }
+
+    public string Title { get; set; }
+
+    public string Description { get; set; }
+
+    public List<string> FilesToDelete { get; set; }
+
+    /// <summary>What the upload is for (a project or a contribution), which decides the mails sent.</summary>
+    public UploadType UploadType { get; set; }
 }
 
 /// <summary>
@@ -53,6 +66,14 @@ public class UploadArticleFilesRequest
 
     /// <inheritdoc cref="Files" />
     public List<IFormFile> Files { get; set; }
+
+    public string Title { get; set; }
+
+    public string Description { get; set; }
+
+    public List<string> FilesToDelete { get; set; }
+
+    public FileInstanceDocument FileInstanceDocument { get; set; }
 }
 
 /// <summary>
@@ -67,6 +88,18 @@ public class UploadArticleFilesByPartRequest
 
     /// <inheritdoc cref="File" />
     public IFormFile File { get; set; }
+
+    public FileInstanceDocument FileInstanceDocument { get; set; }
+
+    /// <summary>Number of this part, from 1 to TotalPart; the last part triggers the concatenation.</summary>
+    public int Part { get; set; }
+
+    public int TotalPart { get; set; }
+
+    public List<string> DocumentReferences { get; set; }
+
+    /// <summary>Users told when the files are published.</summary>
+    public List<string> FollowerIds { get; set; }
 }
 
 /// <summary>
@@ -80,6 +113,17 @@ public class ConcatFileRequest
 
     /// <inheritdoc cref="Extension" />
     public string Extension { get; set; }
+
+    /// <summary>Key of the file instance whose parts are joined.</summary>
+    public string Key { get; set; }
+
+    /// <summary>Parts are stored as "{BlobReference}_{n}", n from 1 to PartCount.</summary>
+    public string BlobReference { get; set; }
+
+    public int PartCount { get; set; }
+
+    /// <summary>Reference given to the joined document.</summary>
+    public string FileReference { get; set; }
 }
 
 /// <summary>
@@ -178,6 +222,9 @@ public class ArticleRequest
 
     /// <inheritdoc cref="StartDate" />
     public DateTime? StartDate { get; set; }
+
+    /// <summary>Tag names; unknown names create new tags.</summary>
+    public List<string> Tags { get; set; }
 }
 
 /// <summary>
@@ -204,4 +251,7 @@ public class ListArticleRequest : PaginationRequest
     public long? ThemeId { get; set; }
 
     public List<string> Resources { get; set; }
+
+    /// <summary>Descending order when true.</summary>
+    public bool IsDescOrder { get; set; }
 }

@@ -1,9 +1,5 @@
 using Com.Brimedor.Domains.Enums;
-using Com.Brimedor.Domains.Interfaces;
 using Com.Brimedor.Infrastructure.Helpers;
-using Newtonsoft.Json;
-using System.ComponentModel.DataAnnotations;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Models.Request;
 

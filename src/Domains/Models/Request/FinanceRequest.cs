@@ -15,4 +15,18 @@ public class FinanceRequest
     /// </summary>
     [Required]
     public string PaymentIntentId { get; set; }
+
+    /// <summary>
+    ///     Amount in the currency's smallest unit (cents)
+    /// </summary>
+    public int Amount { get; set; }
+
+    public string Currency { get; set; }
+
+    /// <summary>
+    ///     PaymentMethod value
+    /// </summary>
+    public int? PaymentProvider { get; set; }
+
+    public string PaymentType { get; set; }
 }

@@ -1,18 +1,29 @@
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
+using Com.Brimedor.Domains.Enums;
 using Microsoft.AspNetCore.Http;
 
 namespace Com.Brimedor.Domains.Models.Request;
 
 /// <summary>
-/// Comment is required; Sources may be left out.
+/// Content is required; Documents may be left out.
 /// </summary>
 public class CommentRequest
 {
     [Required]
-    public string Comment { get; set; }
+    public string Content { get; set; }
 
-    public List<DocumentRequest> Sources { get; set; }
+    public List<DocumentRequest> Documents { get; set; }
+
+    /// <summary>
+    /// Parent comment when this is a reply.
+    /// </summary>
+    public long? ParentId { get; set; }
+
+    /// <summary>
+    /// When true, no live notification is pushed.
+    /// </summary>
+    public bool IsStatique { get; set; }
 }
 
 /// <summary>
@@ -30,6 +41,21 @@ public class DocumentRequest
     public string SourceUrl { get; set; }
     [Com.Brimedor.Infrastructure.Helpers.ExclusiveProperty("SourceUrl", "ContentBase64", ErrorMessage = "Spécifiez exactement une source URL ou un contenu Base64. Non pas les deux.")]
     public string ContentBase64 { get; set; }
+
+    public string Reference { get; set; }
+    public string Type { get; set; }
+    /// <summary>
+    /// Kept as is (SourceUrl) when updating an article's documents.
+    /// </summary>
+    public bool oldDocument { get; set; }
+
+    /// <summary>
+    /// Annotation item fields: description, commentary, status and file.
+    /// </summary>
+    public string Description { get; set; }
+    public string Commentary { get; set; }
+    public Status StatusType { get; set; }
+    public IFormFile Url { get; set; }
 }
 
 public class LikerRequest
@@ -44,8 +70,5 @@ public class VoteRequest
     /// </summary>
     public bool Aproved { get; set; }
 
-    /// <summary>
-    /// With no setter, binding never fills Comment, so it stays null.
-    /// </summary>
-    public string Comment { get; }
+    public string Comment { get; set; }
 }

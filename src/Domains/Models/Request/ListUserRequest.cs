@@ -1,7 +1,5 @@
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Models.Request;
-using Com.Brimedor.Domains.Interfaces;
-using Newtonsoft.Json;
 using System.Collections.Generic;
 
 namespace Com.Brimedor.Domains.Models.Request;
@@ -19,4 +17,19 @@ namespace Com.Brimedor.Domains.Models.Request;
         /// Nullable entries, so the list can carry a null alongside real roles.
         /// </summary>
         public List<Role?> Role { get; set; }
+
+        /// <summary>
+        /// Name filter: the Search value under another name.
+        /// </summary>
+        public string Name { get => Search; set => Search = value; }
+
+        /// <summary>
+        /// Page size: the inherited PageSize under another name.
+        /// </summary>
+        public int Limit { get => PageSize; set => PageSize = value; }
+
+        /// <summary>
+        /// Property names to order by; a leading '-' orders descending.
+        /// </summary>
+        public List<string> sorters { get; set; }
     }

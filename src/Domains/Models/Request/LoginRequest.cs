@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Models.Request;
 

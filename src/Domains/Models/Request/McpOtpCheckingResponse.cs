@@ -21,5 +21,28 @@ namespace Com.Brimedor.Domains.Models.Request
         [JsonProperty("public_key")]
         [JsonPropertyName("public_key")]
         public string PublicKey { get; set; }
+
+        /// <summary>
+        /// 0 when the check succeeded
+        /// </summary>
+        public int Code { get; set; }
+        public string Msg { get; set; }
+        /// <summary>
+        /// What the key service answered
+        /// </summary>
+        public ResponseItem Response { get; set; }
+
+        /// <summary>
+        /// Body of the key service's answer to a code check
+        /// </summary>
+        public class ResponseItem
+        {
+            [JsonProperty("hashed_user_id")]
+            [JsonPropertyName("hashed_user_id")]
+            public string HashedUserId { get; set; }
+            [JsonProperty("public_key")]
+            [JsonPropertyName("public_key")]
+            public string PublicKey { get; set; }
+        }
     }
 }

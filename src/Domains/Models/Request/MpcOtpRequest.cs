@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using Newtonsoft.Json;
 
@@ -21,5 +20,17 @@ namespace Com.Brimedor.Domains.Models.Request
         [JsonProperty("user_id")]
         [JsonPropertyName("user_id")]
         public string User_id { get; set; }
+        /// <summary>
+        /// The email the code is sent to
+        /// </summary>
+        [JsonProperty("email")]
+        [JsonPropertyName("email")]
+        public string email { get; set; }
+        /// <summary>
+        /// The username shown in the mail
+        /// </summary>
+        [JsonProperty("username")]
+        [JsonPropertyName("username")]
+        public string username { get; set; }
     }
 }

@@ -6,10 +6,18 @@ using Com.Brimedor.Models.Request;
 namespace Com.Brimedor.Domains.Models.Request;
 
 /// <summary>
-/// Adds no members; creation binds the same fields as NotificationRequest.
+/// Creation adds the notification type and read flag to the fields of NotificationRequest.
 /// </summary>
 public class CreateNotificationRequest : NotificationRequest
 {
+    public NotificationType Type { get; set; }
+
+    public bool Read { get; set; }
+
+    /// <summary>
+    /// The recipient: ReceiverId under another name.
+    /// </summary>
+    public string UserId { get => ReceiverId; set => ReceiverId = value; }
 }
 
 /// <summary>

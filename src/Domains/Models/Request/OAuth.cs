@@ -63,6 +63,15 @@ public class OAuthRequest
 
     [JsonProperty("childLastname")]
     public string ChildLastname { get; set; }
+
+    /// <summary>
+    /// Step of the sign-up the user has reached.
+    /// </summary>
+    [JsonProperty("loginStep")]
+    public int LoginStep { get; set; }
+
+    [JsonProperty("referralCode")]
+    public string ReferralCode { get; set; }
 }
 
 /// <summary>
@@ -75,4 +84,9 @@ public class EncryptedData
 
     [Required]
     public string Token {  get; set; }    
+
+    /// <summary>
+    /// Iv and Token as one string, "{Iv}:{Token}", for AccountUtil.DecipherAndDeserialize.
+    /// </summary>
+    public string EncodedData => $"{Iv}:{Token}";
 }

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using System.ComponentModel.DataAnnotations;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Models.Request;
 
@@ -16,5 +15,11 @@ namespace Com.Brimedor.Domains.Models.Request;
         [JsonProperty("password")]
         [Required]
         public string Password { get; set; }
+
+        /// <summary>
+        /// Mail of the user whose password is set
+        /// </summary>
+        [JsonProperty("mail")]
+        public string mail { get; set; }
 
     }

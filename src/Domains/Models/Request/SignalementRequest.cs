@@ -4,10 +4,26 @@ using Com.Brimedor.Infrastructure.Helpers;
 namespace Com.Brimedor.Domains.Models.Request;
 
 /// <summary>
-/// Adds no members, so creation uses the reason fields of SignalementRequest as they stand.
+/// Creation adds the reported item, the parent report, the motive and the reported text.
 /// </summary>
 public class CreateSignalementRequest : SignalementRequest
 {
+    /// <summary>
+    /// The reported comment or annotation item.
+    /// </summary>
+    public long? CommentOrAnnotationId { get; set; }
+
+    /// <summary>
+    /// The report this one answers, if any.
+    /// </summary>
+    public long? ParentId { get; set; }
+
+    public string Motif { get; set; }
+
+    /// <summary>
+    /// Text of the reported item, quoted in the mails.
+    /// </summary>
+    public string AnnotationContent { get; set; }
 }
 
 /// <summary>

@@ -1,10 +1,6 @@
 using Com.Brimedor.Domains.Enums;
-using Com.Brimedor.Domains.Interfaces;
 using Com.Brimedor.Infrastructure.Helpers;
-using Newtonsoft.Json;
 using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Models.Request;
 
@@ -51,5 +47,13 @@ public class UpdateUserRequest
     public string Role { get; set; }
 
     public string Password { get; set; }
+
+    public string Username { get; set; }
+
+    public string Location { get; set; }
+
+    public string ReferralCode { get; set; }
+
+    public bool? BoughtAlpha { get; set; }
     
 }

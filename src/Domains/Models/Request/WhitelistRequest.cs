@@ -1,4 +1,3 @@
-using System.ComponentModel.DataAnnotations;
 using System.Text.Json.Serialization;
 using Newtonsoft.Json;
 
@@ -15,5 +14,11 @@ namespace Com.Brimedor.Domains.Models.Request
         [JsonProperty("user_id")]
         [JsonPropertyName("user_id")]
         public string User_id { get; set; }
+        /// <summary>
+        /// The email
+        /// </summary>
+        [JsonProperty("email")]
+        [JsonPropertyName("email")]
+        public string email { get; set; }
     }
 }

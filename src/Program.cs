@@ -1,0 +1,101 @@
+using AutoWrapper;
+using Com.Brimedor.Config;
+using Com.Brimedor.Domains.Mapping;
+using Com.Brimedor.Entities;
+using Com.Brimedor.Ffmpeg;
+using Com.Brimedor.Infrastructure.Middleware;
+using Com.Brimedor.Models.Response;
+using Com.Brimedor.Repositories;
+using Com.Brimedor.Repositories.Interfaces;
+using Com.Brimedor.Services.Impls;
+using Com.Brimedor.Services.Interfaces;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Diagnostics;
+using Newtonsoft.Json;
+using Stripe;
+
+var builder = WebApplication.CreateBuilder(args);
+var configuration = builder.Configuration;
+
+// Web API: controllers read and write JSON with Newtonsoft (the requests' [JsonProperty] names).
+builder.Services.AddControllers()
+    .AddNewtonsoftJson(options => options.SerializerSettings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore);
+builder.Services.AddSignalR();
+builder.Services.AddHttpContextAccessor();
+
+// One BrimedorContext per request.
+builder.Services.AddDbContext<BrimedorContext>(options => options
+    .UseNpgsql(configuration.GetConnectionString("Brimedor"))
+    .ConfigureWarnings(warnings => warnings.Ignore(RelationalEventId.PendingModelChangesWarning)));
+
+builder.Services.AddAutoMapper(mapper => mapper.AddProfile<BrimedorProfile>());
+
+// Repositories: the unit of work and every repository work on the request's one context.
+builder.Services.AddScoped<UnitOfWork>();
+builder.Services.AddScoped<IUnitOfWork>(services => services.GetRequiredService<UnitOfWork>());
+builder.Services.AddScoped(typeof(IRepository<>), typeof(RepositoryBase<>));
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ScheduledMailRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().UserRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ArticleRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().DocumentRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ContributorRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().CommentRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().FollowerRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().SupporterRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ThemeRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().NotificationRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().AnnotationRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().AnnotationItemRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().SignalementRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().LikeCommentaireRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().LikeAnnotationItemRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().VoteRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ResourceRepository);
+builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().PasswordResetTokenRepository);
+
+// Services.
+builder.Services.AddScoped<AccountUtil>();
+builder.Services.AddScoped<IArticleService, ArticleService>();
+builder.Services.AddScoped<IAnnotationService, AnnotationService>();
+builder.Services.AddScoped<ICommonService, CommonService>();
+builder.Services.AddScoped<INotificationService, NotificationService>();
+builder.Services.AddScoped<IMailingService, MailingService>();
+builder.Services.AddScoped<IMailFactoryService, MailFactoryService>();
+builder.Services.AddScoped<IRalriliaSMPService, com.Brimedor.Services.Impls.RalriliaSMPService>();
+builder.Services.AddScoped<IUserService, UserService>();
+builder.Services.AddScoped<IFilesService, FilesService>();
+builder.Services.AddScoped<IVotingSessionService, VotingSessionService>();
+builder.Services.AddHostedService<ScheduleService>();
+
+// Outside services, reached through the settings.
+_Constant.Configuration = configuration;
+StripeConfiguration.StripeClient = new StripeClient(configuration["Stripe:ApiKey"], apiBase: configuration["Stripe:BaseUrl"]);
+FFmpegConfigurator.Configure();
+
+var app = builder.Build();
+
+WorkContext.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());
+
+// The uploaded parts are kept under the web root.
+if (string.IsNullOrEmpty(app.Environment.WebRootPath))
+{
+    app.Environment.WebRootPath = Path.Combine(app.Environment.ContentRootPath, "wwwroot");
+}
+Directory.CreateDirectory(app.Environment.WebRootPath);
+
+using (var scope = app.Services.CreateScope())
+{
+    scope.ServiceProvider.GetRequiredService<BrimedorContext>().Database.Migrate();
+}
+
+app.UseApiResponseAndExceptionWrapper<WrapperResponse>();
+app.UseMiddleware<TokenMiddleware>();
+app.MapControllers();
+app.MapHub<SocketHub>("/socket");
+
+app.Run();
+
+/// <summary>
+/// The entry point's class, public for WebApplicationFactory.
+/// </summary>
+public partial class Program { }

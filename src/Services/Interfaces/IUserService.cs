@@ -1,0 +1,31 @@
+using Com.Brimedor.Domains.Dtos;
+using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Models;
+using Com.Brimedor.Models.Response;
+
+namespace Com.Brimedor.Services.Interfaces;
+
+/// <summary>
+/// Accounts: sign-up, log-in, passwords, one-time codes and user administration.
+/// </summary>
+public interface IUserService
+{
+    Task<UserDto> GetUserById(string address);
+    Task<UserDto> GetUserByAddress(UserIdentity usr, string address);
+    Task<UserConnected> GetOrCreateUserByAddress(EncryptedData request);
+    Task<bool> Whitelist(WhitelistRequest request);
+    Task<PaginationResult<UserDto>> GetAll(ListUserRequest request);
+    Task<bool> DeleteUser(string userId);
+    Task<bool> UpdateUser(UserIdentity user, string address, UpdateUserRequest request);
+    Task<UserConnected> LoginByMailAndPassword(LoginRequest request);
+    Task<UserConnected> CreateUserByMail(string mail);
+    Task<UserConnected> SetPassword(SetPasswordRequest request);
+    Task<bool> GetOtpByMailAsync(MpcOtpRequest request);
+    Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request);
+    Task<bool> UpdateUserStep(string id, int step);
+    Task<bool> ToggleVoting(string id);
+    Task<bool> RequestForResetPassword(string mail);
+    Task<bool> ResetPassword(SetPasswordRequest request);
+    Task<int> CountUsers(CountRequest request);
+    Task<bool> DeleteMyAccount(UserIdentity user);
+}
