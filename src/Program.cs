@@ -67,13 +67,13 @@ builder.Services.AddScoped<IFilesService, FilesService>();
 builder.Services.AddScoped<IVotingSessionService, VotingSessionService>();
 builder.Services.AddHostedService<ScheduleService>();
 
-// Outside services, reached through the settings.
-_Constant.Configuration = configuration;
-StripeConfiguration.StripeClient = new StripeClient(configuration["Stripe:ApiKey"], apiBase: configuration["Stripe:BaseUrl"]);
-FFmpegConfigurator.Configure();
-
 var app = builder.Build();
 
+// Outside services, reached through the settings (read once the host is built, so that the
+// settings given by a test host count too).
+_Constant.Configuration = app.Configuration;
+StripeConfiguration.StripeClient = new StripeClient(app.Configuration["Stripe:ApiKey"], apiBase: app.Configuration["Stripe:BaseUrl"]);
+FFmpegConfigurator.Configure();
 WorkContext.Configure(app.Services.GetRequiredService<IHttpContextAccessor>());
 
 // The uploaded parts are kept under the web root.

@@ -54,6 +54,7 @@ namespace Com.Brimedor.Controllers
           {
                try
                {
+                    request.mail = UserIdentity.Mail;
                     return Ok(await _userService.SetPassword(request));
                }
                catch (Exception e)

@@ -58,10 +58,11 @@ namespace Com.Brimedor.Repositories
         }
 
         /// <summary>
-        /// Welcome mail to a new user.
+        /// Welcome mail to a new user (none for a user without mail).
         /// </summary>
         public Task<ScheduledMail> CreateCongratMail(User user)
         {
+            if (string.IsNullOrEmpty(user.Mail)) return Task.FromResult<ScheduledMail>(null);
             return AddAsync(NewMail(user.Mail, user.Id, "Bienvenue sur Brimedor",
                 $"<p>Bonjour {Html(user.UserName ?? user.Mail)},</p>" +
                 $"<p>Votre compte Brimedor a été créé avec l'adresse {Html(user.Mail)}.</p>" +

@@ -61,6 +61,7 @@ namespace Com.Brimedor.Repositories
             try
             {
                 // Returns null when no user has this WalletID. The returned user is untracked.
+                if (address is null) return null;
                 return await _entities.AsNoTracking().FirstOrDefaultAsync(e => e.WalletID == address);
             }
             catch (System.Exception ex)
@@ -84,6 +85,7 @@ namespace Com.Brimedor.Repositories
          */
         public async Task<User> GetByMailOrDefault(string mail)
         {
+            if (mail is null) return null;
             return await WithProfile().FirstOrDefaultAsync(u => u.Mail == mail);
         }
 

@@ -57,6 +57,7 @@ namespace Com.Brimedor.Domains.Dtos
         public string VideoUrl { get; set; }
         public string AudioUrl { get; set; }
         public List<CommentDto> Comments { get; set; }
+        public List<string> Tags { get; init; }
         /// <summary>
         /// Sum of the supporters' amounts.
         /// </summary>

@@ -59,6 +59,7 @@ namespace Com.Brimedor.Domains.Dtos
         [JsonIgnore]
         [Newtonsoft.Json.JsonIgnore]
         public List<Follower> Followers { get; set; }
+        public List<string> Tags { get; init; }
         public bool IsFollowed { get; set; }
         /// <summary>
         /// Source of the document referenced "emailHeader".

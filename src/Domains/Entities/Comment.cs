@@ -48,7 +48,7 @@ namespace Com.Brimedor.Domains.Entities
         /// <summary>
         /// The CommentDocuments
         /// </summary>
-        public ICollection<Document> CommentDocuments { get; set; }
+        public ICollection<Document> CommentDocuments { get; set; } = new List<Document>();
         /// <summary>
         /// The Signalements
         /// </summary>

@@ -65,7 +65,7 @@ namespace Com.Brimedor.Domains.Entities
         /// <summary>
         /// The ContributorDocuments
         /// </summary>
-        public ICollection<Document> ContributorDocuments { get; set; }
+        public ICollection<Document> ContributorDocuments { get; set; } = new List<Document>();
 
         /// <summary>
         /// The serie

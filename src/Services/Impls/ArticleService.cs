@@ -248,7 +248,7 @@ namespace Com.Brimedor.Services.Impls
                             to = emailCreator!,
                             expediteur = CommonConstants.EmailExpediteur,
                             Subject = $"PASS - Nouvelle demande de contribution au {user.Profil.TerminologyPremium} {id} que vous avez publié",
-                            Content = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
+                            Content = $"{_userRepository.GetAll(x => x.Mail == user.Mail).Select(x => x.Informations!.FirstName + " " + x.Informations.LastName).FirstOrDefault()}" +
                             $" demande à contribuer au {user.Profil.TerminologyPremium} {id}<br>",
                         };
 
@@ -279,7 +279,7 @@ namespace Com.Brimedor.Services.Impls
         {
             await Infrastructure.Helpers.FileManager.Upload(request.File, _hostingEnvironment.WebRootPath,
                 Path.GetFileName($"{request.FileInstanceDocument!.Key}_{request.Part}"));
-            foreach (string idUser in request.FollowerIds!)
+            foreach (string idUser in request.FollowerIds ?? new())
             {
                 #region send notification to all users
                 string mailBodyToAdminOrPorteur = $"Tous les fichers {request.DocumentReferences} du \'{user.Profil.TerminologyPremium}\' {id} partagé par votre Abonnée a été publié.<br>";
@@ -447,7 +447,7 @@ namespace Com.Brimedor.Services.Impls
         public async Task<IEnumerable<CommentDto>> GetAllComment(UserIdentity? userIdentity, long id)
         {
             var comments = await _commentRepository.GetAllAsync(
-                x => x.ArticleId == id,
+                x => x.ArticleId == id && x.ParentId == null,
                 query => query.Include(x => x.CommentDocuments!)
                 .Include(x => x.Replies!).ThenInclude(x => x.CommentDocuments)
                 .Include(x => x.Replies!).ThenInclude(x => x.User!)
@@ -794,7 +794,7 @@ namespace Com.Brimedor.Services.Impls
                 expediteur = CommonConstants.EmailExpediteur,
                 Subject = $@"{CommonConstants.EmailExpediteur}-Nouvelle demande
                             de contribution au '{user.Profil.TerminologyPremium}' {articleId} que vous avez publié",
-                Content = $"{_userRepository.Get(x => x.Mail == user.Mail).Informations!.FirstName + ' ' + _userRepository.Get(x => x.Mail == user.Mail).Informations!.LastName}" +
+                Content = $"{_userRepository.GetAll(x => x.Mail == user.Mail).Select(x => x.Informations!.FirstName + " " + x.Informations.LastName).FirstOrDefault()}" +
                 $" demande à contribuer au {user.Profil.TerminologyPremium} {articleId}<br>",
             };
             var fileBinaryDto = await ArticleHasNoFile(articleId);
@@ -932,10 +932,6 @@ namespace Com.Brimedor.Services.Impls
                         foreach (var follower in followers)
                         {
                             var mailBody = $"La publication àu-près du {user.Profil.TerminologyPremium} {article.Title} de {article.Category} décrit comme suit a été mis à jours.<br>";
-                            foreach (Document document in article.ArticleDocuments!)
-                            {
-                                document.Source = await FilesHelper.ConvertHttpToByte(document.Source);
-                            }
 
                             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(MailService.GetMail(follower.User!.Mail!, CommonConstants.EmailExpediteur,
                                 $"PASS-Accord de réalisation du {user.Profil.TerminologyPremium} par l\'équipe {CommonConstants.EmailExpediteur}",
@@ -1270,6 +1266,7 @@ namespace Com.Brimedor.Services.Impls
 
                             if (comment != null)
                                 _commentRepository.Remove(comment);
+                            signalement.CommentId = null;
 
                             MailContentDto mailContent = new()
                             {
@@ -1294,6 +1291,7 @@ namespace Com.Brimedor.Services.Impls
 
                             if (annotation != null)
                                 _annotationRepository.Remove(annotation);
+                            signalement.AnnotationId = null;
 
                             MailContentDto mailContent = new()
                             {
@@ -1471,7 +1469,7 @@ namespace Com.Brimedor.Services.Impls
         public async Task UpdateProjectStatusAfter7Days()
         {
             var articles = await _articleRepository.GetAllAsync(
-                x => x.Status == Status.Activer && x.CreatedAt < DateTime.Now.AddDays(-7), null, false, 0);
+                x => x.Status == Status.Activer && !x.IsReadyForVoting && x.CreatedAt < DateTime.Now.AddDays(-7), null, false, 0);
 
             if (articles is null) return;
 
@@ -1509,7 +1507,7 @@ namespace Com.Brimedor.Services.Impls
 
         public async Task<bool> DeleteSignal(UserIdentity user, long idSignal)
         {
-            var signal = await _signalementRepository.GetByIncludes(x => x.Id == idSignal, query => query.Include(x => x.Article!).ThenInclude(x => x.Owner!))
+            var signal = await _signalementRepository.GetByIncludes(x => x.Id == idSignal, query => query.Include(x => x.Article!).ThenInclude(x => x.Owner!).ThenInclude(x => x.Profil!))
                 ?? throw new ApplicationEx("Elément introuvable.");
 
             if (signal.State == EtatSignalement.Approuver)

@@ -20,7 +20,10 @@ namespace Com.Brimedor.Services.Impls
             foreach (var mail in mails)
             {
                 mail.NumberOfAttempts++;
-                if (await SendMail(mail))
+                bool sent;
+                try { sent = await SendMail(mail); }
+                catch (ParseException) { sent = false; } // a malformed receiver address fails this mail only
+                if (sent)
                 {
                     mail.Sent = true;
                     mail.Status = MailStatus.Sent;

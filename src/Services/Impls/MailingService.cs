@@ -30,6 +30,7 @@ namespace Com.Brimedor.Services.Impls
                     Sent = false,
                     SubmitterId = request?.SubmitterId,
                     Subject = request.Subject,
+                    EmailReceivers = request.EmailReceivers,
                     Templatename = request.Templatename,
                     SendingDate = request.SendingDate,
                     ReprogrammingCronp = request.ReprogrammingCronp                    

@@ -27,12 +27,13 @@ public class UserService : IUserService
     public async Task<UserConnected> GetOrCreateUserByAddress(EncryptedData request)
     {
         var oauthRequest = DefaultApp.InternalApi.AccountUtil.DecipherAndDeserialize<OAuthRequest>(request.EncodedData);
-        var entity = await WorkContext.UnitOfWork.UserRepository.GetByMailOrDefault(oauthRequest.Email);
+        var entity = await WorkContext.UnitOfWork.UserRepository.GetByMailOrDefault(oauthRequest.Email)
+            ?? await WorkContext.UnitOfWork.UserRepository.GetUserByAddress(oauthRequest.Address);
         ScheduledMail scheduledMail = null;
         if (entity == null)
         {
             entity = await WorkContext.UnitOfWork.UserRepository
-                .CreateUserByMail(oauthRequest.Email, oauthRequest.ReferralCode, null, oauthRequest.LoginStep == 2);
+                .CreateUserByMail(oauthRequest.Email, oauthRequest.ReferralCode, oauthRequest.Address, oauthRequest.LoginStep == 2);
             scheduledMail = await WorkContext.UnitOfWork.EmailRepository.CreateCongratMail(entity);
         }
 

@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Newtonsoft.Json.Linq;
 using Npgsql;
+using Xunit;
 
 namespace Com.Brimedor.Tests.Support;
 
@@ -26,8 +27,10 @@ public class AppFixture : WebApplicationFactory<Program>, IAsyncLifetime
     protected override void ConfigureWebHost(IWebHostBuilder builder)
     {
         builder.UseSetting("ConnectionStrings:Brimedor", ConnectionString);
-        foreach (var key in new[] { "Cloudinary:BaseUrl", "Stripe:BaseUrl", "Mpc:BaseUrl", "RalriliaSMP:BaseUrl" })
+        foreach (var key in new[] { "Cloudinary:BaseUrl", "Stripe:BaseUrl", "Mpc:BaseUrl" })
             builder.UseSetting(key, StandInUrl);
+        builder.UseSetting("RalriliaSMP:BaseUrl", StandInUrl + "/ralriliasmp");
+        builder.UseSetting("appSettings:TargetCloudinaryUpload", StandInUrl + "/brimedor/raw/upload/");
         builder.UseSetting("Smtp:Host", "127.0.0.1");
         builder.UseSetting("Smtp:Port", SmtpPort.ToString());
     }
@@ -80,7 +83,7 @@ public class AppFixture : WebApplicationFactory<Program>, IAsyncLifetime
         var client = CreateClient();
         var json = await Body(await client.PostAsJsonAsync("/Users/create-by-mail", new { mail }));
         var token = (string)json.SelectToken("$..token") ?? (string)json.SelectToken("$..Token");
-        var userId = (string)(json.SelectToken("$..user.id") ?? json.SelectToken("$..User.Id"));
+        var userId = (string)json.SelectToken("$..user.userId");
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
         return (client, userId, mail);
     }

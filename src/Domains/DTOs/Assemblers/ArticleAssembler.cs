@@ -46,6 +46,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 CreatedAt = u.CreatedAt,
                 UpdatedAt = u.UpdatedAt,
                 Comments = u.Comments?.ToCommentDto().ToList(),
+                Tags = u.Tags?.Select(t => t.Tag?.Name).ToList(),
                 CommentCount = u.Comments?.WhereIf(onlyActive, x => x.ParentId == null).WhereIf(onlyActive, x => x.IsDeleted == false).Count() ?? 0,
                 VoteApprovedCount = u.Votes?.Where(x => x.Status == true).Sum(x => x.NbApprovedVote) ?? 0,
                 VoteCount = u.Votes?.Where(x => x.Status == true).Sum(x => x.NbVote) ?? 0
@@ -74,6 +75,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 CreatedAt = u.CreatedAt,
                 UpdatedAt = u.UpdatedAt,
                 Followers = u.Followers?.ToList(),
+                Tags = u.Tags?.Select(t => t.Tag?.Name).ToList(),
                 Formats = u.Formats?.Select(f => f.ToString()).ToList(),
                 OtherFormat = u.OtherFormat,
                 Resources = u.Resources,
@@ -156,6 +158,13 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             => u is null ? null : new()
             {
                 Id = u.Id,
+                Fullname = u.Fullname,
+                Email = u.Email,
+                Resource = u.Resource,
+                Links = u.Links?.ToList(),
+                User = u.User?.ToUserLightDto(),
+                Status = u.Status.ToString(),
+                ContributorDocuments = u.ContributorDocuments?.ToDocumentDto().ToList(),
                 UserId = u.User?.Id,
                 Serie = u.Serie,
                 Surname = u.Surname,
@@ -170,6 +179,11 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             => u is null ? null : new()
             {
                 Id = u.Id,
+                Fullname = u.Fullname,
+                Email = u.Email,
+                Status = u.Status.ToString(),
+                Resource = u.Resource,
+                ContributorDocuments = u.ContributorDocuments?.ToDocumentDto().ToList(),
                 Serie = u.Serie,
                 Surname = u.Surname,
                 Picture = u.User?.Picture,
@@ -195,14 +209,21 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 TotalCount = j.TotalCount
             };
         /// <summary>
-        /// Copies the four upload fields one for one; a null request gives null.
+        /// Copies the upload fields; each form file becomes its base64 content with its name as reference
+        /// and its extension. A null request gives null.
         /// </summary>
         public static UploadFilesRequest? ToUploadFilesRequest(this UploadArticleFilesRequest u) => u is null ? null : new()
         {
               Description = u.Description,
               FilesToDelete = u.FilesToDelete,
-              Files = u.Files?.Select(f => new FormFileRequest { File = f }).ToList(),
-              Title = u.Title
+              Files = u.Files?.Select(f =>
+              {
+                  using var content = new System.IO.MemoryStream();
+                  f.CopyTo(content);
+                  return new FormFileRequest { File = f, Source = System.Convert.ToBase64String(content.ToArray()), Reference = f.FileName, Extension = System.IO.Path.GetExtension(f.FileName).TrimStart('.') };
+              }).ToList(),
+              Title = u.Title,
+              UploadType = u.UploadType
         };
     }
 }

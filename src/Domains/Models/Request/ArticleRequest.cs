@@ -74,6 +74,9 @@ public class UploadArticleFilesRequest
     public List<string> FilesToDelete { get; set; }
 
     public FileInstanceDocument FileInstanceDocument { get; set; }
+
+    /// <summary>What the upload is for (a project or a contribution), which decides the mails sent.</summary>
+    public UploadType UploadType { get; set; }
 }
 
 /// <summary>
@@ -224,7 +227,7 @@ public class ArticleRequest
     public DateTime? StartDate { get; set; }
 
     /// <summary>Tag names; unknown names create new tags.</summary>
-    public List<string> Tags { get; set; }
+    public List<string> Tags { get; set; } = new();
 }
 
 /// <summary>
