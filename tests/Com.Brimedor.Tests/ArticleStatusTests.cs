@@ -1,6 +1,5 @@
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Tests.Support;
-using Xunit;
 using static Com.Brimedor.Tests.Support.AppFixture;
 
 namespace Com.Brimedor.Tests;

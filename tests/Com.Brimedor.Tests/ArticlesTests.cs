@@ -4,7 +4,6 @@ using Com.Brimedor.Tests.Support;
 using Microsoft.AspNetCore.Http.Connections;
 using Microsoft.AspNetCore.SignalR.Client;
 using Newtonsoft.Json.Linq;
-using Xunit;
 using static Com.Brimedor.Tests.Support.AppFixture;
 
 namespace Com.Brimedor.Tests;

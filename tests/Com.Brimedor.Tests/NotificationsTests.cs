@@ -1,5 +1,4 @@
 using Com.Brimedor.Tests.Support;
-using Xunit;
 using static Com.Brimedor.Tests.Support.AppFixture;
 
 namespace Com.Brimedor.Tests;

@@ -1249,7 +1249,7 @@ namespace Com.Brimedor.Services.Impls
         #region RECLAMATION
         public async Task<bool> ApproveOrRejectSignalement(UserIdentity user, long idSignalement, bool approve = true)
         {
-            var signalement = await _signalementRepository.GetAsync(idSignalement, false)
+            var signalement = await _signalementRepository.GetAsync(idSignalement)
                 ?? throw new ApplicationEx("Cet objet signalé est introuvable");
             signalement.State = approve ? EtatSignalement.Approuver : EtatSignalement.Rejeter;
             signalement.Contenu = await GetSignalementContent(signalement);
@@ -1385,7 +1385,7 @@ namespace Com.Brimedor.Services.Impls
                     CreatedBy = user.Id,
                     CommentId = comId,
                     AddMyLike = like,
-                    AddMyDisLike = false,
+                    AddMyDisLike = !like,
                 });
             }
             else
