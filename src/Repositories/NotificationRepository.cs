@@ -26,7 +26,7 @@ namespace Com.Brimedor.Repositories
 
             var list = await query.Skip(request.Skip).Take(request.Take).ToListAsync();
             var count = query.Count();
-            return new PaginationResult<Notification>(list, count, request.PerPage) { PageIndex = Math.Max(request.Page, 1) };
+            return new PaginationResult<Notification>(list, count, request.PerPage) { CurrentPage = Math.Max(request.Page, 1) };
         }
 
 

@@ -31,19 +31,19 @@ namespace Com.Brimedor.Repositories
             try
             {
                 IQueryable<User> users = _entities.AsNoTracking();
-                if (!string.IsNullOrEmpty(request.Name))
+                if (!string.IsNullOrEmpty(request.Search))
                 {
                     // Matches either the name or the first name with a SQL LIKE. Case sensitivity
                     // depends on the column collation, and a null or empty Name applies no filter.
-                    users = users.Where(w => w.LastName.Contains(request.Name) || w.FirstName.Contains(request.Name));
+                    users = users.Where(w => w.LastName.Contains(request.Search) || w.FirstName.Contains(request.Search));
                 }
                 var result = new PaginationResult<User>();
                 // The page metadata is filled in before ApplyPagination runs, which receives the
                 // result object as well as the request.
                 result.Pagination.CurrentPage = request.Page;
-                result.Pagination.PageSize = request.Limit;
+                result.Pagination.PageSize = request.PageSize;
                 result.Pagination.Sorters = request.sorters;
-                result.Data = await users.ApplyPagination(request, result).ToListAsync();
+                result.Rows = await users.ApplyPagination(request, result).ToListAsync();
                 return result;
 
             }

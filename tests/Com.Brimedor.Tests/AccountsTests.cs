@@ -50,7 +50,7 @@ public class AccountsTests(AppFixture app)
         var mail = NewMail();
         var (status, data, _) = await Send(await Client().PostAsJsonAsync("/Users/create-by-mail", new { mail }));
         Assert.Equal(200, status);
-        return (Client((string)data["token"]), (string)data["user"]["userId"], mail);
+        return (Client((string)data["accessToken"]), (string)data["user"]["userId"], mail);
     }
 
     [Fact]
@@ -67,7 +67,7 @@ public class AccountsTests(AppFixture app)
         var login = await Send(await Client().PostAsJsonAsync("/Users/login", new { email = mail, password = "S3cret!" }));
         Assert.Equal(200, login.Status);
         Assert.Equal(id, (string)login.Data["user"]["userId"]);
-        var me = await Send(await Client((string)login.Data["token"]).GetAsync($"/Users/{id}"));
+        var me = await Send(await Client((string)login.Data["accessToken"]).GetAsync($"/Users/{id}"));
         Assert.Equal(200, me.Status);
         Assert.Equal(mail, (string)me.Data["email"]);
     }
@@ -110,7 +110,7 @@ public class AccountsTests(AppFixture app)
         Assert.Equal(2, await UserColumn("\"LoginStep\"", id));
         Assert.Equal("REF-7", await UserColumn("\"ReferralCode\"", id));
         Assert.Equal(payload.address, await UserColumn("\"WalletID\"", id));
-        Assert.Equal(HttpStatusCode.OK, (await Client((string)first.Data["token"]).GetAsync($"/Users/{id}")).StatusCode);
+        Assert.Equal(HttpStatusCode.OK, (await Client((string)first.Data["accessToken"]).GetAsync($"/Users/{id}")).StatusCode);
 
         var second = await Send(await Client().PostAsJsonAsync("/Users/oauth", Encrypt(payload)));
         Assert.Equal(id, (string)second.Data["user"]["userId"]);
@@ -219,8 +219,8 @@ public class AccountsTests(AppFixture app)
         var total = (long)(await Query("SELECT count(*) FROM brimedor.\"Users\"")).Single();
 
         var page = await Send(await client.GetAsync("/Users?page=1&pageSize=2"));
-        Assert.Equal(2, page.Data["payload"].Count());
-        Assert.Equal(total, (long)page.Data["count"]);
+        Assert.Equal(2, page.Data["rows"].Count());
+        Assert.Equal(total, (long)page.Data["totalRowCount"]);
         Assert.Equal(total, (long)(await Send(await client.GetAsync("/Users/count"))).Data);
         Assert.Equal(mail, (string)(await Send(await client.GetAsync($"/Users/{id}"))).Data["email"]);
         await Query("UPDATE brimedor.\"Users\" SET \"WalletID\" = @w WHERE \"Id\" = @id RETURNING 1", ("w", "0xW" + id), ("id", otherId));
@@ -265,8 +265,8 @@ public class AccountsTests(AppFixture app)
         foreach (var (n, user) in new[] { ("A", otherId), ("B", id), ("C", (await SignUp()).Id) })
             await Query("UPDATE brimedor.\"Users\" SET \"LastName\" = @n WHERE \"Id\" = @id RETURNING 1", ("n", $"Zed{tag}{n}"), ("id", user));
         var found = await Send(await client.GetAsync($"/Users?search={tag}&sorters=-LastName&page=2&pageSize=2"));
-        Assert.Equal(3, (int)found.Data["count"]);
-        Assert.Equal(otherId, (string)found.Data["payload"].Single()["userId"]);
+        Assert.Equal(3, (int)found.Data["totalRowCount"]);
+        Assert.Equal(otherId, (string)found.Data["rows"].Single()["userId"]);
 
         Assert.Equal(400, (await Send(await client.GetAsync($"/Users/{Guid.NewGuid()}"))).Status);
         Assert.Equal(400, (await Send(await client.DeleteAsync($"/Users/{Guid.NewGuid()}"))).Status);

@@ -143,7 +143,7 @@ public class ArticlesTests(AppFixture app)
         Assert.StartsWith(StandInUrl, (string)data["documents"]!.Single()["source"]);
         var comment = data["comments"]!.Single();
         Assert.Equal("nice", (string)comment["content"]);
-        Assert.StartsWith(StandInUrl, (string)comment["documents"]!.Single()["source"]);
+        Assert.StartsWith(StandInUrl, (string)comment["sources"]!.Single()["source"]);
         Assert.Equal(42, (double)data["amountSupported"]);
         Assert.True((bool)data["isFollowed"]);
         Assert.True((bool)data["isContributed"]);
@@ -171,19 +171,19 @@ public class ArticlesTests(AppFixture app)
         var anonymous = app.CreateClient();
 
         var found = (await ArticleSteps.Send(anonymous, HttpMethod.Get, $"/Articles?search={word}&status=On"))["data"]!;
-        Assert.Equal(ids, found["items"]!.Select(i => (long)i["id"]).Order());
+        Assert.Equal(ids, found["rows"]!.Select(i => (long)i["id"]).Order());
         Assert.Equal(2, (int)found["totalRowCount"]);
         var none = (await ArticleSteps.Send(anonymous, HttpMethod.Get, $"/Articles?search={word}&status=Activer"))["data"]!;
-        Assert.Empty(none["items"]!);
+        Assert.Empty(none["rows"]!);
 
         var page = (await ArticleSteps.Send(anonymous, HttpMethod.Get, $"/Articles?search={word}&isDescOrder=true&pageSize=1&page=2"))["data"]!;
-        Assert.Equal(ids[0], (long)page["items"]!.Single()["id"]);
+        Assert.Equal(ids[0], (long)page["rows"]!.Single()["id"]);
         Assert.Equal(2, (int)page["totalRowCount"]);
 
         // No filter: every article.
         var all = (await ArticleSteps.Send(anonymous, HttpMethod.Get, "/Articles"))["data"]!;
         Assert.Equal(await ArticleSteps.Count("""SELECT count(*) FROM brimedor."Articles" """), (int)all["totalRowCount"]);
-        Assert.Equal((int)all["totalRowCount"], all["items"]!.Count());
+        Assert.Equal((int)all["totalRowCount"], all["rows"]!.Count());
     }
 
     [Fact]
@@ -205,7 +205,7 @@ public class ArticlesTests(AppFixture app)
         await Query("""INSERT INTO brimedor."Supporters" ("ArticleId", "Amount", "PaymentStatus", "PaymentMethode", "CreatedAt") VALUES (@a, 7, 0, 0, now())""", ("a", id));
         await ArticleSteps.Send(client, HttpMethod.Post, $"/Articles/{id}/toggle-follow");
 
-        var item = (await ArticleSteps.Send(client, HttpMethod.Get, $"/Articles?ownerId={userId}&themeId={theme}&resources=r2&resources=x"))["data"]!["items"]!.Single();
+        var item = (await ArticleSteps.Send(client, HttpMethod.Get, $"/Articles?ownerId={userId}&themeId={theme}&resources=r2&resources=x"))["data"]!["rows"]!.Single();
 
         Assert.Equal(id, (long)item["id"]);
         Assert.Equal(new[] { "l" }, item["tags"]!.Select(t => (string)t));

@@ -108,7 +108,7 @@ public class InteractionsTests(AppFixture app)
         Assert.Equal(annotationId, (long)(await Steps.Data(await owner.GetAsync($"/Articles/{id}/annotation?slug={slug}")))["id"]);
         Assert.Equal(annotationId, (long)(await Steps.Data(await owner.GetAsync($"/Articles/{id}/annotation?text={Uri.EscapeDataString("Le passage annoté")}")))["id"]);
         var list = await Steps.Data(await owner.GetAsync($"/Articles/{id}/annotation/all?page=1&pageSize=10"));
-        Assert.Equal(annotationId, (long)list["items"]!.Single()["id"]);
+        Assert.Equal(annotationId, (long)list["rows"]!.Single()["id"]);
 
         await Steps.Data(await owner.PutAsJsonAsync($"/Articles/{id}/annotation/{items[0]}", new { content = "contenu revu" }));
         await Steps.Data(await owner.PutAsJsonAsync($"/Articles/{id}/annotation/{items[0]}/update-status", new { status = "activer" }));
@@ -151,8 +151,8 @@ public class InteractionsTests(AppFixture app)
         var id = await Steps.Article(owner);
         await Steps.Data(await owner.PostAsJsonAsync($"/Articles/{id}/annotation", Card("a")));
 
-        Assert.Single((await Steps.Data(await app.CreateClient().GetAsync($"/Articles/{id}/annotation/all")))["items"]!);
-        Assert.Empty((await Steps.Data(await stranger.GetAsync($"/Articles/{id}/annotation/all")))["items"]!);
+        Assert.Single((await Steps.Data(await app.CreateClient().GetAsync($"/Articles/{id}/annotation/all")))["rows"]!);
+        Assert.Empty((await Steps.Data(await stranger.GetAsync($"/Articles/{id}/annotation/all")))["rows"]!);
     }
 
     private static Task<HttpResponseMessage> Report(HttpClient client, long articleId, string what, long itemId, string motif = "Contenu déplacé")

@@ -19,8 +19,8 @@ public class NotificationsTests(AppFixture app)
 
         Assert.Equal(4, mine.Count);
         Assert.Equal(4, (int)first["totalRowCount"]);
-        Assert.Equal(3, first["items"]!.Count());
-        Assert.Equal(mine.Cast<long>(), first["items"]!.Concat(second["items"]!).Select(n => (long)n["id"]));
+        Assert.Equal(3, first["rows"]!.Count());
+        Assert.Equal(mine.Cast<long>(), first["rows"]!.Concat(second["rows"]!).Select(n => (long)n["id"]));
 
         var id = (long)mine[0];
         var read = await ArticleSteps.Send(client, HttpMethod.Post, $"/Notifications/{id}/toggle-read");

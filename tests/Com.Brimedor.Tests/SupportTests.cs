@@ -80,14 +80,14 @@ public class SupportTests(AppFixture app)
         Assert.Equal(source, (string)one["contributorDocuments"]!.Single()["source"]);
 
         var page = await Steps.Data(await owner.GetAsync($"/contribution?articleId={id}&status=On&page=1&pageSize=1"));
-        Assert.Equal((1, 2), (page["items"]!.Count(), (int)page["totalCount"]));
+        Assert.Equal((1, 2), (page["rows"]!.Count(), (int)page["totalRowCount"]));
 
         Assert.True((bool)await Steps.Data(await owner.PutAsJsonAsync($"/contribution/{contributionId}/update-status", new { status = "Activer" })));
         Assert.Equal(1, await Steps.Count("select \"Status\" from brimedor.\"Contributors\" where \"Id\" = @c", ("c", contributionId)));
         Assert.Equal(1, await Steps.Count("select count(*) from brimedor.\"ScheduledMails\" where \"EmailReceivers\" = @m and \"Subject\" like 'Approbation%'", ("m", contributorMail)));
         Assert.Equal(1, await Steps.Count("select count(*) from brimedor.\"Notifications\" where \"UserId\" = @u and \"Type\" = 4", ("u", contributorId)));
         var approved = await Steps.Data(await owner.GetAsync($"/contribution?articleId={id}&status=Activer"));
-        Assert.Equal(contributionId, (long)approved["items"]!.Single()["id"]);
+        Assert.Equal(contributionId, (long)approved["rows"]!.Single()["id"]);
     }
 
     [Fact]

@@ -19,7 +19,7 @@ namespace Com.Brimedor.Common.Utilities
             }
             var items = await query.ToListAsync();
 
-            return new PaginationResult<T>(items, totalCount, size) { PageIndex = page };
+            return new PaginationResult<T>(items, totalCount, size) { CurrentPage = page };
         }
     }
 }

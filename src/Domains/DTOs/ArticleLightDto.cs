@@ -52,7 +52,6 @@ namespace Com.Brimedor.Domains.Dtos
         /// <summary>
         /// The owner: Owner under another name.
         /// </summary>
-        public UserLightDto User => Owner;
         /// <summary>
         /// The article's follower entries, read to set IsFollowed; not sent to clients.
         /// </summary>

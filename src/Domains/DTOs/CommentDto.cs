@@ -28,7 +28,6 @@ namespace Com.Brimedor.Domains.Dtos
         /// <summary>
         /// The comment's documents: Sources under another name.
         /// </summary>
-        public List<DocumentDto> Documents { get => Sources; set => Sources = value; }
         public DateTime CreationDate { get; set; }
         public DateTime? LastModificationDate { get; set; }
     }

@@ -12,7 +12,6 @@ namespace Com.Brimedor.Domains.Dtos
         /// <summary>
         /// The connexion token: AccessToken under another name.
         /// </summary>
-        public string? Token { get => AccessToken; set => AccessToken = value; }
         /// <summary>
         /// Whether the user is new or known (BrimedorString.NEW_USER / OLD_USER).
         /// </summary>

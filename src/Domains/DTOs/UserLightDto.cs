@@ -20,7 +20,6 @@ namespace Com.Brimedor.Domains.Dtos
         /// <summary>
         /// The picture: Avatar under another name.
         /// </summary>
-        public string? Photo { get => Avatar; set => Avatar = value; }
 
     }
 }

@@ -24,15 +24,6 @@ namespace Com.Brimedor.Models.Response
         /// </summary>
         public PaginationInfo Pagination { get; set; } = new();
 
-        // Other names the callers use for the data above.
-        public IEnumerable<T> Items { get => Rows; set => Rows = value; }
-        public IEnumerable<T> Data { get => Rows; set => Rows = value; }
-        public IEnumerable<T> Payload { get => Rows; set => Rows = value; }
-        public int PageIndex { get => CurrentPage; set => CurrentPage = value; }
-        public int TotalCount { get => TotalRowCount; set => TotalRowCount = value; }
-        public int Count { get => TotalRowCount; set => TotalRowCount = value; }
-        public int Take { get => PageSize; set => PageSize = value; }
-
         /// <summary>
         /// Pages are numbered from 1; a CurrentPage of 0 is read as the first page.
         /// </summary>

@@ -392,7 +392,7 @@ namespace Com.Brimedor.Services.Impls
             {
                 foreach(var element in dto.Comments)
                 {
-                    element.Documents = (await _documentRepository.GetAllAsync(x => x.Comments.Any(c => c.Id == element.Id), null, false, 1)).ToDocumentDto().ToList();
+                    element.Sources = (await _documentRepository.GetAllAsync(x => x.Comments.Any(c => c.Id == element.Id), null, false, 1)).ToDocumentDto().ToList();
                 }
             }
 
@@ -432,17 +432,17 @@ namespace Com.Brimedor.Services.Impls
                 request.PerPage
             );
 
-            var items = _mapper.Map<IEnumerable<ArticleLightDto>>(result.Items);
+            var items = _mapper.Map<IEnumerable<ArticleLightDto>>(result.Rows);
             foreach (var element in items)
             {
-                element.User!.Photo = await FilesHelper.ConvertHttpToByte(element.User!.Photo ?? "");
+                element.Owner!.Avatar = await FilesHelper.ConvertHttpToByte(element.Owner!.Avatar ?? "");
                 element.IsFollowed = user != null && element.Followers!.Any(x => x.CreatedBy == user.Id);
                 element.Documents = (await _documentRepository.GetAllAsync(x => x.IdArticle == element.Id && !x.Comments.Any(), null, false, 2)).ToDocumentDto().ToList();
                 element.ImageHeader = element!.Documents!.FirstOrDefault(x => x.ChampsReference == "emailHeader")?.Source ?? null;
                 element.AmountSupported = (double)(await _supporterRepository.GetAll(x => x.ArticleId == element.Id).SumAsync(x => x.Amount)!);
             }
 
-            return new PaginationResult<ArticleLightDto>(items, result.Count);
+            return new PaginationResult<ArticleLightDto>(items, result.TotalRowCount);
         }
         public async Task<IEnumerable<CommentDto>> GetAllComment(UserIdentity? userIdentity, long id)
         {
@@ -1356,9 +1356,9 @@ namespace Com.Brimedor.Services.Impls
                 request.PerPage
             );
 
-            var items = _mapper.Map<IEnumerable<ContributorLightDto>>(result.Items);
+            var items = _mapper.Map<IEnumerable<ContributorLightDto>>(result.Rows);
 
-            return new PaginationResult<ContributorLightDto>(items, result.Count);
+            return new PaginationResult<ContributorLightDto>(items, result.TotalRowCount);
         }
         public async Task<ContributorDto> GetContribution(UserIdentity userIdentity, long id)
         {

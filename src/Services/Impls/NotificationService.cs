@@ -23,7 +23,7 @@ namespace Com.Brimedor.Services.Impls
                 Content = request.Content,
                 IsRead = request.Read,
                 Type = request.Type,
-                UserId = request.UserId
+                UserId = request.ReceiverId
             });
         }
 
@@ -34,7 +34,7 @@ namespace Com.Brimedor.Services.Impls
                 Content = notifRequest.Content,
                 IsRead = notifRequest.Read,
                 Type = notifRequest.Type,
-                UserId = notifRequest.UserId
+                UserId = notifRequest.ReceiverId
             }));
         }
 

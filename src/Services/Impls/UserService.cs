@@ -39,7 +39,7 @@ public class UserService : IUserService
 
         return new UserConnected
         {
-            Token = WorkContext.AccountUtil.GetConnexionTokenOnly(entity.AsUserIdentity()),
+            AccessToken = WorkContext.AccountUtil.GetConnexionTokenOnly(entity.AsUserIdentity()),
             Type = BrimedorString.NEW_USER,
             User = entity.AsUserDto()
         };
@@ -61,10 +61,10 @@ public class UserService : IUserService
         var itemEntities = await WorkContext.UnitOfWork.UserRepository.GetList(request);
         return new PaginationResult<UserDto>
         {
-            Count = itemEntities.Count,
+            TotalRowCount = itemEntities.TotalRowCount,
             Skip = request.Skip,
-            Take = request.Take,
-            Payload = itemEntities.Payload.Select(c => c.AsUserDto()).ToList()
+            PageSize = request.Take,
+            Rows = itemEntities.Rows.Select(c => c.AsUserDto()).ToList()
         };
     }
 
@@ -122,7 +122,7 @@ public class UserService : IUserService
         {
             Type = BrimedorString.OLD_USER,
             User = userEntity.AsUserDto(),
-            Token = token
+            AccessToken = token
         };
     }
 
@@ -141,7 +141,7 @@ public class UserService : IUserService
 
         return new UserConnected
         {
-            Token = WorkContext.AccountUtil.GetConnexionTokenOnly(entity.AsUserIdentity()),
+            AccessToken = WorkContext.AccountUtil.GetConnexionTokenOnly(entity.AsUserIdentity()),
             Type = BrimedorString.NEW_USER,
             User = entity.AsUserDto()
         };
@@ -154,7 +154,7 @@ public class UserService : IUserService
         {
             Type = BrimedorString.NEW_USER,
             User = userEntity.AsUserDto(),
-            Token = WorkContext.AccountUtil.GetConnexionTokenOnly(userEntity.AsUserIdentity())
+            AccessToken = WorkContext.AccountUtil.GetConnexionTokenOnly(userEntity.AsUserIdentity())
         };
     }
 

@@ -82,7 +82,7 @@ public class AppFixture : WebApplicationFactory<Program>, IAsyncLifetime
         var mail = $"{name ?? "user"}-{Guid.NewGuid():N}@brimedor.test";
         var client = CreateClient();
         var json = await Body(await client.PostAsJsonAsync("/Users/create-by-mail", new { mail }));
-        var token = (string)json.SelectToken("$..token") ?? (string)json.SelectToken("$..Token");
+        var token = (string)json.SelectToken("$..accessToken");
         var userId = (string)json.SelectToken("$..user.userId");
         client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
         return (client, userId, mail);

@@ -62,10 +62,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
            {
                PageCount = j.PageCount,
                RowCount = j.RowCount,
-               Items = j.Items.ToAnnotationDto(userId, ids),
-               PageIndex = j.PageIndex,
+               Rows = j.Rows.ToAnnotationDto(userId, ids),
+               CurrentPage = j.CurrentPage,
                PageSize = j.PageSize,
-               TotalCount = j.TotalCount
+               TotalRowCount = j.TotalRowCount
            };
 
         /// <summary>
@@ -80,10 +80,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
            {
                PageCount = j.PageCount,
                RowCount = j.RowCount,
-               Items = j.Items.ToAnnotationItemDto(),
-               PageIndex = j.PageIndex,
+               Rows = j.Rows.ToAnnotationItemDto(),
+               CurrentPage = j.CurrentPage,
                PageSize = j.PageSize,
-               TotalCount = j.TotalCount
+               TotalRowCount = j.TotalRowCount
            };
     }
 }

@@ -98,10 +98,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 PageCount = j.PageCount,
                 RowCount = j.RowCount,
-                Items = j.Items.ToArticleLightDto(user),
-                PageIndex = j.PageIndex,
+                Rows = j.Rows.ToArticleLightDto(user),
+                CurrentPage = j.CurrentPage,
                 PageSize = j.PageSize,
-                TotalCount = j.TotalCount
+                TotalRowCount = j.TotalRowCount
             };
 
         /// <summary>
@@ -203,10 +203,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 PageCount = j.PageCount,
                 RowCount = j.RowCount,
-                Items = j.Items.ToContributorLightDto(),
-                PageIndex = j.PageIndex,
+                Rows = j.Rows.ToContributorLightDto(),
+                CurrentPage = j.CurrentPage,
                 PageSize = j.PageSize,
-                TotalCount = j.TotalCount
+                TotalRowCount = j.TotalRowCount
             };
         /// <summary>
         /// Copies the upload fields; each form file becomes its base64 content with its name as reference

@@ -49,10 +49,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 PageCount = j.PageCount,
                 RowCount = j.RowCount,
-                Items = j.Items.ToNotificationDto(),
-                PageIndex = j.PageIndex,
+                Rows = j.Rows.ToNotificationDto(),
+                CurrentPage = j.CurrentPage,
                 PageSize = j.PageSize,
-                TotalCount = j.TotalCount
+                TotalRowCount = j.TotalRowCount
             };
     }
 }

@@ -108,10 +108,10 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
             {
                 PageCount = j.PageCount,
                 RowCount = j.RowCount,
-                Items = j.Items.ToUserDto(),
-                PageIndex = j.PageIndex,
+                Rows = j.Rows.ToUserDto(),
+                CurrentPage = j.CurrentPage,
                 PageSize = j.PageSize,
-                TotalCount = j.TotalCount
+                TotalRowCount = j.TotalRowCount
             };
 
     }

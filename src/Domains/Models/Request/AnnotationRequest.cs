@@ -106,5 +106,4 @@ public class ListAnnotationRequest : PaginationRequest
     /// <summary>
     ///     Gets or sets the page size (the inherited PageSize).
     /// </summary>
-    public int Size { get => PageSize; set => PageSize = value; }
 }

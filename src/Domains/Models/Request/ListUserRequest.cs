@@ -21,12 +21,10 @@ namespace Com.Brimedor.Domains.Models.Request;
         /// <summary>
         /// Name filter: the Search value under another name.
         /// </summary>
-        public string Name { get => Search; set => Search = value; }
 
         /// <summary>
         /// Page size: the inherited PageSize under another name.
         /// </summary>
-        public int Limit { get => PageSize; set => PageSize = value; }
 
         /// <summary>
         /// Property names to order by; a leading '-' orders descending.

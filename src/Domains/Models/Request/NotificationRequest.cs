@@ -17,7 +17,6 @@ public class CreateNotificationRequest : NotificationRequest
     /// <summary>
     /// The recipient: ReceiverId under another name.
     /// </summary>
-    public string UserId { get => ReceiverId; set => ReceiverId = value; }
 }
 
 /// <summary>
