@@ -12,7 +12,5 @@ namespace Com.Brimedor.Models
         public Role? Role { get; set; }
         public string Mail { get; set; }
         public Profil Profil { get; set; }
-
-        public bool IsAdmin() => Role == Domains.Enums.Role.Admin;
     }
 }

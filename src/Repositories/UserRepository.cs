@@ -34,7 +34,7 @@ namespace Com.Brimedor.Repositories
                 if (!string.IsNullOrEmpty(request.Search))
                 {
                     // Matches either the name or the first name with a SQL LIKE. Case sensitivity
-                    // depends on the column collation, and a null or empty Name applies no filter.
+                    // depends on the column collation, and a null or empty Search applies no filter.
                     users = users.Where(w => w.LastName.Contains(request.Search) || w.FirstName.Contains(request.Search));
                 }
                 var result = new PaginationResult<User>();

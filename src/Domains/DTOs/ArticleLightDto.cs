@@ -43,15 +43,12 @@ namespace Com.Brimedor.Domains.Dtos
         public int VoteCount { get; set; }
         public int VoteApprovedCount { get; set; }
         /// <summary>
-        /// Set only for the Actif, Financement and Retenu statuses, from the proposal creation
+        /// Set only for the Activer, Realiser and Terminer statuses, from the proposal creation
         /// date.
         /// </summary>
         public DateTime? StartDate { get; set; }
         public string VideoUrl { get; set; }
         public string AudioUrl { get; set; }
-        /// <summary>
-        /// The owner: Owner under another name.
-        /// </summary>
         /// <summary>
         /// The article's follower entries, read to set IsFollowed; not sent to clients.
         /// </summary>

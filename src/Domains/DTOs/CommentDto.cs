@@ -25,9 +25,6 @@ namespace Com.Brimedor.Domains.Dtos
         /// First of the comment's documents.
         /// </summary>
         public DocumentDto Attachment { get; set; }
-        /// <summary>
-        /// The comment's documents: Sources under another name.
-        /// </summary>
         public DateTime CreationDate { get; set; }
         public DateTime? LastModificationDate { get; set; }
     }

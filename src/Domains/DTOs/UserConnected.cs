@@ -10,9 +10,6 @@ namespace Com.Brimedor.Domains.Dtos
         public string? HashedUserId { get; set; }
         public string? PublicKey { get; set; }
         /// <summary>
-        /// The connexion token: AccessToken under another name.
-        /// </summary>
-        /// <summary>
         /// Whether the user is new or known (BrimedorString.NEW_USER / OLD_USER).
         /// </summary>
         public string? Type { get; set; }

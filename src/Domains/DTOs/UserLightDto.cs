@@ -17,9 +17,6 @@ namespace Com.Brimedor.Domains.Dtos
         public DateTime? DeletedAt { get; set; }
         public string? UserName { get; set; }
         public long? LastConnectionTimestamp { get; set; }
-        /// <summary>
-        /// The picture: Avatar under another name.
-        /// </summary>
 
     }
 }

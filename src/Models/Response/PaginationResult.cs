@@ -24,12 +24,6 @@ namespace Com.Brimedor.Models.Response
         /// </summary>
         public PaginationInfo Pagination { get; set; } = new();
 
-        /// <summary>
-        /// Pages are numbered from 1; a CurrentPage of 0 is read as the first page.
-        /// </summary>
-        public bool HasPrevious => CurrentPage > 1;
-        public bool HasNext => Math.Max(CurrentPage, 1) < PageCount;
-
         IEnumerable IPaginationResult.Rows => Rows;
 
         public PaginationResult()

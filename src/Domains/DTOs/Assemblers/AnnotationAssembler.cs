@@ -54,7 +54,7 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
         public static IEnumerable<AnnotationDto> ToAnnotationDto(this IEnumerable<Annotation> j, string? userId = null, IEnumerable<string>? ids = null)
             => j?.Select(u => u.ToAnnotationDto(userId, ids));
         /// <summary>
-        /// Copies paging metadata unchanged; only Items is converted, lazily, so entity navigation
+        /// Copies paging metadata unchanged; only Rows is converted, lazily, so entity navigation
         /// is read when the result is enumerated.
         /// </summary>
         public static PaginationResult<AnnotationDto> ToAnnotationDto(this PaginationResult<Annotation> j, string? userId = null, IEnumerable<string>? ids = null)

@@ -52,8 +52,8 @@ namespace Com.Brimedor.Domains.DTOs.Assemblers
                 VoteCount = u.Votes?.Where(x => x.Status == true).Sum(x => x.NbVote) ?? 0
             };
         /// <summary>
-        /// Light form for lists. StartDate is the proposal creation date only for the Actif,
-        /// Financement and Retenu statuses, otherwise null. The user argument is passed along but
+        /// Light form for lists. StartDate is the proposal creation date only for the Activer,
+        /// Realiser and Terminer statuses, otherwise null. The user argument is passed along but
         /// not read here.
         /// </summary>
         public static ArticleLightDto ToArticleLightDto(this Article u, UserIdentity user = null)

@@ -48,11 +48,6 @@ public class CreateAnnotationRequest
     public double? CardBottom { get; set; }
 
     public double? CardLeft { get; set; }
-
-    /// <summary>
-    ///     Gets or sets the items of the annotation, one annotation item each.
-    /// </summary>
-    public List<DocumentRequest> Items { get; set; }
 }
 
 /// <summary>
@@ -102,8 +97,4 @@ public class ListAnnotationRequest : PaginationRequest
     ///     Gets or sets a value indicating whether the request is for history.
     /// </summary>
     public bool ForHistory { get; set; }
-
-    /// <summary>
-    ///     Gets or sets the page size (the inherited PageSize).
-    /// </summary>
 }

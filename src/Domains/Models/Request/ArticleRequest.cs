@@ -73,8 +73,6 @@ public class UploadArticleFilesRequest
 
     public List<string> FilesToDelete { get; set; }
 
-    public FileInstanceDocument FileInstanceDocument { get; set; }
-
     /// <summary>What the upload is for (a project or a contribution), which decides the mails sent.</summary>
     public UploadType UploadType { get; set; }
 }
@@ -116,9 +114,6 @@ public class ConcatFileRequest
 
     /// <inheritdoc cref="Extension" />
     public string Extension { get; set; }
-
-    /// <summary>Key of the file instance whose parts are joined.</summary>
-    public string Key { get; set; }
 
     /// <summary>Parts are stored as "{BlobReference}_{n}", n from 1 to PartCount.</summary>
     public string BlobReference { get; set; }

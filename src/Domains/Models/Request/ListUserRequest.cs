@@ -19,14 +19,6 @@ namespace Com.Brimedor.Domains.Models.Request;
         public List<Role?> Role { get; set; }
 
         /// <summary>
-        /// Name filter: the Search value under another name.
-        /// </summary>
-
-        /// <summary>
-        /// Page size: the inherited PageSize under another name.
-        /// </summary>
-
-        /// <summary>
         /// Property names to order by; a leading '-' orders descending.
         /// </summary>
         public List<string> sorters { get; set; }

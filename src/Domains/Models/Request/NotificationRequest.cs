@@ -13,10 +13,6 @@ public class CreateNotificationRequest : NotificationRequest
     public NotificationType Type { get; set; }
 
     public bool Read { get; set; }
-
-    /// <summary>
-    /// The recipient: ReceiverId under another name.
-    /// </summary>
 }
 
 /// <summary>
