@@ -34,24 +34,6 @@ builder.Services.AddAutoMapper(mapper => mapper.AddProfile<BrimedorProfile>());
 builder.Services.AddScoped<UnitOfWork>();
 builder.Services.AddScoped<IUnitOfWork>(services => services.GetRequiredService<UnitOfWork>());
 builder.Services.AddScoped(typeof(IRepository<>), typeof(RepositoryBase<>));
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ScheduledMailRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().UserRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ArticleRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().DocumentRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ContributorRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().CommentRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().FollowerRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().SupporterRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ThemeRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().NotificationRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().AnnotationRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().AnnotationItemRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().SignalementRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().LikeCommentaireRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().LikeAnnotationItemRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().VoteRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().ResourceRepository);
-builder.Services.AddScoped(services => services.GetRequiredService<UnitOfWork>().PasswordResetTokenRepository);
 
 // Services.
 builder.Services.AddScoped<AccountUtil>();

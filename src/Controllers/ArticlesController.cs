@@ -1,14 +1,22 @@
+using AutoMapper;
+using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.AspNetCore.Mvc;
+using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Domains.Dtos;
+using Microsoft.AspNetCore.Http;
 using Com.Brimedor.Domains.DTOs.Assemblers;
 using Microsoft.Extensions.Logging;
 using Microsoft.AspNetCore.Hosting;
+using System;
 using System.Collections.Generic;
+using System.Net.Http;
 using System.Threading.Tasks;
+using MimeKit;
+using MimeKit.Utils;
 using AuthorizeAttribute = Com.Brimedor.Infrastructure.Helpers.AuthorizeAttribute;
 
 namespace Com.Brimedor.Controllers

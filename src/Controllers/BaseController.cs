@@ -1,9 +1,11 @@
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.DependencyInjection;
 
 using Com.Brimedor.Models;
 using Com.Brimedor.Services.Interfaces;
 using System;
+using System.Security.Claims;
 
 namespace Com.Brimedor.Controllers;
 

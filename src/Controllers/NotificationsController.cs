@@ -1,7 +1,10 @@
 using System;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
+using AutoWrapper.Filters;
+using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Domains.Dtos;

@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Logging;
+using AutoWrapper.Filters;
 using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Services.Interfaces;
+using Com.Brimedor.Models.Response;
+using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Models.Request;
 
 namespace Com.Brimedor.Controllers

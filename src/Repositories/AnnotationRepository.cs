@@ -1,8 +1,11 @@
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
 using Microsoft.EntityFrameworkCore;
+using System.Linq.Expressions;
 
 namespace Com.Brimedor.Repositories
 {

@@ -5,6 +5,7 @@ using Com.Brimedor.Models;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models.Response;
 using Microsoft.EntityFrameworkCore;
+using System.Linq.Expressions;
 
 
 namespace Com.Brimedor.Repositories

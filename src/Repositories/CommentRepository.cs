@@ -1,4 +1,6 @@
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Models;
+using Com.Brimedor.Models.Response;
 using Com.Brimedor.Entities;
 using Microsoft.EntityFrameworkCore;
 

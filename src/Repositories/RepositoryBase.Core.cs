@@ -37,9 +37,11 @@ namespace Com.Brimedor.Repositories
 
         /// <summary>
         /// Adds the entity and saves the context at once (add and sync), answering the stored entity.
+        /// No entity (null) adds nothing.
         /// </summary>
         public async Task<TEntity> AddSync(TEntity entity)
         {
+            if (entity is null) return null;
             await InsertAsync(entity);
             await _context.SaveChangesAsync();
             return entity;

@@ -25,16 +25,6 @@ namespace Com.Brimedor.Repositories
         }
 
         /// <summary>
-        /// Queues the mail and saves it, so its Id is known.
-        /// </summary>
-        public async Task<ScheduledMail> AddAsync(ScheduledMail mail)
-        {
-            await InsertAsync(mail);
-            await _context.SaveChangesAsync();
-            return mail;
-        }
-
-        /// <summary>
         /// The mail with its template and recipient; null when there is none.
         /// </summary>
         public async Task<ScheduledMail> GetById(long id)
@@ -63,7 +53,7 @@ namespace Com.Brimedor.Repositories
         public Task<ScheduledMail> CreateCongratMail(User user)
         {
             if (string.IsNullOrEmpty(user.Mail)) return Task.FromResult<ScheduledMail>(null);
-            return AddAsync(NewMail(user.Mail, user.Id, "Bienvenue sur Brimedor",
+            return AddSync(NewMail(user.Mail, user.Id, "Bienvenue sur Brimedor",
                 $"<p>Bonjour {Html(user.UserName ?? user.Mail)},</p>" +
                 $"<p>Votre compte Brimedor a été créé avec l'adresse {Html(user.Mail)}.</p>" +
                 "<p>Bienvenue parmi nous !</p>"));
@@ -74,7 +64,7 @@ namespace Com.Brimedor.Repositories
         /// </summary>
         public Task<ScheduledMail> CreateWhitelistMail(string email)
         {
-            return AddAsync(NewMail(email, null, "Brimedor : inscription sur la liste blanche",
+            return AddSync(NewMail(email, null, "Brimedor : inscription sur la liste blanche",
                 $"<p>Bonjour,</p><p>L'adresse {Html(email)} a été ajoutée à la liste blanche de Brimedor.</p>" +
                 "<p>Vous pouvez désormais créer votre compte avec cette adresse.</p>"));
         }
@@ -87,15 +77,11 @@ namespace Com.Brimedor.Repositories
             var content = $"<p>Bonjour {Html(metaData.Username ?? metaData.Email)},</p>" +
                 $"<p>Votre code de connexion : <strong>{Html(metaData.Otp)}</strong></p>" +
                 $"<p>Il est valable jusqu'au {metaData.ExpiredTime:dd/MM/yyyy HH:mm}.</p>";
-            if (!string.IsNullOrEmpty(metaData.UrlToConfirmMail))
-            {
-                content += $"<p><a href=\"{Html(metaData.UrlToConfirmMail)}\">Confirmer mon adresse</a></p>";
-            }
-            return AddAsync(NewMail(metaData.Email, null, "Votre code de connexion Brimedor", content));
+            return AddSync(NewMail(metaData.Email, null, "Votre code de connexion Brimedor", content));
         }
 
         /// <summary>
-        /// Mail holding a password reset token; with a link, the token and mail are added to it.
+        /// Mail holding a password reset token.
         /// </summary>
         public Task<ScheduledMail> CreateMailResetPassword(PasswordResetToken token, string link, User user)
         {
@@ -103,12 +89,7 @@ namespace Com.Brimedor.Repositories
                 "<p>Pour réinitialiser votre mot de passe, utilisez ce code : " +
                 $"<strong>{Html(token.Token)}</strong></p>" +
                 $"<p>Il est valable {token.ExpiredTime} minutes.</p>";
-            if (!string.IsNullOrEmpty(link))
-            {
-                var url = $"{link}{(link.Contains('?') ? '&' : '?')}token={Uri.EscapeDataString(token.Token)}&mail={Uri.EscapeDataString(user.Mail)}";
-                content += $"<p><a href=\"{Html(url)}\">Réinitialiser mon mot de passe</a></p>";
-            }
-            return AddAsync(NewMail(user.Mail, user.Id, "Réinitialisation de votre mot de passe Brimedor", content));
+            return AddSync(NewMail(user.Mail, user.Id, "Réinitialisation de votre mot de passe Brimedor", content));
         }
 
         private static ScheduledMail NewMail(string to, string userId, string subject, string content)

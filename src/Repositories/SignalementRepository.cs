@@ -3,7 +3,9 @@ using System.Linq;
 using Brimedor.Exceptions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Com.Brimedor.Models.Utilities;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Entities;
 
 namespace Com.Brimedor.Repositories

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Com.Brimedor.Entities;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
+using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Repositories.Interfaces;
 
 namespace Com.Brimedor.Repositories

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Com.Brimedor.Models.Utilities;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Domains.Entities;
+using System;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Domains.Enums;
@@ -142,7 +143,6 @@ namespace Com.Brimedor.Repositories
                 LoginStep = secondLoginStep ? 2 : 0,
                 Status = Status.Activer,
                 Roles = new List<Role> { Role.User },
-                CreatedAt = DateTime.Now,
                 Informations = new UserInformations { UserId = id },
                 Profil = new Profil { TerminologyPremium = DefaultTerminology }
             };
@@ -175,7 +175,6 @@ namespace Com.Brimedor.Repositories
         {
             var user = await GetByMail(mail);
             user.Password = password.Hash();
-            user.UpdatedAt = DateTime.Now;
             await _context.SaveChangesAsync();
             return user;
         }

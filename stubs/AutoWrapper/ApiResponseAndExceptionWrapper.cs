@@ -17,13 +17,6 @@ namespace AutoWrapper
 {
     public static class ApiResponseAndExceptionWrapperExtensions
     {
-        /// <summary>Wraps MVC answers and exceptions in the envelope with its default field names.</summary>
-        public static IApplicationBuilder UseApiResponseAndExceptionWrapper(this IApplicationBuilder app)
-        {
-            var names = EnvelopeNames.For(null);
-            return app.Use(next => new ApiResponseAndExceptionWrapperMiddleware(next, names).InvokeAsync);
-        }
-
         /// <summary>
         /// Wraps MVC answers and exceptions in the envelope whose fields TResponse renames with
         /// [AutoWrapperPropertyMap].

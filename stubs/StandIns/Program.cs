@@ -6,7 +6,7 @@
 //   --urls / ASPNETCORE_URLS   full HTTP address(es); else http://127.0.0.1:{HTTP_PORT}
 //   HTTP_PORT                  HTTP port (default 5081)
 //   SMTP_PORT                  SMTP sink port (default 2525)
-//   DATA_DIR                   folder for uploads and mails (default {temp}/brimedor-standins)
+//   DATA_DIR                   folder for uploads (default {temp}/brimedor-standins)
 //   RALRILIA_EMAIL / RALRILIA_PASSWORD   RalriliaSMP login (default smp@brimedor.local / smp-password)
 using Brimedor.StandIns;
 
@@ -22,7 +22,7 @@ var dataDir = builder.Configuration["DATA_DIR"];
 if (string.IsNullOrEmpty(dataDir)) dataDir = Path.Combine(Path.GetTempPath(), "brimedor-standins");
 Directory.CreateDirectory(dataDir);
 
-builder.Services.AddSmtpSink(builder.Configuration.GetValue("SMTP_PORT", 2525), Path.Combine(dataDir, "mails"));
+builder.Services.AddSmtpSink(builder.Configuration.GetValue("SMTP_PORT", 2525));
 
 var app = builder.Build();
 

@@ -57,7 +57,6 @@ public static class RalriliaSmp
                     : null);
             subscription["id"] ??= Guid.NewGuid().ToString();
             subscription["accountId"] ??= wallet;
-            subscription["state"] ??= "ACTIVE";
             subscription["startDate"] ??= DateTime.UtcNow.ToString("yyyy-MM-dd");
 
             var list = Subscriptions.GetOrAdd(wallet, _ => new());

@@ -1,6 +1,6 @@
 // Stand-in for the SMTP server Brimedor sends its mails through (smtp.zoho.com in the first
-// commit): an SmtpServer listener on 127.0.0.1 that accepts any login and keeps every mail,
-// in memory and as .eml files, readable as JSON at GET /mails.
+// commit): an SmtpServer listener on 127.0.0.1 that accepts any login and keeps every mail
+// in memory, readable as JSON at GET /mails.
 using System.Buffers;
 using System.Collections.Concurrent;
 using System.Net;
@@ -13,46 +13,23 @@ using SmtpServer.Storage;
 
 namespace Brimedor.StandIns;
 
-public sealed record ReceivedMail(
-    string Id, DateTimeOffset ReceivedAt, string? User, string From, string[] To,
-    string Subject, string? TextBody, string? HtmlBody, string Raw, string File);
+public sealed record ReceivedMail(string[] To, string Subject);
 
 /// <summary>Keeps each mail the sink receives.</summary>
 public sealed class MailBox : MessageStore
 {
     private readonly ConcurrentQueue<ReceivedMail> _mails = new();
-    private readonly string _folder;
-
-    public MailBox(string folder)
-    {
-        _folder = folder;
-        Directory.CreateDirectory(folder);
-    }
 
     public IEnumerable<ReceivedMail> Mails => _mails;
 
     public override async Task<SmtpResponse> SaveAsync(ISessionContext context, IMessageTransaction transaction,
         ReadOnlySequence<byte> buffer, CancellationToken cancellationToken)
     {
-        var bytes = buffer.ToArray();
-        var message = await MimeMessage.LoadAsync(new MemoryStream(bytes), cancellationToken);
-
-        var id = Guid.NewGuid().ToString("N");
-        var receivedAt = DateTimeOffset.UtcNow;
-        var file = Path.Combine(_folder, $"{receivedAt:yyyyMMddHHmmssfff}_{id}.eml");
-        await File.WriteAllBytesAsync(file, bytes, cancellationToken);
+        var message = await MimeMessage.LoadAsync(new MemoryStream(buffer.ToArray()), cancellationToken);
 
         _mails.Enqueue(new ReceivedMail(
-            id,
-            receivedAt,
-            context.Authentication.IsAuthenticated ? context.Authentication.User : null,
-            transaction.From?.AsAddress() ?? "",
             transaction.To.Select(t => t.AsAddress()).ToArray(),
-            message.Subject ?? "",
-            message.TextBody,
-            message.HtmlBody,
-            System.Text.Encoding.UTF8.GetString(bytes),
-            file));
+            message.Subject ?? ""));
         return SmtpResponse.Ok;
     }
 }
@@ -71,7 +48,7 @@ public sealed class SmtpSinkService(MailBox mailBox, int port, ILogger<SmtpSinkS
 
         var services = new SmtpServer.ComponentModel.ServiceProvider();
         services.Add(mailBox);
-        // Any user name and password is accepted; the user is recorded with each mail.
+        // Any user name and password is accepted.
         services.Add(new DelegatingUserAuthenticator((user, password) => !string.IsNullOrEmpty(user)));
 
         logger.LogInformation("SMTP sink listening on 127.0.0.1:{Port}", port);
@@ -81,9 +58,9 @@ public sealed class SmtpSinkService(MailBox mailBox, int port, ILogger<SmtpSinkS
 
 public static class SmtpSink
 {
-    public static IServiceCollection AddSmtpSink(this IServiceCollection services, int port, string folder)
+    public static IServiceCollection AddSmtpSink(this IServiceCollection services, int port)
     {
-        var mailBox = new MailBox(folder);
+        var mailBox = new MailBox();
         services.AddSingleton(mailBox);
         services.AddHostedService(sp => new SmtpSinkService(mailBox, port, sp.GetRequiredService<ILogger<SmtpSinkService>>()));
         return services;

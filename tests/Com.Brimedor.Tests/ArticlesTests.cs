@@ -128,7 +128,7 @@ public class ArticlesTests(AppFixture app)
         var (client, userId, _) = await app.SignUpAsync();
         var id = await ArticleSteps.CreateArticle(client, "Get me", new[] { "get" }, documents: 1);
         await ArticleSteps.Send(client, HttpMethod.Post, $"/Articles/{id}/comment",
-            new { content = "nice", documents = new[] { new { contentBase64 = ArticleSteps.Png, reference = "c" } } });
+            new { comment = "nice", sources = new[] { new { contentBase64 = ArticleSteps.Png, reference = "c" } } });
         await ArticleSteps.Send(client, HttpMethod.Post, $"/Articles/{id}/toggle-follow");
         var commentId = (long)(await Query("""SELECT id FROM brimedor."LH_COMMENTAIRE" WHERE "ArticleId" = @a""", ("a", id))).Single();
         await ArticleSteps.Send(client, HttpMethod.Post, $"/Articles/{commentId}/like-dislike-comment", new { isLike = true });
@@ -213,6 +213,8 @@ public class ArticlesTests(AppFixture app)
         Assert.Equal(header, (string)item["imageHeader"]);
         Assert.True((bool)item["isFollowed"]);
         Assert.Equal(7, (double)item["amountSupported"]);
+        Assert.Equal(code, (string)item["theme"]!["code"]);
+        Assert.Equal(code, (string)(await ArticleSteps.Send(client, HttpMethod.Get, $"/Articles/{id}"))["data"]!["theme"]!["code"]);
     }
 
     [Fact]
@@ -228,6 +230,8 @@ public class ArticlesTests(AppFixture app)
     {
         var (client, userId, mail) = await app.SignUpAsync();
         var (_, otherId, _) = await app.SignUpAsync();
+        // an address-only user (signed in through /Users/oauth) has no mail: gets no mail
+        await Query("""UPDATE brimedor."Users" SET "Mail" = NULL WHERE "Id" = @u""", ("u", otherId));
         var id = await ArticleSteps.CreateArticle(client, "Before", new[] { "old-a", "old-b" }, documents: 2);
         var old = await Query("""SELECT id FROM brimedor."LH_SOURCE" WHERE "IdArticle" = @id ORDER BY id""", ("id", id));
         var kept = (string)(await Query("""SELECT "Source" FROM brimedor."LH_SOURCE" WHERE id = @d""", ("d", old[1])))[0];

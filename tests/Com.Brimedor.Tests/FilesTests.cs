@@ -122,7 +122,7 @@ public class FilesTests(AppFixture app)
     [Fact]
     public async Task D1_Base64Document_DownloadsBackByteForByte()
     {
-        var (client, userId, _) = await app.SignUpAsync();
+        var (client, _, _) = await app.SignUpAsync();
         var bytes = Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray();
 
         var answer = await AppFixture.Body(await client.PostAsJsonAsync("/document/upload", new { file = new { name = "bilan.bin", base64 = Convert.ToBase64String(bytes) } }));
@@ -130,8 +130,7 @@ public class FilesTests(AppFixture app)
         Assert.EndsWith("_bilan.bin", fileName);
         Assert.Equal(bytes, await File.ReadAllBytesAsync((string)answer["path"]));
 
-        var documentId = (long)(await Steps.Rows("insert into brimedor.\"LH_SOURCE\" (\"Name\", \"Path\", \"Extension\", \"Size\", \"IsOnline\", \"CreatedBy\", \"CreatedAt\") values ('bilan.bin', @p, 'bin', 600, true, @u, now()) returning id", ("p", fileName), ("u", userId))).Single();
-        var download = await client.GetAsync($"/document/{documentId}/download");
+        var download = await client.GetAsync($"/document/{(long)answer["id"]}/download");
         Assert.Equal(HttpStatusCode.OK, download.StatusCode);
         Assert.Equal(bytes, await download.Content.ReadAsByteArrayAsync());
     }

@@ -13,7 +13,7 @@ public class InteractionsTests(AppFixture app)
 
     private static async Task<long> CommentAsync(HttpClient client, long articleId, string content, long? parentId = null, object[] documents = null)
     {
-        Assert.True((bool)await Steps.Data(await client.PostAsJsonAsync($"/Articles/{articleId}/comment", new { content, parentId, documents, isStatique = true })));
+        Assert.True((bool)await Steps.Data(await client.PostAsJsonAsync($"/Articles/{articleId}/comment", new { comment = content, parentId, sources = documents, isStatique = true })));
         return (long)(await Steps.Rows("select id from brimedor.\"LH_COMMENTAIRE\" where \"ArticleId\" = @a and \"Content\" = @c", ("a", articleId), ("c", content))).Single();
     }
 
@@ -26,7 +26,7 @@ public class InteractionsTests(AppFixture app)
     [Fact]
     public async Task A12_CommentReplyListLikeDislikeDelete()
     {
-        var (owner, _, _) = await app.SignUpAsync();
+        var (owner, ownerId, _) = await app.SignUpAsync();
         var (other, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
 
@@ -41,8 +41,8 @@ public class InteractionsTests(AppFixture app)
 
         await Steps.Data(await Like(owner, id, commentId, true));
         await Steps.Data(await Like(other, id, commentId, false));
-        var counted = await CommentOf(owner, id, commentId);
-        Assert.Equal((1, 1), ((int)counted["nbLike"], (int)counted["nbDislike"]));
+        var counted = (await Steps.Data(await other.GetAsync($"/Articles/{id}/comment"))).Single(c => (long)c["id"] == commentId);
+        Assert.Equal((1, 1, ownerId), ((int)counted["nbLike"], (int)counted["nbDislike"], (string)counted["user"]!["userId"]));
 
         Assert.True((bool)await Steps.Data(await owner.DeleteAsync($"/Articles/{id}/comment/{commentId}")));
         Assert.Equal(0, await Steps.Count("select count(*) from brimedor.\"LH_COMMENTAIRE\" where id in (@c, @r)", ("c", commentId), ("r", replyId)));
@@ -74,7 +74,7 @@ public class InteractionsTests(AppFixture app)
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
 
-        await Steps.Refused(await owner.PostAsJsonAsync($"/Articles/{id}/comment", new { content = "orphelin", parentId = 987654321 }));
+        await Steps.Refused(await owner.PostAsJsonAsync($"/Articles/{id}/comment", new { comment = "orphelin", parentId = 987654321 }));
         await Steps.Refused(await Like(owner, id, 987654321, true));
         Assert.Equal(0, await Steps.Count("select count(*) from brimedor.\"LH_COMMENTAIRE\" where \"ArticleId\" = @a", ("a", id)));
     }

@@ -136,8 +136,8 @@ public class MailTests(AppFixture app)
         Assert.Contains("<div><b>gras</b></div>", content.Content);
         Assert.Contains("2024", content.Content);
 
-        var notif = mailing.CreateNotifContent(new { Subject = "Nouveau", Content = "Un texte" }, NotificationType.Commentaire);
-        Assert.Equal("Nouveau : Un texte", notif.Content.Trim());
+        var notif = mailing.CreateNotifContent(new { Subject = "Commentaire reçu", Content = "Bravo" }, NotificationType.Commentaire);
+        Assert.Equal("Commentaire reçu : Bravo", notif.Content.Trim());
     }
 
     [Fact]

@@ -22,7 +22,7 @@ public class RalriliaSMPTests(AppFixture app)
     {
         var wallet = "0x" + Guid.NewGuid().ToString("N");
         (await app.StandIns.PostAsJsonAsync($"/ralriliasmp/subscriptions/{wallet}",
-            new { planName = "gold", invoiceAmount = "12.50", invoiceCurrency = "EUR" })).EnsureSuccessStatusCode();
+            new { planName = "gold", invoiceAmount = "12.50", invoiceCurrency = "EUR", state = "ACTIVE" })).EnsureSuccessStatusCode();
 
         var token = await WithService(s => s.Login());
         Assert.False(string.IsNullOrEmpty(token));

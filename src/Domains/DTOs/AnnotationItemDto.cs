@@ -1,5 +1,6 @@
 using Com.Brimedor.Domains.DTOs;
 using System.Collections.Generic;
+using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Dtos
 {

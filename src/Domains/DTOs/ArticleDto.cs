@@ -1,6 +1,8 @@
 using Com.Brimedor.Domains.DTOs;
+using Com.Brimedor.Domains.Objects.Enum;
 using System;
 using System.Collections.Generic;
+using System.Text.Json.Serialization;
 
 namespace Com.Brimedor.Domains.Dtos
 {

@@ -1,4 +1,5 @@
 using Com.Brimedor.Domains.DTOs;
+using Com.Brimedor.Domains.Objects.Enum;
 using Com.Brimedor.Domains.Entities;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using System.Text.Json.Serialization;
 namespace Com.Brimedor.Domains.DTOs
 {
     /// <summary>

@@ -5,8 +5,11 @@ using System.Security.Cryptography;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Domains.Enums;
 using Microsoft.AspNetCore.Http;
+using System.IO;
 using System.Linq;
 using System;
+using MimeKit;
+using MimeKit.Cryptography;
 using System.Collections.Generic;
 
 namespace Com.Brimedor.Infrastructure.Helpers

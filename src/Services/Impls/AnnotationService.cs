@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -14,7 +15,10 @@ using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Utils;
+using Microsoft.AspNetCore.Http;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Hosting.Internal;
+using Org.BouncyCastle.Asn1.Ocsp;
 
 namespace Com.Brimedor.Services.Impls
 {

@@ -1,4 +1,6 @@
 
+using AutoMapper;
+using Com.Brimedor.Domains;
 using Com.Brimedor.Domains.DTOs.Assemblers;
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
@@ -8,15 +10,20 @@ using Com.Brimedor.Models;
 using Com.Brimedor.Models.Enums;
 using Com.Brimedor.Models.Requests;
 using Com.Brimedor.Models.Response;
+using Com.Brimedor.Repositories.Interfaces;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Utilities.Common;
 using Com.Brimedor.Utilities.Constants;
 using Com.Brimedor.Utilities.Helpers;
+using static Com.Brimedor.Utilities.Constants.CommonConstants;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 
 using Microsoft.AspNetCore.SignalR;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.EntityFrameworkCore.Query;
 using Stripe;
+using System.Text.Json;
 
 using System.Text.RegularExpressions;
 
@@ -26,7 +33,9 @@ using EtatSignalement = Com.Brimedor.Domains.Enums.EtatSignalement;
 using NotificationType = Com.Brimedor.Domains.Enums.NotificationType;
 using File = System.IO.File;
 using Com.Brimedor.Domains.Dtos.Common;
+using System.Web;
 using Com.Brimedor.Entities;
+using NCrontab;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -53,16 +62,16 @@ namespace Com.Brimedor.Services.Impls
 
             var comment = new Comment
             {
-                Content = request.Content!,
+                Content = request.Comment!,
                 UserId = user.Id,
                 ArticleId = id,
                 ParentId = cm?.Id
             };
             _commentRepository.Add(comment);
 
-            if (request.Documents != null && request.Documents!.Any())
+            if (request.Sources != null && request.Sources!.Any())
             {
-                foreach (var d in request.Documents)
+                foreach (var d in request.Sources)
                 {
                     if (!FilesHelper.IsValidBase64(d.ContentBase64))
                         throw new ApplicationEx($"Le fichier envoyé ({d.Reference}) n\'est pas valide.");
@@ -375,6 +384,7 @@ namespace Com.Brimedor.Services.Impls
         {
             var article = await _articleRepository.GetByIncludes(x => x.Id == id,
                 query => query.Include(x => x.Supporters!),
+                query => query.Include(x => x.Theme!),
                 query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations!),
                 query => query.Include(x => x.Tags!).ThenInclude(x => x.Tag),
                 query => query.Include(x => x.ArticleDocuments!),
@@ -413,6 +423,7 @@ namespace Com.Brimedor.Services.Impls
 
             Func<IQueryable<Article>, IIncludableQueryable<Article,object?>>? query =
                 query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations)
+                .Include(x => x.Theme!)
                 .Include(x => x.Contributors!)
                 .Include(x => x.Followers!)
                 .Include(x => x.Votes!)
@@ -449,6 +460,8 @@ namespace Com.Brimedor.Services.Impls
             var comments = await _commentRepository.GetAllAsync(
                 x => x.ArticleId == id && x.ParentId == null,
                 query => query.Include(x => x.CommentDocuments!)
+                .Include(x => x.User!)
+                .Include(x => x.LikeCommentaires!)
                 .Include(x => x.Replies!).ThenInclude(x => x.CommentDocuments)
                 .Include(x => x.Replies!).ThenInclude(x => x.User!)
                 );

@@ -3,14 +3,24 @@
 using Com.Brimedor.Domains.DTOs;
 using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Models;
+using Com.Brimedor.Services.Impls;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Services.Utils;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Hosting;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
 using System.Threading.Tasks;
+using System.Transactions;
+using Microsoft.AspNetCore.Mvc;
+using Newtonsoft.Json;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -46,6 +56,7 @@ namespace Com.Brimedor.Services.Impls
         public async Task<FileDtoOut> UploadFileAsync(UploadRequest request)
         {
             string path = null;
+            Document document = null;
             var safeFileName = Guid.NewGuid() + "_" +
                    new string(Path.GetFileName(request.File.Name).Where(ch => !Path.GetInvalidFileNameChars().Contains(ch)).ToArray());
 
@@ -55,12 +66,21 @@ namespace Com.Brimedor.Services.Impls
 
                 path = Path.Join(NetworkUtility.GetAppFiles(), safeFileName);
                 await File.WriteAllBytesAsync(path, file.Base64ByteArr());
+                document = await DocumentRepository.AddSync(new Document
+                {
+                    Name = file.Name,
+                    Path = safeFileName,
+                    Extension = file.Extension,
+                    MimeType = file.MimeType,
+                    Size = new FileInfo(path).Length
+                });
             }
 
             Console.WriteLine(request.File.Name);
 
             return new FileDtoOut
             {
+                Id = document?.Id ?? 0,
                 FileName = safeFileName,
                 Path = path
             };

@@ -1,5 +1,6 @@
 #pragma warning disable
 
+using Com.Brimedor.Shared;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Services.Interfaces;
 using MailKit.Net.Smtp;
@@ -7,6 +8,7 @@ using MimeKit;
 using System;
 using System.Diagnostics;
 using System.Threading.Tasks;
+using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Enums;
 
 namespace Com.Brimedor.Services.Impls

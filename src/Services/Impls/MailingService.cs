@@ -2,15 +2,20 @@
 
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Services.Impls;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Services.Utils;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using System;
 using System.Threading.Tasks;
+using Microsoft.Extensions.Configuration;
 using Com.Brimedor.Shared;
 using Com.Brimedor.Domains.Mapping;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Request;
+using Com.Brimedor.Models.Response;
 
 namespace Com.Brimedor.Services.Impls
 {
@@ -22,7 +27,7 @@ namespace Com.Brimedor.Services.Impls
 
             try
             {
-                mail = await ScheduledMailRepository.AddAsync(new ScheduledMail
+                mail = await ScheduledMailRepository.AddSync(new ScheduledMail
                 {
                     UserId = request.UserId,
                     Content = request.Content,

@@ -7,10 +7,16 @@ using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Models.Response;
+using Com.Brimedor.Shared;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Dtos;
+using AutoMapper;
 
 namespace Com.Brimedor.Services.Impls
 {

@@ -1,13 +1,19 @@
 using Newtonsoft.Json;
+using Microsoft.AspNetCore.Http;
 using Com.Brimedor.Config;
 using Com.Brimedor.Models.Response;
 using Com.Brimedor.Services.Interfaces;
+using Com.Brimedor.Utils;
 using System.Net;
+using Newtonsoft.Json.Linq;
+using Microsoft.Extensions.Options;
 using System.Net.Http.Headers;
 using System.Net.Http;
+using Com.Brimedor;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using System;
 
 namespace com.Brimedor.Services.Impls
 {

@@ -5,6 +5,7 @@ using AutoWrapper.Filters;
 using Microsoft.AspNetCore.SignalR;
 
 using System;
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Com.Brimedor.Services.Impls

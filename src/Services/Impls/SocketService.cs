@@ -1,6 +1,7 @@
 #pragma warning disable
 
 using System.Collections.Generic;
+using System.Net.WebSockets;
 
 namespace Com.Brimedor.Services.Impls
 {

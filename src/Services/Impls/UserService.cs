@@ -1,12 +1,17 @@
 using Com.Brimedor.Domains.Dtos;
+using Com.Brimedor.Domains.Entities;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Constants;
 using Com.Brimedor.Models.CustomExceptions;
+using Com.Brimedor.Models.Exceptions;
 using Com.Brimedor.Models.Response;
+using Com.Brimedor.Repositories;
 using Com.Brimedor.Services.Interfaces;
 using Com.Brimedor.Constants;
 using Com.Brimedor.Models;
+using Microsoft.Extensions.Options;
+using Com.Brimedor.Services.Impls;
 
 namespace Com.Brimedor.Services.Impls;
 

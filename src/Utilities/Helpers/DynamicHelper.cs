@@ -23,13 +23,13 @@ namespace Com.Brimedor.Utilities.Helpers
         {
             [(typeof(Article), Search)] = new[]
             {
-                "Title", "Owner.UserName", "Owner.FirstName", "Owner.LastName", "Owner.Name",
+                "Title", "Owner.UserName", "Owner.FirstName", "Owner.LastName",
                 "Owner.Informations.FirstName", "Owner.Informations.LastName", "Theme.Label"
             },
             [(typeof(Contributor), Search)] = new[]
             {
                 "Article.Title", "Fullname", "Article.Owner.UserName", "Article.Owner.FirstName",
-                "Article.Owner.LastName", "Article.Owner.Name", "Article.Owner.Informations.FirstName",
+                "Article.Owner.LastName", "Article.Owner.Informations.FirstName",
                 "Article.Owner.Informations.LastName", "Article.Theme.Label"
             },
             [(typeof(Contributor), "OwnerId")] = new[] { "Article.OwnerId" },

@@ -15,10 +15,11 @@ namespace Com.Brimedor.Utilities.Helpers
 
         /// <summary>
         /// The mail to queue for a mail content: sent to its recipients as soon as the mail
-        /// sender runs.
+        /// sender runs. None (null) without a recipient: a user who has no mail gets no mail.
         /// </summary>
         public static Task<ScheduledMail> GetCmpAsync(MailContentDto mail)
         {
+            if (string.IsNullOrEmpty(mail.to)) return Task.FromResult<ScheduledMail>(null);
             var now = DateTime.Now;
             return Task.FromResult(new ScheduledMail
             {

@@ -1,6 +1,9 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models.Request;
+using Com.Brimedor.Domains.Objects.Enum;
 using Com.Brimedor.Models.Response;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 

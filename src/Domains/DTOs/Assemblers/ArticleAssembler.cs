@@ -5,7 +5,9 @@ using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Domains.Objects.Enum;
 using Com.Brimedor.Models;
 using Com.Brimedor.Models.Response;
+using System;
 using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 
 namespace Com.Brimedor.Domains.DTOs.Assemblers

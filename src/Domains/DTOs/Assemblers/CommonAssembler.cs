@@ -1,6 +1,11 @@
+using Com.Brimedor.Domains.DTOs;
+using Com.Brimedor.Domains.DTOs.Assemblers;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Models;
+using Com.Brimedor.Models.Response;
 using System.Collections.Generic;
 using System.Linq;
+using Transaction = Com.Brimedor.Domains.Entities.Transaction;
 
 namespace Com.Brimedor.Domains.DTOs.Assemblers
 {

@@ -1,5 +1,6 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Models.Response;
 using System.Collections.Generic;
 using System.Linq;

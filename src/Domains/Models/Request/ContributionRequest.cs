@@ -3,6 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Infrastructure.Helpers;
 using Com.Brimedor.Models.Request;
+using Microsoft.AspNetCore.Http;
 
 namespace Com.Brimedor.Domains.Models.Request;
 

@@ -6,14 +6,14 @@ using Microsoft.AspNetCore.Http;
 namespace Com.Brimedor.Domains.Models.Request;
 
 /// <summary>
-/// Content is required; Documents may be left out.
+/// Comment is required; Sources may be left out.
 /// </summary>
 public class CommentRequest
 {
     [Required]
-    public string Content { get; set; }
+    public string Comment { get; set; }
 
-    public List<DocumentRequest> Documents { get; set; }
+    public List<DocumentRequest> Sources { get; set; }
 
     /// <summary>
     /// Parent comment when this is a reply.

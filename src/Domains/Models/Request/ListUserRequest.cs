@@ -1,5 +1,6 @@
 using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Models.Request;
+using Newtonsoft.Json;
 using System.Collections.Generic;
 
 namespace Com.Brimedor.Domains.Models.Request;
