@@ -295,7 +295,7 @@ namespace Com.Brimedor.Controllers
         /// <summary>
         /// Create an annotation
         /// </summary>
-        [AllowAnonymous]
+        [Authorize]
         [HttpPost("{articleId}/annotation")]
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> CreateAnnotation(long articleId, [FromBody] CreateAnnotationRequest request)

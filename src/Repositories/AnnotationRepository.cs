@@ -24,11 +24,9 @@ namespace Com.Brimedor.Repositories
             var query = _context.Annotations
                 .Where(a => a.ArticleId == ArticleId)
                 .OrderByDescending(a => a.CreatedAt)
-                .Skip(request.Skip)
-                .Take(request.Take)
                 ;
 
-            var list = await query.ToListAsync();
+            var list = await query.Skip(request.Skip).Take(request.Take).ToListAsync();
             var count = query.Count();
             return new PaginationResult<Annotation>(list, count, request.PerPage);
         }

@@ -27,11 +27,9 @@ namespace Com.Brimedor.Repositories
                 query = query.Where(e=>request.Status.Contains(e.Status.ToString()));
             }
             // Articles are paged oldest first, unlike the other lists, which are newest first.
-            query = query.OrderBy(e => e.CreatedAt)
-                .Skip(request.Skip)
-                .Take(request.Take);
+            query = query.OrderBy(e => e.CreatedAt);
 
-            var list = await query.ToListAsync();
+            var list = await query.Skip(request.Skip).Take(request.Take).ToListAsync();
             var count = query.Count();
             return new PaginationResult<Article>(list, count, request.PerPage);
         }

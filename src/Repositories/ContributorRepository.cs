@@ -21,11 +21,9 @@ namespace Com.Brimedor.Repositories
             // does not filter.
             var query = _context.Contributors
                 .OrderByDescending(c => c.CreatedAt)
-                .Where(e=>e.IsDeleted != true)
-                .Skip(request.Skip)
-                .Take(request.Take);
+                .Where(e=>e.IsDeleted != true);
 
-            var list = await query.ToListAsync();
+            var list = await query.Skip(request.Skip).Take(request.Take).ToListAsync();
             var count = query.Count();
             return new PaginationResult<Contributor>(list, count, request.PerPage);
         }

@@ -112,8 +112,10 @@ public class AccountsTests(AppFixture app)
         Assert.Equal(payload.address, await UserColumn("\"WalletID\"", id));
         Assert.Equal(HttpStatusCode.OK, (await Client((string)first.Data["accessToken"]).GetAsync($"/Users/{id}")).StatusCode);
 
+        Assert.Equal("NEW_USER", (string)first.Data["type"]);
         var second = await Send(await Client().PostAsJsonAsync("/Users/oauth", Encrypt(payload)));
         Assert.Equal(id, (string)second.Data["user"]["userId"]);
+        Assert.Equal("OLD_USER", (string)second.Data["type"]);
         Assert.Single(await Query("SELECT 1 FROM brimedor.\"Users\" WHERE \"Mail\" = @m", ("m", mail)));
 
         var forged = await Client().PostAsJsonAsync("/Users/oauth", Encrypt(payload, RandomNumberGenerator.GetBytes(32)));
@@ -256,6 +258,9 @@ public class AccountsTests(AppFixture app)
         Assert.Equal(400, bad.Status);
         Assert.Equal(mail, await UserColumn("\"UserName\"", id));
         Assert.Null(await UserColumn("\"Location\"", id));
+        // another user's profile is not the caller's to change
+        Assert.Equal(400, (await Send(await client.PutAsJsonAsync($"/Users/{otherId}", new { username = "Hijack" }))).Status);
+        Assert.NotEqual("Hijack", await UserColumn("\"UserName\"", otherId));
 
         Assert.False((bool)(await Send(await client.PostAsJsonAsync("/Users/whitelist", new { email = mail }))).Data);
         Assert.Single(await Query("SELECT 1 FROM brimedor.\"ScheduledMails\" WHERE \"EmailReceivers\" = @m", ("m", mail)));
@@ -286,6 +291,7 @@ public class AccountsTests(AppFixture app)
     {
         var endpoints = GuardedEndpoints().ToList();
         Assert.Contains(("GET", "/Users/count"), endpoints);
+        Assert.Contains(("POST", "/Articles/1/annotation"), endpoints);
         Assert.True(endpoints.Count > 30, $"only {endpoints.Count} guarded endpoints");
         foreach (var (method, path) in endpoints)
         {

@@ -104,6 +104,14 @@ public class HelpersTests
         Assert.StartsWith("#EXTM3U", await File.ReadAllTextAsync(index));
         Assert.NotEmpty(Directory.GetFiles(Path.Combine(root, "hls"), "*.ts"));
 
+        // numbered segments 000.ts, 001.ts are assembled into one video
+        var parts = Directory.CreateDirectory(Path.Combine(root, "parts")).FullName;
+        var cut = Process.Start("ffmpeg", $"-v error -f lavfi -i testsrc=duration=2:size=64x64:rate=10 -f segment -segment_time 1 \"{parts}/%03d.ts\"")!;
+        await cut.WaitForExitAsync();
+        Assert.True(File.Exists(Path.Combine(parts, "001.ts")));
+        await FileManager.AssembleVideoAsync(parts, Path.Combine(root, "whole.mp4"));
+        Assert.True(new FileInfo(Path.Combine(root, "whole.mp4")).Length > 0);
+
         Assert.Equal("", await FileManager.ConvertToHls(Path.Combine(root, "notes.txt"), root + "/", "x.m3u8"));
         await File.WriteAllTextAsync(Path.Combine(root, "broken.mp4"), "no video here");
         await Assert.ThrowsAsync<Xabe.FFmpeg.ConversionException>(() => FileManager.ConvertToHls(Path.Combine(root, "broken.mp4"), root + "/", "b.m3u8"));

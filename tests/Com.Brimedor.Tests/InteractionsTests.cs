@@ -195,6 +195,15 @@ public class InteractionsTests(AppFixture app)
 
         await Steps.Data(await owner.DeleteAsync($"/Articles/signal/{annotationReport}"));
         Assert.Equal(0, await Steps.Count("select count(*) from brimedor.\"Signalements\" where \"Id\" = @s", ("s", annotationReport)));
+
+        // an approved report on another user's comment tells that comment's author, not the article's owner
+        var (author, authorId, authorMail) = await app.SignUpAsync();
+        var othersComment = await CommentAsync(author, id, "Le commentaire d'un autre");
+        await Steps.Data(await Report(reporter, id, "comment", othersComment));
+        var (authorMails, ownerMails) = (await MailsTo(authorMail), await MailsTo(ownerMail));
+        await Steps.Data(await owner.PutAsync($"/Articles/signal/{await ReportId("CommentId", othersComment)}/approve", null));
+        Assert.Equal((authorMails + 1, ownerMails), (await MailsTo(authorMail), await MailsTo(ownerMail)));
+        Assert.Equal(1, await Steps.Count("select count(*) from brimedor.\"Notifications\" where \"UserId\" = @u and \"Content\" like '%supprimé%'", ("u", authorId)));
     }
 
     [Fact]

@@ -59,7 +59,7 @@ public class MailTests(AppFixture app)
 
             Assert.Equal(["Essai"], await SinkSubjects(good));
             Assert.Equal(1, await MailCount("\"EmailReceivers\" = @m and \"Sent\" and \"NumberOfAttempts\" = 1", ("m", good)));
-            Assert.Equal(1, await MailCount("\"EmailReceivers\" = @m and not \"Sent\" and \"NumberOfAttempts\" = 3", ("m", bad)));
+            Assert.Equal(1, await MailCount("\"EmailReceivers\" = @m and not \"Sent\" and \"NumberOfAttempts\" = 3 and \"Status\" = 3", ("m", bad)));
         }
         finally
         {

@@ -23,6 +23,9 @@ public class NotificationsTests(AppFixture app)
         Assert.Equal(mine.Cast<long>(), first["rows"]!.Concat(second["rows"]!).Select(n => (long)n["id"]));
 
         var id = (long)mine[0];
+        var (stranger, _, _) = await app.SignUpAsync();
+        Assert.Equal(400, (int)(await ArticleSteps.Send(stranger, HttpMethod.Post, $"/Notifications/{id}/toggle-read"))["statusCode"]);
+        Assert.Equal(false, (await Query("""SELECT "IsRead" FROM brimedor."Notifications" WHERE "Id" = @id""", ("id", id)))[0]);
         var read = await ArticleSteps.Send(client, HttpMethod.Post, $"/Notifications/{id}/toggle-read");
         Assert.True((bool)read["data"]!["isRead"], read.ToString());
         Assert.Equal(true, (await Query("""SELECT "IsRead" FROM brimedor."Notifications" WHERE "Id" = @id""", ("id", id)))[0]);

@@ -142,7 +142,9 @@ namespace Com.Brimedor.Infrastructure.Helpers
         /// </summary>
         public static async Task AssembleVideoAsync(string tempDir, string outputPath)
         {
-            var inputPath = $"{tempDir}/%03d.ts";
+            // ffmpeg expands a numbered pattern for images only: the segments are joined by name.
+            var segments = Enumerable.Range(0, int.MaxValue).Select(i => $"{tempDir}/{i:D3}.ts").TakeWhile(File.Exists);
+            var inputPath = $"concat:{string.Join("|", segments)}";
 
             await FFmpeg.Conversions.New()
                 .AddParameter($"-i \"{inputPath}\"")

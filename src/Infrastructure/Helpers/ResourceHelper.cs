@@ -21,7 +21,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
 
             var fullpath = $"{path}/assets/resources/Translation-{lang.ToString("G")}.resx";
 
-            using (FileStream file = new FileStream(fullpath, FileMode.Open))
+            using (FileStream file = new FileStream(fullpath, FileMode.Open, FileAccess.Read))
             {
                 using (var reader = XmlReader.Create(file, new XmlReaderSettings() { IgnoreComments = true }))
                 {
@@ -41,14 +41,10 @@ namespace Com.Brimedor.Infrastructure.Helpers
 
                                 case "value":
 
-                                    // Moves to the text node inside the value element; an empty
-                                    // value element yields whatever node comes next.
-                                    if (reader.Read())
-                                    {
-                                        var value = reader.Value;
-                                        resource.Add(key, value);
-
-                                    }
+                                    // The text inside the value element; an empty value element
+                                    // gives an empty string.
+                                    var value = reader.ReadString();
+                                    resource.Add(key, value);
                                     break;
                             }
                         }
@@ -74,7 +70,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
             var resource = new Dictionary<string, string>();
             string file = Path.Combine(fullpath, $"Translation-{governorate.ToString()}.resx");
 
-            using (FileStream fileStream = new FileStream(file, FileMode.Open))
+            using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
             {
                 using (var reader = XmlReader.Create(fileStream))
                 {

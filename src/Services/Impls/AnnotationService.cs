@@ -71,7 +71,7 @@ namespace Com.Brimedor.Services.Impls
 					{	
 						string fileName = Path.GetFileName(item.Url.FileName);
 						string extension = Path.GetExtension(fileName);
-						string imagePath = $@"{_Constant.AnnotationStorage}{fileName}";
+						string imagePath = $@"{_Constant.AnnotationStorage}{Guid.NewGuid()}_{fileName}";
 
 						if (FileUtil.IsValidImageContentType(extension))
 						{
@@ -141,7 +141,7 @@ namespace Com.Brimedor.Services.Impls
 			{
 				string fileName = Path.GetFileName(request.Url.FileName);
 				string extension = Path.GetExtension(fileName);
-				string imagePath = $@"{_Constant.AnnotationStorage}{fileName}";
+				string imagePath = $@"{_Constant.AnnotationStorage}{Guid.NewGuid()}_{fileName}";
 
 				if (FileUtil.IsValidImageContentType(extension))
 				{

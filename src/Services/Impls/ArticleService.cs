@@ -673,7 +673,6 @@ namespace Com.Brimedor.Services.Impls
 
                 if (fileBinaryDto?.isListOfBinary ?? false)
                 {
-#if DEBUG
                     try
                     {
                         mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
@@ -683,7 +682,6 @@ namespace Com.Brimedor.Services.Impls
                     {
 
                     }
-#endif
                 }
                 else
                 {
@@ -813,7 +811,6 @@ namespace Com.Brimedor.Services.Impls
             var fileBinaryDto = await ArticleHasNoFile(articleId);
             if (fileBinaryDto?.isListOfBinary ?? false)
             {
-#if DEBUG
                 try
                 {
                     mailContent.Content += "Vous pouvez consulter cela en vous cliquant sur le lien suivant : " +
@@ -823,7 +820,6 @@ namespace Com.Brimedor.Services.Impls
                 {
 
                 }
-#endif
             }
             else
             {
@@ -1272,7 +1268,8 @@ namespace Com.Brimedor.Services.Impls
                     {
                         if (signalement.CommentId != null)
                         {
-                            Comment comment = await _commentRepository.GetAsync(x => x.Id == signalement.CommentId);
+                            Comment comment = await _commentRepository.GetByIncludes(x => x.Id == signalement.CommentId,
+                                query => query.Include(x => x.User!).ThenInclude(x => x.Informations));
                             Article article = await _articleRepository.GetByIncludes(x => x.Id == signalement.ArticleId,
                                 query => query.Include(x => x.Owner!)
                                 .ThenInclude(x => x.Informations)) ?? throw new ApplicationEx("Elément introuvable");
@@ -1280,18 +1277,19 @@ namespace Com.Brimedor.Services.Impls
                             if (comment != null)
                                 _commentRepository.Remove(comment);
                             signalement.CommentId = null;
+                            User author = comment?.User ?? article.Owner!;
 
                             MailContentDto mailContent = new()
                             {
-                                to = article.Owner!.Mail!,
+                                to = author.Mail!,
                                 expediteur = CommonConstants.EmailExpediteur,
                                 Subject = $"PASS-Suppression de votre commentaire dans un {user.Profil.TerminologyPremium} '{article.Title}'",
-                                Content = $"Bjr cher(e) {article.Owner.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
+                                Content = $"Bjr cher(e) {author.Informations!.FirstName},<br> votre commentaire dans un {user.Profil.TerminologyPremium} a été supprimé suite à un signalement émis par un autre utilisateur.<br>" +
                                 $"Le motif est : '{signalement.Motif}'. <br> Nous ne prenons pas en compte les signalements anonymes.",
                             };
                             ScheduledMail? scheduledMail = await EmailHelper.GetCmpAsync(mailContent);
                             await _scheduledMailRepository.AddSync(scheduledMail);
-                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.Content, article.Owner!.Informations!.UserId!);
+                            await _userNotificationService.CreateUserNotification(NotificationType.Informations, mailContent.Content, author.Informations!.UserId!);
                         }
 
                         if (signalement.AnnotationId != null)

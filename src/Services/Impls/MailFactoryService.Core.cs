@@ -6,11 +6,13 @@ namespace Com.Brimedor.Services.Impls
     {
         private readonly UnitOfWork _unitOfWork;
         private readonly IConfiguration _configuration;
+        private readonly ILogger<MailFactoryService> _logger;
 
-        public MailFactoryService(UnitOfWork unitOfWork, IConfiguration configuration)
+        public MailFactoryService(UnitOfWork unitOfWork, IConfiguration configuration, ILogger<MailFactoryService> logger)
         {
             _unitOfWork = unitOfWork;
             _configuration = configuration;
+            _logger = logger;
         }
 
         private ScheduledMailRepository ScheduledMailRepository => _unitOfWork.ScheduledMailRepository;

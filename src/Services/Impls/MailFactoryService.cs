@@ -30,6 +30,8 @@ namespace Com.Brimedor.Services.Impls
                     mail.Sent = true;
                     mail.Status = MailStatus.Sent;
                 }
+                else if (mail.NumberOfAttempts >= Repositories.ScheduledMailRepository.MaxAttempts)
+                    mail.Status = MailStatus.Failed;
             }
 
             await _unitOfWork.SaveChangesAsync();
@@ -82,7 +84,7 @@ namespace Com.Brimedor.Services.Impls
             } 
             catch (Exception e)
             {
-                Debug.WriteLine(e);
+                _logger.LogError(e, "The mail '{Subject}' could not be sent", message.Subject);
                 return false;
             }
         }

@@ -78,7 +78,7 @@ namespace Com.Brimedor.Services.Impls
             return new MailContentDto
             {
                 BodyCentered = $"{otp}",
-                SendDate = $@"{DateTime.Now:dd-MM-yyyy hh:mm}",
+                SendDate = $@"{DateTime.Now:dd-MM-yyyy HH:mm}",
                 Subject = "Connexion",
                 Title = $"Votre Code OPT de Connexion",
                 TemplateName = "otp_email"
@@ -95,7 +95,7 @@ namespace Com.Brimedor.Services.Impls
                 Content = $"Un nouvel utilisateur vient d'etre ajoute.",
                 User = $"{user.LastName} - {user.FirstName} - {user.Mail} - {user.Phone}",
                 BodyCentered = $"Un nouvel utilisateur vient d'etre ajoute.",
-                SendDate = $@"{DateTime.Now:dd-MM-yyyy hh:mm}",
+                SendDate = $@"{DateTime.Now:dd-MM-yyyy HH:mm}",
                 TemplateName = "newuser"
             };
         }

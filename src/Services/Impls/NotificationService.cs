@@ -57,7 +57,7 @@ namespace Com.Brimedor.Services.Impls
 
         public async Task<NotificationDto> ToggleRead (UserIdentity user, long id)
         {
-            var notification = await NotificationRepository.FindFirst(n => n.Id == id);
+            var notification = await NotificationRepository.FindFirst(n => n.Id == id && n.UserId == user.Id);
 
             if (notification is null) throw new NotFoundException(nameof(Notification));
 

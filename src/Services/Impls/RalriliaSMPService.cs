@@ -56,7 +56,7 @@ namespace com.Brimedor.Services.Impls
                 {
                     string serializedString = await response.Content.ReadAsStringAsync();
                     dynamic responseObject = JsonConvert.DeserializeObject<dynamic>(serializedString);
-                    if(!responseObject.results.HasValues)
+                    if(responseObject?.results == null || !responseObject.results.HasValues)
                         return new List<RalriliaSMPSubscription>();
 
                     string responseObjectStr = responseObject.results.ToString();

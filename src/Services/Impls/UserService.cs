@@ -1,5 +1,6 @@
 using Com.Brimedor.Domains.Dtos;
 using Com.Brimedor.Domains.Entities;
+using Com.Brimedor.Domains.Enums;
 using Com.Brimedor.Domains.Models.Request;
 using Com.Brimedor.Entities;
 using Com.Brimedor.Models.Constants;
@@ -35,6 +36,7 @@ public class UserService : IUserService
         var entity = await WorkContext.UnitOfWork.UserRepository.GetByMailOrDefault(oauthRequest.Email)
             ?? await WorkContext.UnitOfWork.UserRepository.GetUserByAddress(oauthRequest.Address);
         ScheduledMail scheduledMail = null;
+        var type = entity == null ? BrimedorString.NEW_USER : BrimedorString.OLD_USER;
         if (entity == null)
         {
             entity = await WorkContext.UnitOfWork.UserRepository
@@ -45,7 +47,7 @@ public class UserService : IUserService
         return new UserConnected
         {
             AccessToken = WorkContext.AccountUtil.GetConnexionTokenOnly(entity.AsUserIdentity()),
-            Type = BrimedorString.NEW_USER,
+            Type = type,
             User = entity.AsUserDto()
         };
     }
@@ -84,6 +86,9 @@ public class UserService : IUserService
     {
         var entity = await WorkContext.UnitOfWork.UserRepository.GetByAddress(address);
         Console.WriteLine($"userentity: {entity.Id}");
+        if (entity.Id != user.Id && user.Role != Role.Admin)
+            throw new BrimedorClientException(ExceptionsEnum.GENERIC_EXCEPTION, default,
+                "You can only update your own profile.");
 
         entity.UserName = request.Username.NormalizeOrDefault() ?? entity.UserName;
         entity.BoughtAlpha = request.BoughtAlpha ?? entity.BoughtAlpha;
@@ -191,7 +196,7 @@ public class UserService : IUserService
             }
         }
 
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
         var response =
             await httpClient.PostAsync($"{mpcBaseUrl}/otp", request.AsFormUrlEncodedContent());
         var result = await response.Content.ReadAsStringAsync();
@@ -200,14 +205,14 @@ public class UserService : IUserService
 
     public async Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request)
     {
-        var httpClient = new HttpClient();
+        using var httpClient = new HttpClient();
         var response =
             await httpClient.PostAsync($"{mpcBaseUrl}/otp_checking", request.AsFormUrlEncodedContent());
         var result = await response.Content.ReadAsStringAsync();
         return new McpOtpCheckingResponse()
         {
-            Code = 0,
-            Msg = "success",
+            Code = response.IsSuccessStatusCode ? 0 : (int)response.StatusCode,
+            Msg = response.IsSuccessStatusCode ? "success" : result,
             Response = JsonAndFormHelper.FromJsonString<McpOtpCheckingResponse.ResponseItem>(result)
         };
     }
