@@ -19,7 +19,7 @@ using static Com.Brimedor.Tests.Support.AppFixture;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>Accounts (U1-U5) through /Users, and the [Authorize] rule.</summary>
+/// <summary>Accounts through /Users, and the [Authorize] rule.</summary>
 [Collection("app")]
 public class AccountsTests(AppFixture app)
 {
@@ -54,7 +54,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U1_SignUp_SetPassword_LogIn_TokenAccepted()
+    public async Task SignUp_SetPassword_LogIn_TokenAccepted()
     {
         var (client, id, mail) = await SignUp();
         Assert.Equal(mail, await UserColumn("\"Mail\"", id));
@@ -73,7 +73,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U1_WrongPasswordAndUsedAddress_Refused()
+    public async Task WrongPasswordAndUsedAddress_Refused()
     {
         var (client, id, mail) = await SignUp();
         await client.PostAsJsonAsync("/Users/set-password", new { mail, password = "right", token = "t" });
@@ -100,7 +100,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U2_OAuth_CreatesUserOnFirstSight_ThenFindsIt()
+    public async Task OAuth_CreatesUserOnFirstSight_ThenFindsIt()
     {
         var mail = NewMail();
         var payload = new { address = "0x" + Guid.NewGuid().ToString("N"), email = mail, loginStep = 2, referralCode = "REF-7" };
@@ -123,7 +123,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U2_OAuth_AddressOnly_OneAccountPerAddress()
+    public async Task OAuth_AddressOnly_OneAccountPerAddress()
     {
         async Task<string> Login(string address)
         {
@@ -139,7 +139,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U3_Otp_MailedCode_CheckedAtMpc()
+    public async Task Otp_MailedCode_CheckedAtMpc()
     {
         var mail = NewMail();
         var userId = Guid.NewGuid().ToString("N");
@@ -160,7 +160,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U3_Otp_AddressInUse_Refused()
+    public async Task Otp_AddressInUse_Refused()
     {
         var (_, _, mail) = await SignUp();
         var userId = Guid.NewGuid().ToString("N");
@@ -182,7 +182,7 @@ public class AccountsTests(AppFixture app)
         => (await Send(await Client().PostAsJsonAsync("/Users/reset-password", new { mail, token, password }))).Status;
 
     [Fact]
-    public async Task U4_ResetPassword_WithMailedToken()
+    public async Task ResetPassword_WithMailedToken()
     {
         var (_, id, mail) = await SignUp();
         var token = await RequestReset(id, mail);
@@ -194,7 +194,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U4_WrongUsedOrExpiredToken_Refused()
+    public async Task WrongUsedOrExpiredToken_Refused()
     {
         var (_, id, mail) = await SignUp();
         Assert.Equal(400, (await Send(await Client().PostAsJsonAsync("/Users/request-reset-password", new { email = NewMail() }))).Status);
@@ -213,7 +213,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U5_UserAdministration()
+    public async Task UserAdministration()
     {
         var (client, id, mail) = await SignUp();
         var (_, otherId, _) = await SignUp();
@@ -249,7 +249,7 @@ public class AccountsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task U5_Rules_LocationRange_Whitelist_Search_UnknownUser()
+    public async Task Rules_LocationRange_Whitelist_Search_UnknownUser()
     {
         var (client, id, mail) = await SignUp();
         var (_, otherId, _) = await SignUp();

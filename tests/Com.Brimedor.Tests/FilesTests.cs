@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>A6 (article uploads, by parts), D1 (documents), D2 (resources).</summary>
+/// <summary>Article uploads (also by parts), documents and resources.</summary>
 [Collection("app")]
 public class FilesTests(AppFixture app)
 {
@@ -24,7 +24,7 @@ public class FilesTests(AppFixture app)
         => form.Add(new ByteArrayContent(bytes), field, fileName);
 
     [Fact]
-    public async Task A6_UploadTwoFiles_StoresThemAsTheArticlesDocuments()
+    public async Task UploadTwoFiles_StoresThemAsTheArticlesDocuments()
     {
         var (owner, _, mail) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -45,7 +45,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A6_UploadForAContribution_MailsTheArticlesOwner()
+    public async Task UploadForAContribution_MailsTheArticlesOwner()
     {
         var (owner, _, ownerMail) = await app.SignUpAsync();
         var (contributor, _, _) = await app.SignUpAsync();
@@ -59,7 +59,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A6_UploadWithoutFiles_IsRefused()
+    public async Task UploadWithoutFiles_IsRefused()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -70,7 +70,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A6_UploadInThreeParts_ConcatenatesThemIntoOneDocument_AndTellsTheFollowers()
+    public async Task UploadInThreeParts_ConcatenatesThemIntoOneDocument_AndTellsTheFollowers()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var (_, followerId, followerMail) = await app.SignUpAsync();
@@ -97,7 +97,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A6_ConcatFile_JoinsTheKeptParts_AndRefusesAMissingPart()
+    public async Task ConcatFile_JoinsTheKeptParts_AndRefusesAMissingPart()
     {
         var (owner, ownerId, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -120,7 +120,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task D1_Base64Document_DownloadsBackByteForByte()
+    public async Task Base64Document_DownloadsBackByteForByte()
     {
         var (client, _, _) = await app.SignUpAsync();
         var bytes = Enumerable.Range(0, 600).Select(i => (byte)(i * 7)).ToArray();
@@ -136,7 +136,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task D1_UnknownDocumentAndBadBase64_AnswerBadRequest()
+    public async Task UnknownDocumentAndBadBase64_AnswerBadRequest()
     {
         var (client, _, _) = await app.SignUpAsync();
 
@@ -149,7 +149,7 @@ public class FilesTests(AppFixture app)
     }
 
     [Fact]
-    public async Task D2_AddTwoResources_ListHoldsThem()
+    public async Task AddTwoResources_ListHoldsThem()
     {
         var (client, _, _) = await app.SignUpAsync();
         var first = "Ressource-" + Guid.NewGuid().ToString("N");

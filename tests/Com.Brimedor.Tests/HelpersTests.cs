@@ -10,12 +10,12 @@ namespace Com.Brimedor.Tests;
 
 using Utils = Com.Brimedor.Infrastructure.Helpers.Utils;
 
-/// <summary>H1: FileManager, Utils, ResourceHelper and FFmpegConfigurator as the program calls them.</summary>
+/// <summary>FileManager, Utils, ResourceHelper and FFmpegConfigurator as the program calls them.</summary>
 [Collection("app")]
 public class HelpersTests
 {
     [Fact]
-    public void H1_Utils_SlugifyHashToken()
+    public void Utils_SlugifyHashToken()
     {
         Assert.Equal("elan-vital", "Élan  Vital!".Slugify());
         Assert.Equal("", ((string)null).Slugify());
@@ -26,7 +26,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public async Task H1_FileManager_Base64()
+    public async Task FileManager_Base64()
     {
         Assert.True(FileManager.IsValidBase64("aGVsbG8="));
         Assert.False(FileManager.IsValidBase64("not base64!"));
@@ -58,11 +58,11 @@ public class HelpersTests
 
     [Theory]
     [MemberData(nameof(FormatCases))]
-    public void H1_IsValidFormatsAndFiles(string _, List<string> formats, List<FormFileRequest> files, bool valid)
+    public void IsValidFormatsAndFiles(string _, List<string> formats, List<FormFileRequest> files, bool valid)
         => Assert.Equal(valid, Utils.IsValidFormatsAndFiles(formats, files));
 
     [Fact]
-    public void H1_ResourceHelper_OpenAndTranslate()
+    public void ResourceHelper_OpenAndTranslate()
     {
         var resource = ResourceHelper.Open();
         Assert.Equal(10, resource.Count);
@@ -72,7 +72,7 @@ public class HelpersTests
     }
 
     [Fact]
-    public async Task H1_FFmpegConfigurator_And_ConvertToHls()
+    public async Task FFmpegConfigurator_And_ConvertToHls()
     {
         var root = Directory.CreateTempSubdirectory().FullName;
         var input = Path.Combine(root, "in.mp4");

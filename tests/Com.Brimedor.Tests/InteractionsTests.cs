@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>A12 (comments), A13 (annotations), A14 (reports).</summary>
+/// <summary>Comments, annotations and reports.</summary>
 [Collection("app")]
 public class InteractionsTests(AppFixture app)
 {
@@ -24,7 +24,7 @@ public class InteractionsTests(AppFixture app)
         => (await Steps.Data(await client.GetAsync($"/Articles/{articleId}")))["comments"]!.Single(c => (long)c["id"] == commentId);
 
     [Fact]
-    public async Task A12_CommentReplyListLikeDislikeDelete()
+    public async Task CommentReplyListLikeDislikeDelete()
     {
         var (owner, ownerId, _) = await app.SignUpAsync();
         var (other, _, _) = await app.SignUpAsync();
@@ -50,7 +50,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A12_SecondLikeTakesItBack_DislikeTurnsALikeOver()
+    public async Task SecondLikeTakesItBack_DislikeTurnsALikeOver()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -69,7 +69,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A12_ReplyToUnknownParent_AndLikeOfUnknownComment_AreRefused()
+    public async Task ReplyToUnknownParent_AndLikeOfUnknownComment_AreRefused()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -90,7 +90,7 @@ public class InteractionsTests(AppFixture app)
         => Steps.Rows("select id from brimedor.\"LH_ANNOTATION_ITEM\" where id_annotation = @a order by id", ("a", annotationId));
 
     [Fact]
-    public async Task A13_AnnotationsCreateAddGetListUpdateLikeDelete()
+    public async Task AnnotationsCreateAddGetListUpdateLikeDelete()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -124,7 +124,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A13_UnknownStatus_UnknownItem_AndDislike_Rules()
+    public async Task UnknownStatus_UnknownItem_AndDislike_Rules()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -144,7 +144,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A13_List_ShowsACreatorsAnnotationsToThemAndToAnonymous_NotToAStranger()
+    public async Task List_ShowsACreatorsAnnotationsToThemAndToAnonymous_NotToAStranger()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var (stranger, _, _) = await app.SignUpAsync();
@@ -164,7 +164,7 @@ public class InteractionsTests(AppFixture app)
     private static Task<long> MailsTo(string mail) => Steps.Count("select count(*) from brimedor.\"ScheduledMails\" where \"EmailReceivers\" = @m", ("m", mail));
 
     [Fact]
-    public async Task A14_ReportCommentAndAnnotation_RefuseSecond_ApproveRejectDelete()
+    public async Task ReportCommentAndAnnotation_RefuseSecond_ApproveRejectDelete()
     {
         var (owner, _, ownerMail) = await app.SignUpAsync();
         var (reporter, _, _) = await app.SignUpAsync();
@@ -207,7 +207,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A14_ApprovedAnnotationReport_RemovesTheItem_AndDeletingItTellsTheReporter()
+    public async Task ApprovedAnnotationReport_RemovesTheItem_AndDeletingItTellsTheReporter()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var (reporter, reporterId, _) = await app.SignUpAsync();
@@ -227,7 +227,7 @@ public class InteractionsTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A14_DeletingAReportedComment_KeepsTheReportWithItsText()
+    public async Task DeletingAReportedComment_KeepsTheReportWithItsText()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var (reporter, _, _) = await app.SignUpAsync();

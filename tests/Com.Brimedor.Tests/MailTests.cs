@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>M1 (queued mails sent), M2 (timed article tasks), M3 (MailingService).</summary>
+/// <summary>Queued mails sent, timed article tasks, and MailingService.</summary>
 [Collection("app")]
 public class MailTests(AppFixture app)
 {
@@ -27,7 +27,7 @@ public class MailTests(AppFixture app)
         => Steps.Count($"select count(*) from brimedor.\"ScheduledMails\" where {where}", args);
 
     [Fact]
-    public async Task M1_QueuedMails_ReachTheSmtpSink_AndAreMarkedSent()
+    public async Task QueuedMails_ReachTheSmtpSink_AndAreMarkedSent()
     {
         var (owner, _, mail) = await app.SignUpAsync();
         await Steps.Article(owner);
@@ -45,7 +45,7 @@ public class MailTests(AppFixture app)
     }
 
     [Fact]
-    public async Task M1_AMailThatCannotBeSent_DoesNotHoldBackTheOthers_AndIsTriedThreeTimes()
+    public async Task AMailThatCannotBeSent_DoesNotHoldBackTheOthers_AndIsTriedThreeTimes()
     {
         var good = $"bon-{Guid.NewGuid():N}@brimedor.test";
         var bad = $"pas une adresse {Guid.NewGuid():N}";
@@ -80,7 +80,7 @@ public class MailTests(AppFixture app)
         => Steps.Rows("update brimedor.\"Articles\" set \"Status\" = 1, \"CreatedAt\" = now() - make_interval(days => @d) where \"Id\" = @a", ("d", daysAgo), ("a", articleId));
 
     [Fact]
-    public async Task M2_ActiveForSevenDays_BecomesReadyForVoting_AndTheOwnerIsReminded()
+    public async Task ActiveForSevenDays_BecomesReadyForVoting_AndTheOwnerIsReminded()
     {
         var (owner, ownerId, mail) = await app.SignUpAsync();
         var old = await Steps.Article(owner, "Ancien");
@@ -101,7 +101,7 @@ public class MailTests(AppFixture app)
     }
 
     [Fact]
-    public async Task M2_Reminder_NeedsMoreThanThreeVotes_AndIsSentOnce()
+    public async Task Reminder_NeedsMoreThanThreeVotes_AndIsSentOnce()
     {
         var (owner, _, mail) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -118,7 +118,7 @@ public class MailTests(AppFixture app)
     }
 
     [Fact]
-    public async Task M3_InsertNewMail_AndContentsFromTheTemplates()
+    public async Task InsertNewMail_AndContentsFromTheTemplates()
     {
         var (_, userId, _) = await app.SignUpAsync();
         var to = $"m3-{Guid.NewGuid():N}@brimedor.test";
@@ -141,7 +141,7 @@ public class MailTests(AppFixture app)
     }
 
     [Fact]
-    public async Task M3_InsertNewMail_WithoutReceivers_IsRefused()
+    public async Task InsertNewMail_WithoutReceivers_IsRefused()
     {
         using var scope = app.Services.CreateScope();
         var mailing = scope.ServiceProvider.GetRequiredService<IMailingService>();

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>R1: RalriliaSMPService, resolved from the program's services, against the stand-in.</summary>
+/// <summary>RalriliaSMPService, resolved from the program's services, against the stand-in.</summary>
 [Collection("app")]
 public class RalriliaSMPTests(AppFixture app)
 {
@@ -18,7 +18,7 @@ public class RalriliaSMPTests(AppFixture app)
     }
 
     [Fact]
-    public async Task R1_Login_ReadSubscriptions_WhitelistAccount()
+    public async Task Login_ReadSubscriptions_WhitelistAccount()
     {
         var wallet = "0x" + Guid.NewGuid().ToString("N");
         (await app.StandIns.PostAsJsonAsync($"/ralriliasmp/subscriptions/{wallet}",
@@ -38,7 +38,7 @@ public class RalriliaSMPTests(AppFixture app)
     }
 
     [Fact]
-    public async Task R1_WalletWithoutSubscriptions_AndUnknownToken()
+    public async Task WalletWithoutSubscriptions_AndUnknownToken()
     {
         var token = await WithService(s => s.Login());
         Assert.Empty(await WithService(s => s.GetSubscriptionsByWalletAddress(token, "0x" + Guid.NewGuid().ToString("N"))));

@@ -10,12 +10,12 @@ using static Com.Brimedor.Tests.Support.AppFixture;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>S1: the program's start migrated the empty test database.</summary>
+/// <summary>The program's start migrated the empty test database.</summary>
 [Collection("app")]
 public class SchemaTests(AppFixture app)
 {
     [Fact]
-    public async Task S1_EveryMigrationApplied_InOrder()
+    public async Task EveryMigrationApplied_InOrder()
     {
         var declared = typeof(BrimedorContext).Assembly.GetTypes()
             .Select(t => t.GetCustomAttribute<MigrationAttribute>()?.Id).Where(id => id != null)
@@ -32,7 +32,7 @@ public class SchemaTests(AppFixture app)
     }
 
     [Fact]
-    public async Task S1_MigratedSchema_HoldsEveryMappedTableAndColumn()
+    public async Task MigratedSchema_HoldsEveryMappedTableAndColumn()
     {
         var columns = (await Query("SELECT table_schema || '.' || table_name || '.' || column_name FROM information_schema.columns"))
             .Cast<string>().ToHashSet();

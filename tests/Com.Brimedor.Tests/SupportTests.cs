@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Com.Brimedor.Tests;
 
-/// <summary>A10 (support through a Stripe payment intent), A11 (contributions).</summary>
+/// <summary>Support through a Stripe payment intent, and contributions.</summary>
 [Collection("app")]
 public class SupportTests(AppFixture app)
 {
@@ -21,7 +21,7 @@ public class SupportTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A10_SupportTwice_StoresTwoUnpaidSupportersHoldingTheStandInsIntents()
+    public async Task SupportTwice_StoresTwoUnpaidSupportersHoldingTheStandInsIntents()
     {
         var (owner, ownerId, ownerMail) = await app.SignUpAsync();
         var (supporter, supporterId, supporterMail) = await app.SignUpAsync();
@@ -46,7 +46,7 @@ public class SupportTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A10_AnIntentRefusedByStripe_StoresNoSupporter()
+    public async Task AnIntentRefusedByStripe_StoresNoSupporter()
     {
         var (owner, _, _) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
@@ -59,7 +59,7 @@ public class SupportTests(AppFixture app)
         => client.PostAsJsonAsync($"/Articles/{articleId}/contribute", new { resource = "Temps", fullname = "Jean Dupont", email = mail, links = new[] { "http://exemple.test/cv" }, documents });
 
     [Fact]
-    public async Task A11_ContributeGetListApprove()
+    public async Task ContributeGetListApprove()
     {
         var (owner, _, ownerMail) = await app.SignUpAsync();
         var (contributor, contributorId, contributorMail) = await app.SignUpAsync();
@@ -91,7 +91,7 @@ public class SupportTests(AppFixture app)
     }
 
     [Fact]
-    public async Task A11_UnknownStatus_IsRefusedAndChangesNothing()
+    public async Task UnknownStatus_IsRefusedAndChangesNothing()
     {
         var (owner, _, ownerMail) = await app.SignUpAsync();
         var id = await Steps.Article(owner);
