@@ -74,14 +74,14 @@ namespace AutoWrapper
         // Exception type names (of the exception or one of its base types) and the status they answer.
         private static readonly Dictionary<string, int> StatusByExceptionName = new()
         {
-            ["ApplicationEx"] = 400,
-            ["ApiError"] = 400,
-            ["BrimedorClientException"] = 400,
-            ["FieldsValidationException"] = 400,
-            ["NotFoundException"] = 404,
-            ["NoResultException"] = 404,
-            ["KeyNotFoundException"] = 404,
-            ["UnauthorizedAccessException"] = 401,
+            ["ApplicationEx"] = StatusCodes.Status400BadRequest,
+            ["ApiError"] = StatusCodes.Status400BadRequest,
+            ["BrimedorClientException"] = StatusCodes.Status400BadRequest,
+            ["FieldsValidationException"] = StatusCodes.Status400BadRequest,
+            ["NotFoundException"] = StatusCodes.Status404NotFound,
+            ["NoResultException"] = StatusCodes.Status404NotFound,
+            ["KeyNotFoundException"] = StatusCodes.Status404NotFound,
+            ["UnauthorizedAccessException"] = StatusCodes.Status401Unauthorized,
         };
 
         private readonly RequestDelegate _next;

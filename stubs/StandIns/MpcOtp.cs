@@ -1,6 +1,6 @@
-// Stand-in for the MPC key service's one-time-code API (UserService's mpcBaseUrl, formerly
-// http://203.0.113.10/api): POST /otp issues a code for a seed and user, POST /otp_checking
-// checks it and answers the hashed user id and the public key of the seed.
+// Stand-in for the MPC key service's one-time-code API (UserService's mpcBaseUrl): POST /otp
+// issues a code for a seed and user, POST /otp_checking checks it and answers the hashed user id
+// and the public key of the seed.
 using System.Collections.Concurrent;
 using System.Security.Cryptography;
 using System.Text;

@@ -1,6 +1,5 @@
-// Stand-in for the SMTP server Brimedor sends its mails through (smtp.zoho.com in the first
-// commit): an SmtpServer listener on 127.0.0.1 that accepts any login and keeps every mail
-// in memory, readable as JSON at GET /mails.
+// Stand-in for the SMTP server Brimedor sends its mails through: an SmtpServer listener on
+// 127.0.0.1 that accepts any login and keeps every mail in memory, readable as JSON at GET /mails.
 using System.Buffers;
 using System.Collections.Concurrent;
 using System.Net;

@@ -18,12 +18,12 @@ public static class Stripe
             var form = request.HasFormContentType ? await request.ReadFormAsync() : FormCollection.Empty;
 
             if (!long.TryParse(form["amount"], out var amount))
-                return StripeError(400, "parameter_missing", "amount", "Missing required param: amount.");
+                return StripeError(StatusCodes.Status400BadRequest, "parameter_missing", "amount", "Missing required param: amount.");
             if (amount < 1)
-                return StripeError(400, "parameter_invalid_integer", "amount", "This value must be greater than or equal to 1.");
+                return StripeError(StatusCodes.Status400BadRequest, "parameter_invalid_integer", "amount", "This value must be greater than or equal to 1.");
             var currency = form["currency"].ToString().ToLowerInvariant();
             if (currency.Length == 0)
-                return StripeError(400, "parameter_missing", "currency", "Missing required param: currency.");
+                return StripeError(StatusCodes.Status400BadRequest, "parameter_missing", "currency", "Missing required param: currency.");
 
             var metadata = new Dictionary<string, string>();
             var methodTypes = new List<string>();
@@ -75,7 +75,7 @@ public static class Stripe
             if (!HasKey(request)) return NoKey();
             return Intents.TryGetValue(id, out var intent)
                 ? Results.Json(intent)
-                : StripeError(404, "resource_missing", "intent", $"No such payment_intent: '{id}'");
+                : StripeError(StatusCodes.Status404NotFound, "resource_missing", "intent", $"No such payment_intent: '{id}'");
         });
     }
 
