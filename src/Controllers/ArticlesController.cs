@@ -88,9 +88,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(bool), 200)]
         public async Task<IActionResult> ConcatFile(long id, [FromForm] ConcatFileRequest request)
         {
-            var res = await this._articleService.ConcatFile(this.UserIdentity, id, request);
-
-            return Ok(res);
+            return Ok(await this._articleService.ConcatFile(this.UserIdentity, id, request));
         }
 
         /// <summary>
@@ -426,8 +424,7 @@ namespace Com.Brimedor.Controllers
         [ProducesResponseType(typeof(List<ThemeDto>), 200)]
         public async Task<IActionResult> GetAllThemes()
         {
-            var dtos = await _articleService.GetAllThemes();
-            return Ok(dtos);
+            return Ok(await _articleService.GetAllThemes());
         }
         #endregion
     }

@@ -40,11 +40,11 @@ namespace Com.Brimedor.Repositories
             return await _context.Articles.Where(e => e.Id == id).FirstOrDefaultAsync();
         }
 
-        public async Task<Article> GetArticleVote(long id)
+        public async Task<Article> GetArticleVote(long sessionId)
         {
             // The id is a voting session id, not an article id; the match needs a valid session
             // that has no result yet.
-            return await _context.Articles.Where(a => a.IdSession == id && a.VotingSession.IsValid && a.VotingSession.VotingResult == null)
+            return await _context.Articles.Where(a => a.IdSession == sessionId && a.VotingSession.IsValid && a.VotingSession.VotingResult == null)
                     .FirstOrDefaultAsync();
         }
 

@@ -329,8 +329,7 @@ namespace Com.Brimedor.Repositories
             {
                 // Runs a COUNT query against the database, so staged but unsaved additions are not
                 // counted.
-                var count = await _entities.CountAsync();
-                return count;
+                return await _entities.CountAsync();
             }
             catch (System.Exception ex)
             {
@@ -348,8 +347,7 @@ namespace Com.Brimedor.Repositories
             {
                 // The predicate is translated to SQL. A predicate that cannot be translated fails
                 // here and is wrapped.
-                var count = await _entities.CountAsync(predicate);
-                return count;
+                return await _entities.CountAsync(predicate);
             }
             catch (System.Exception ex)
             {

@@ -29,8 +29,7 @@ namespace Com.Brimedor.Repositories
             {
                 // Unlike GetAll in the base class, this query tracks every loaded resource, so
                 // they can be changed and saved through the same context.
-                List<Resource> resources = await _entities.ToListAsync();
-                return resources;
+                return await _entities.ToListAsync();
             }
             catch (System.Exception ex)
             {

@@ -28,10 +28,9 @@ namespace Com.Brimedor.Repositories
             {
                 // Queries the context's set directly rather than the inherited set. The results
                 // are tracked, and an id that matches nothing gives an empty list.
-                List<Signalement> signalements = await _context.Signalements
+                return await _context.Signalements
                                                         .Where(e => e.CommentId == id)
                                                         .ToListAsync();
-                return signalements;
             }
             catch (System.Exception ex)
             {
@@ -67,8 +66,7 @@ namespace Com.Brimedor.Repositories
             {
                 // Tracked lookup. It returns null when no report has this id, and it always
                 // queries the database instead of the local cache.
-                Signalement signalement = await _entities.FirstOrDefaultAsync(e => e.Id == id);
-                return signalement;
+                return await _entities.FirstOrDefaultAsync(e => e.Id == id);
             }
             catch (System.Exception ex)
             {

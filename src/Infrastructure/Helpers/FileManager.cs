@@ -55,8 +55,7 @@ namespace Com.Brimedor.Infrastructure.Helpers
 
             var ext = Path.GetExtension(imgFile).TrimStart('.');
             byte[] imageByte = File.ReadAllBytes(imgFile);
-            string base64 = "data:image/" + ext + ";base64," + Convert.ToBase64String(imageByte);
-            return base64;
+            return "data:image/" + ext + ";base64," + Convert.ToBase64String(imageByte);
         }
 
         /// <summary>
@@ -105,9 +104,9 @@ namespace Com.Brimedor.Infrastructure.Helpers
         /// The folder argument is an object turned into a string with Convert.ToString, so a null
         /// folder yields an empty string and the path becomes relative.
         /// </summary>
-        public static void Upload(string base64, object dOCUMENT_FOLDER, string filename)
+        public static void Upload(string base64, object documentFolder, string filename)
         {
-            File.WriteAllBytes(Path.Combine(Convert.ToString(dOCUMENT_FOLDER), filename), Convert.FromBase64String(base64));
+            File.WriteAllBytes(Path.Combine(Convert.ToString(documentFolder), filename), Convert.FromBase64String(base64));
         }
 
         public static string GetContentType(this string filePath)

@@ -65,16 +65,16 @@ namespace Com.Brimedor.Infrastructure.Helpers
             string folder = $"{path}/assets/resources";
             var fullpath = $"{folder}/";
 
-            var governorate = TranslateLanguage.French;
+            var lang = TranslateLanguage.French;
 
             var resource = new Dictionary<string, string>();
-            string file = Path.Combine(fullpath, $"Translation-{governorate.ToString()}.resx");
+            string file = Path.Combine(fullpath, $"Translation-{lang.ToString()}.resx");
 
             using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
             {
                 using (var reader = XmlReader.Create(fileStream))
                 {
-                    var key = (string)null;
+                    string key = null;
 
                     while (reader.Read())
                     {

@@ -105,7 +105,7 @@ namespace Com.Brimedor.Services.Impls
 			var paginationResult = (await Common.Utilities.DbUtil.QueryPagination(_db.Annotations.Include(c => c.AnnotationItems).ThenInclude(i => i.LikeAnnotationItems).Where(c => c.ArticleId == articleId && 
 			(user == null || (c.CreatedBy == user.Id || c.Creator.FollowerUsers.Any(p => p.FollowerId == user.Id)))).OrderByDescending(c => c.Id), request.Page, request.PageSize)).TransferTo<Annotation, AnnotationDto>(_mapper);
 
-			return await System.Threading.Tasks.Task.FromResult(paginationResult);
+			return paginationResult;
 		}
 
 		public async Task<AnnotationDto> GetBySlug(UserIdentity user, long articleId, string slug)

@@ -15,7 +15,7 @@ namespace Com.Brimedor.Services.Impls
     {
         private readonly IRepository<Article> _articleRepository;
         private readonly IRepository<ArticleTag> _articleTagRepository;
-        private readonly IRepository<AnnotationItem> _annotationRepository;
+        private readonly IRepository<AnnotationItem> _annotationItemRepository;
         private readonly IRepository<Comment> _commentRepository;
         private readonly IRepository<Contributor> _contributionRepository;
         private readonly IRepository<Document> _documentRepository;
@@ -40,7 +40,7 @@ namespace Com.Brimedor.Services.Impls
         public ArticleService(
             IRepository<Article> articleRepository,
             IRepository<ArticleTag> articleTagRepository,
-            IRepository<AnnotationItem> annotationRepository,
+            IRepository<AnnotationItem> annotationItemRepository,
             IRepository<Comment> commentRepository,
             IRepository<Contributor> contributionRepository,
             IRepository<Document> documentRepository,
@@ -64,7 +64,7 @@ namespace Com.Brimedor.Services.Impls
         {
             _articleRepository = articleRepository;
             _articleTagRepository = articleTagRepository;
-            _annotationRepository = annotationRepository;
+            _annotationItemRepository = annotationItemRepository;
             _commentRepository = commentRepository;
             _contributionRepository = contributionRepository;
             _documentRepository = documentRepository;

@@ -208,7 +208,7 @@ namespace Com.Brimedor.Services.Impls
                     throw new ApplicationEx($"Le fichier envoyé ({file.Reference}) n\'est pas valide.");
 
                 var source = await _filesService.UploadImageToCloudinary(file.Source, file.Reference);
-                var document = _documentRepository.Add(new Document
+                _documentRepository.Add(new Document
                 {
                     Source = source,
                     Reference = file.Reference,
@@ -323,7 +323,7 @@ namespace Com.Brimedor.Services.Impls
                 blocks.Add(await File.ReadAllTextAsync(fileToUpload));
             }
                 var uploadedNewFile = await _filesService.UploadImageToCloudinary(string.Concat(blocks), request.FileReference!);
-                var contributor = _documentRepository.Add(new Document()
+                _documentRepository.Add(new Document()
                 {
                     Source = uploadedNewFile,
                     Reference = request.FileReference,
@@ -450,7 +450,7 @@ namespace Com.Brimedor.Services.Impls
                 element.IsFollowed = user != null && element.Followers!.Any(x => x.CreatedBy == user.Id);
                 element.Documents = (await _documentRepository.GetAllAsync(x => x.IdArticle == element.Id && !x.Comments.Any(), null, false, 2)).ToDocumentDto().ToList();
                 element.ImageHeader = element!.Documents!.FirstOrDefault(x => x.ChampsReference == "emailHeader")?.Source ?? null;
-                element.AmountSupported = (double)(await _supporterRepository.GetAll(x => x.ArticleId == element.Id).SumAsync(x => x.Amount)!);
+                element.AmountSupported = await _supporterRepository.GetAll(x => x.ArticleId == element.Id).SumAsync(x => x.Amount);
             }
 
             return new PaginationResult<ArticleLightDto>(items, result.TotalRowCount);
@@ -466,8 +466,7 @@ namespace Com.Brimedor.Services.Impls
                 .Include(x => x.Replies!).ThenInclude(x => x.User!)
                 );
 
-            var rslt = _mapper.Map<IEnumerable<CommentDto>>(comments);
-            return rslt;
+            return _mapper.Map<IEnumerable<CommentDto>>(comments);
         }
         public async Task<bool> Update(UserIdentity user, long id, UpdateArticleRequest request)
         {
@@ -515,11 +514,11 @@ namespace Com.Brimedor.Services.Impls
                     }
 
 
-                    var article1 = await _articleRepository.GetByIncludes(n => n.Id == id, query => query.Include(x => x.ArticleDocuments!));
-                    var currentDoc = article1!.ArticleDocuments!.FirstOrDefault(n => n.Id == document.Id);
+                    var articleWithDocuments = await _articleRepository.GetByIncludes(n => n.Id == id, query => query.Include(x => x.ArticleDocuments!));
+                    var currentDoc = articleWithDocuments!.ArticleDocuments!.FirstOrDefault(n => n.Id == document.Id);
                     if (!document.oldDocument)
                     {
-                        article1.ArticleDocuments.Remove(currentDoc!);
+                        articleWithDocuments.ArticleDocuments.Remove(currentDoc!);
                         var newDoc = _documentRepository.Add(new()
                         {
                             Reference = document.Reference,
@@ -527,7 +526,7 @@ namespace Com.Brimedor.Services.Impls
                             Type = document.Type,
                             CreatedBy = user.Id
                         });
-                        article1.ArticleDocuments.Add(newDoc);
+                        articleWithDocuments.ArticleDocuments.Add(newDoc);
                     }
                     else
                     {
@@ -545,7 +544,7 @@ namespace Com.Brimedor.Services.Impls
                                 _configuration["appSettings:TargetCloudinaryUpload"] + "v1" + "/" + DateHelper.ToTimestamp(DateTime.Now));
                         }
 
-                        article1.ArticleDocuments.Remove(currentDoc!);
+                        articleWithDocuments.ArticleDocuments.Remove(currentDoc!);
                         var newDoc = _documentRepository.Add(new()
                         {
                             Reference = document.Reference,
@@ -553,10 +552,10 @@ namespace Com.Brimedor.Services.Impls
                             Type = document.Type,
                             CreatedBy = user.Id
                         });
-                        article1.ArticleDocuments.Add(newDoc);
+                        articleWithDocuments.ArticleDocuments.Add(newDoc);
                     }
 
-                    _articleRepository.Update(article1);
+                    _articleRepository.Update(articleWithDocuments);
                     await _unitOfWork.SaveChangesAsync();
                 }
 
@@ -568,7 +567,7 @@ namespace Com.Brimedor.Services.Impls
                     Content = $"Cher(e) {article.Owner!.Informations!.FirstName}, votre {user.Profil.TerminologyPremium} intitulé {article.Title} a été modifié avec succès. " +
                         $"Nous vous notifions que nos équipes procéderont à une nouvelle validation prochainement.",
                     Subject = "Votre article a été modifié",
-                    to = (string)article.OwnerId!,
+                    to = article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur
                 };
 
@@ -700,7 +699,7 @@ namespace Com.Brimedor.Services.Impls
                     type = NotificationType.Financement,
                     Content = $"{user.Mail} Vient d\'apporter son {article.Category}  à votre {user.Profil.TerminologyPremium}.Veuillez aller Vérifier.",
                     Subject = EnumHelpers.GetEnumDescription(NotificationType.Financement),
-                    to =  (string)article.OwnerId!,
+                    to =  article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur
                 };
 
@@ -791,7 +790,7 @@ namespace Com.Brimedor.Services.Impls
                 }
 
 
-            var data = _contributionRepository.Add(contribution);
+            _contributionRepository.Add(contribution);
             await _unitOfWork.SaveChangesAsync();
 
             string? emailCreator = (await _articleRepository.GetByIncludes(x => x.Id == articleId,
@@ -834,24 +833,24 @@ namespace Com.Brimedor.Services.Impls
         }
         public async Task<bool> UpdateContributionStatus(UserIdentity user, long contributionId, UpdateStatusRequest request)
         {
-            Contributor contrbtr = await _contributionRepository.GetAsync(contributionId);
+            Contributor contribution = await _contributionRepository.GetAsync(contributionId);
 
-            contrbtr.Status = Enum.TryParse<Status>(request.Status, true, out var status) && Enum.IsDefined(status) ? status : throw new ApplicationEx("Statut inconnu.");
-            _contributionRepository.Update(contrbtr);
+            contribution.Status = Enum.TryParse<Status>(request.Status, true, out var status) && Enum.IsDefined(status) ? status : throw new ApplicationEx("Statut inconnu.");
+            _contributionRepository.Update(contribution);
             await _unitOfWork.SaveChangesAsync();
-            if (contrbtr.Status == Status.Activer)
+            if (contribution.Status == Status.Activer)
             {
-                var contribut = await _articleRepository.GetByIncludes(x => x.Contributors!.Any(x => x.Id == contributionId)
+                var article = await _articleRepository.GetByIncludes(x => x.Contributors!.Any(x => x.Id == contributionId)
                         , query => query.Include(x => x.Owner!).ThenInclude(x => x.Informations!));
 
-                if (contribut.Owner!.Informations is not null)
+                if (article.Owner!.Informations is not null)
                 {
                     MailContentDto mailContent = new()
                     {
-                        to = contrbtr.Email!,
+                        to = contribution.Email!,
                         expediteur = CommonConstants.EmailExpediteur,
                         Subject = $"Approbation de votre contribution au-près du {user.Profil.TerminologyPremium} concerné",
-                        Content = $"Votre Contribution au-près du {EnumHelpers.GetEnumDescription(contribut.Category)} " +
+                        Content = $"Votre Contribution au-près du {EnumHelpers.GetEnumDescription(article.Category)} " +
                         $"a été approuvée. Vous serez notifié à suivre l\'évolution de la réalisation du projet.<br>",
                     };
 
@@ -864,7 +863,7 @@ namespace Com.Brimedor.Services.Impls
                         type = NotificationType.Contribution,
                         Content = $"Votre contribution a été approuvée. Vous serez notifications à suivre l\'évolution du {user.Profil.TerminologyPremium}.",
                         Subject = EnumHelpers.GetEnumDescription(NotificationType.Contribution),
-                        to = contrbtr.UserId!,
+                        to = contribution.UserId!,
                         emailFrom = CommonConstants.EmailExpediteur
                     };
 
@@ -917,7 +916,7 @@ namespace Com.Brimedor.Services.Impls
                             #region SendMail
                             MailContentDto mailPublishContent = new()
                             {
-                                to = (string)article.Owner!.Mail!,
+                                to = article.Owner!.Mail!,
                                 expediteur = CommonConstants.EmailExpediteur,
                                 Subject = $@"{CommonConstants.EmailExpediteur}-Nouvelle Publication
                                 '{user.Profil.TerminologyPremium}'",
@@ -979,7 +978,7 @@ namespace Com.Brimedor.Services.Impls
                             type = NotificationType.Cloture,
                             Content = $"{request.Reason}<br>",
                             Subject = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
-                            to =  (string)article.OwnerId!,
+                            to =  article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
@@ -1000,7 +999,7 @@ namespace Com.Brimedor.Services.Impls
 
                         MailContentDto mailContent = new()
                         {
-                            to = (string)article.Owner!.Mail!,
+                            to = article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
                             Subject = $@"{CommonConstants.EmailExpediteur}-Clôture
                                                     de la {user.Profil.TerminologyPremium} '{article.Title}'",
@@ -1019,7 +1018,7 @@ namespace Com.Brimedor.Services.Impls
                             type = NotificationType.Cloture,
                             Content = $"{request.Reason}<br>",
                             Subject = EnumHelpers.GetEnumDescription(NotificationType.Cloture),
-                            to =  (string)article.OwnerId!,
+                            to =  article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
@@ -1039,7 +1038,7 @@ namespace Com.Brimedor.Services.Impls
                         #region SendMail
                         MailContentDto mailPublishContent = new()
                         {
-                            to =  (string)article.Owner!.Mail!,
+                            to =  article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
                             Subject = $"PASS-Non Validation du {user.Profil.TerminologyPremium} {article.Title}",
                             Content = $"{request.Reason}<br>",
@@ -1056,7 +1055,7 @@ namespace Com.Brimedor.Services.Impls
                             type = NotificationType.Informations,
                             Content = $"Votre {user.Profil.TerminologyPremium} n'a pas pu être publié.<br>",
                             Subject = "Non Validation",
-                            to =  (string)article.OwnerId!,
+                            to =  article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
@@ -1075,7 +1074,7 @@ namespace Com.Brimedor.Services.Impls
                         #region SendMail
                         MailContentDto mailContent = new()
                         {
-                            to = (string)article.Owner!.Mail!,
+                            to = article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
                             Subject = $"PASS-Fermeture de la {user.Profil.TerminologyPremium} '{article.Title}'",
                             Content = $"Votre {user.Profil.TerminologyPremium} a été réalisée.<br>",
@@ -1113,7 +1112,7 @@ namespace Com.Brimedor.Services.Impls
                             type = NotificationType.Realiser,
                             Content = $"La réalisation de votre {user.Profil.TerminologyPremium} a été valider Félicitations.",
                             Subject = EnumHelpers.GetEnumDescription(NotificationType.Realiser),
-                            to =  (string)article.OwnerId!,
+                            to =  article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
@@ -1133,7 +1132,7 @@ namespace Com.Brimedor.Services.Impls
 
                         MailContentDto mailContent = new()
                         {
-                            to =  (string)article.Owner!.Mail!,
+                            to =  article.Owner!.Mail!,
                             expediteur = CommonConstants.EmailExpediteur,
                             Subject = $"PASS-Echec de la {user.Profil.TerminologyPremium} '{article.Title}'",
                             Content = $"Votre {user.Profil.TerminologyPremium} n\'a malheureusement pas pu être réalisée.<br>",
@@ -1149,7 +1148,7 @@ namespace Com.Brimedor.Services.Impls
                             type = NotificationType.Avancer,
                             Content = $"Votre {user.Profil.TerminologyPremium} a été marqué échouée.",
                             Subject = EnumHelpers.GetEnumDescription(NotificationType.Avancer),
-                            to = (string)article.OwnerId!,
+                            to = article.OwnerId!,
                             emailFrom = CommonConstants.EmailExpediteur
                         };
 
@@ -1239,7 +1238,7 @@ namespace Com.Brimedor.Services.Impls
                     $"sur votre {user.Profil.TerminologyPremium}.<br>" +
                     $"Veuillez aller vérifier svp!",
                     Subject = "Signalement",
-                    to = (string)article.OwnerId!,
+                    to = article.OwnerId!,
                     emailFrom = CommonConstants.EmailExpediteur,
                 };
 
@@ -1294,14 +1293,14 @@ namespace Com.Brimedor.Services.Impls
 
                         if (signalement.AnnotationId != null)
                         {
-                            AnnotationItem annotation = await _annotationRepository.GetAsync(x => x.Id == signalement.AnnotationId);
+                            AnnotationItem annotation = await _annotationItemRepository.GetAsync(x => x.Id == signalement.AnnotationId);
                             Article article = await _articleRepository.GetByIncludes(x => x.Id == signalement.ArticleId,
                                 query => query.Include(x => x.Owner!)
                                 .ThenInclude(x => x.Informations!)) ?? throw new ApplicationEx("Elément introuvable");
 
 
                             if (annotation != null)
-                                _annotationRepository.Remove(annotation);
+                                _annotationItemRepository.Remove(annotation);
                             signalement.AnnotationId = null;
 
                             MailContentDto mailContent = new()
@@ -1378,9 +1377,7 @@ namespace Com.Brimedor.Services.Impls
                 query => query.Include(x => x.ContributorDocuments!));
 
 
-            var items = _mapper.Map<ContributorDto>(result);
-
-            return items;
+            return _mapper.Map<ContributorDto>(result);
         }
         public async Task<bool> LikeOrDislikeCommentaire(UserIdentity user, long comId, bool like = true)
         {
@@ -1457,9 +1454,9 @@ namespace Com.Brimedor.Services.Impls
 
             if (article.IsReadyForVoting == false)
             {
-                VotingSessionDto? activ = await _votingSessionService.ActiveSession(user, false);
+                VotingSessionDto? session = await _votingSessionService.ActiveSession(user, false);
 
-                if (activ is null)
+                if (session is null)
                 {
                     VotingSessionRequest request = new()
                     {
@@ -1467,9 +1464,9 @@ namespace Com.Brimedor.Services.Impls
                         StartDate = DateTime.Now.AddDays(7),
                         EndDate = DateTime.Now.AddDays(14)
                     };
-                    activ = await _votingSessionService.CreateProjectVotingSession(request);
+                    session = await _votingSessionService.CreateProjectVotingSession(request);
                 }
-                article.IdSession = activ!.Id;
+                article.IdSession = session!.Id;
                 _articleRepository.Update(article);
             }
 
@@ -1603,25 +1600,25 @@ namespace Com.Brimedor.Services.Impls
             }
             await _unitOfWork.SaveChangesAsync();
         }
-        private async Task<string> GetSignalementContent(Signalement signl)
+        private async Task<string> GetSignalementContent(Signalement signalement)
         {
             string? ret = null;
-            if (signl.CommentId != null)
+            if (signalement.CommentId != null)
             {
-                Comment comment = await _commentRepository.GetAsync(signl.CommentId.Value);
+                Comment comment = await _commentRepository.GetAsync(signalement.CommentId.Value);
                 if (comment != null)
                     ret = comment.Content;
             }
 
-            if (signl.AnnotationId != null)
+            if (signalement.AnnotationId != null)
             {
-                AnnotationItem annotation = await _annotationRepository.GetAsync(signl.AnnotationId.Value);
+                AnnotationItem annotation = await _annotationItemRepository.GetAsync(signalement.AnnotationId.Value);
                 if (annotation != null)
                     ret = annotation.Content;
             }
 
             if (string.IsNullOrEmpty(ret))
-                return signl.Contenu!;
+                return signalement.Contenu!;
             return ret;
         }
 

@@ -64,13 +64,13 @@ namespace Com.Brimedor.Services.Impls
 
         public NotifContentDto CreateNotifContent<T>(T obj, NotificationType notificationType)
         {
-            var mailContent = new NotifContentDto();
-            NotificationMapper.Map(obj, mailContent);
+            var notifContent = new NotifContentDto();
+            NotificationMapper.Map(obj, notifContent);
 
-            var mustachTemplate = new MustachTemplate<NotifContentDto>("Templates/Notif", "Notification.txt", mailContent);
-            mailContent.Content = mustachTemplate.Result;
+            var mustachTemplate = new MustachTemplate<NotifContentDto>("Templates/Notif", "Notification.txt", notifContent);
+            notifContent.Content = mustachTemplate.Result;
 
-            return mailContent;
+            return notifContent;
         }
 
         public MailContentDto CreateOtpContent(string otp)

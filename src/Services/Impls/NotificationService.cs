@@ -24,7 +24,7 @@ namespace Com.Brimedor.Services.Impls
     {
         public async Task Save(CreateNotificationRequest request)
         {
-            var notification = await NotificationRepository.AddAsync(new Notification
+            await NotificationRepository.AddAsync(new Notification
             {
                 Content = request.Content,
                 IsRead = request.Read,
@@ -35,7 +35,7 @@ namespace Com.Brimedor.Services.Impls
 
         public async Task SaveRange(List<CreateNotificationRequest> request)
         {
-            var notifications = await NotificationRepository.AddRangeAsync(request.Select(notifRequest => new Notification
+            await NotificationRepository.AddRangeAsync(request.Select(notifRequest => new Notification
             {
                 Content = notifRequest.Content,
                 IsRead = notifRequest.Read,

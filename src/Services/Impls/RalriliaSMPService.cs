@@ -40,7 +40,7 @@ namespace com.Brimedor.Services.Impls
                     return hasTokenInHeader ? tokenHeaders.FirstOrDefault() : default;
                 }
             }
-            return await Task.FromResult(default(string));
+            return null;
         }
 
         public async Task<List<RalriliaSMPSubscription>> GetSubscriptionsByWalletAddress(string token, string walletAddress)

@@ -35,13 +35,12 @@ public class UserService : IUserService
         var oauthRequest = DefaultApp.InternalApi.AccountUtil.DecipherAndDeserialize<OAuthRequest>(request.EncodedData);
         var entity = await WorkContext.UnitOfWork.UserRepository.GetByMailOrDefault(oauthRequest.Email)
             ?? await WorkContext.UnitOfWork.UserRepository.GetUserByAddress(oauthRequest.Address);
-        ScheduledMail scheduledMail = null;
         var type = entity == null ? BrimedorString.NEW_USER : BrimedorString.OLD_USER;
         if (entity == null)
         {
             entity = await WorkContext.UnitOfWork.UserRepository
                 .CreateUserByMail(oauthRequest.Email, oauthRequest.ReferralCode, oauthRequest.Address, oauthRequest.LoginStep == 2);
-            scheduledMail = await WorkContext.UnitOfWork.EmailRepository.CreateCongratMail(entity);
+            await WorkContext.UnitOfWork.EmailRepository.CreateCongratMail(entity);
         }
 
         return new UserConnected
@@ -111,9 +110,7 @@ public class UserService : IUserService
 
         
         WorkContext.UnitOfWork.UserRepository.Update(entity);
-        var hasBeenUpdated = await WorkContext.UnitOfWork.DoneAsync();
-        
-        return hasBeenUpdated;
+        return await WorkContext.UnitOfWork.DoneAsync();
     }
 
 
@@ -147,7 +144,7 @@ public class UserService : IUserService
         }
 
         var entity = await WorkContext.UnitOfWork.UserRepository.CreateUserByMail(mail);
-        var scheduledMail = await WorkContext.UnitOfWork.EmailRepository.CreateCongratMail(entity);
+        await WorkContext.UnitOfWork.EmailRepository.CreateCongratMail(entity);
 
         return new UserConnected
         {
@@ -173,7 +170,7 @@ public class UserService : IUserService
     public async Task<bool> GetOtpByMailAsync(MpcOtpRequest request)
     {
         var result = await RequestOtpAsync(request);
-        var scheduled = await WorkContext.UnitOfWork.EmailRepository.CreateMailOtp(new MailOtpMetaData()
+        await WorkContext.UnitOfWork.EmailRepository.CreateMailOtp(new MailOtpMetaData()
         {
             Email = request.email,
             Username = request.username,
@@ -199,8 +196,7 @@ public class UserService : IUserService
         using var httpClient = new HttpClient();
         var response =
             await httpClient.PostAsync($"{mpcBaseUrl}/otp", request.AsFormUrlEncodedContent());
-        var result = await response.Content.ReadAsStringAsync();
-        return result;
+        return await response.Content.ReadAsStringAsync();
     }
 
     public async Task<McpOtpCheckingResponse> CheckOpt(MpcOtpChecking request)
@@ -241,7 +237,7 @@ public class UserService : IUserService
         
         
         var token = await WorkContext.UnitOfWork.UserRepository.CreatePasswordResetToken(mail);
-        var mailResetPassword = await WorkContext.UnitOfWork.EmailRepository.CreateMailResetPassword(token, null, user);
+        await WorkContext.UnitOfWork.EmailRepository.CreateMailResetPassword(token, null, user);
 
         
         
@@ -272,8 +268,8 @@ public class UserService : IUserService
 
     public async Task<int> CountUsers(CountRequest request)
     {
-        var totalCount= await WorkContext.UnitOfWork.UserRepository.GetAll();
-        return totalCount.Count();
+        var users = await WorkContext.UnitOfWork.UserRepository.GetAll();
+        return users.Count();
     }
 
     public async Task<bool> DeleteMyAccount(UserIdentity user)
